@@ -1,0 +1,6 @@
+namespace QuataTix.Models.BusinessLogic.Oscillography.Triggers
+{
+    public partial class FallingEdgeTrigger : ExecutableTrigger
+    {
+    }
+}

@@ -1,0 +1,41 @@
+using QuataTix.Infrastructure;
+using QuataTix.Models.BusinessLogic.Core;
+using QuataTix.Models.DTO;
+using System.Collections.Generic;
+using WPFLocalizeExtension.Engine;
+using WPFLocalizeExtension.Extensions;
+
+namespace QuataTix.ViewModels.Dialogs
+{
+    public sealed class DriveSelectionViewModel : DialogViewModel<SerialPortSettings>
+    {
+        private readonly IDialogManager _dialogManager;
+        public DriveSelectionViewModel(List<DriveredPort> driveList, IDialogManager dialogManager)
+        {
+            _dialogManager = dialogManager;
+            Drives = driveList;
+            DisplayName = LocExtension.GetLocalizedValue<string>("DriveSelectDialog_Title");
+        }
+
+        public List<DriveredPort> Drives { get; set; }
+
+        public DriveredPort SelectedDrive { get; set; }
+
+        /// <summary>
+        /// SelectedDrive must be set before Connect. The settings built from its device id and
+        /// protocol become the dialog result.
+        /// </summary>
+        public void Connect()
+        {
+            Close(Connector.InitializeSettings(SelectedDrive.DeviceId, SelectedDrive.Protocol));
+        }
+
+        /// <summary>
+        /// A null result tells the awaiting caller that no drive was chosen.
+        /// </summary>
+        public void Cancel()
+        {
+            Close(null);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+
+namespace QuataTix.Views.Windows
+{
+    /// <summary>
+    /// Логика взаимодействия для LogView.xaml
+    /// </summary>
+    public partial class LogView : UserControl
+    {
+        /// <summary>
+        /// Code-behind adds no logic; the XAML declares only an empty FlowDocumentScrollViewer.
+        /// </summary>
+        public LogView()
+        {
+            // Builds the XAML tree; ScrollViewer field is null until this runs.
+            InitializeComponent();
+        }
+    }
+}

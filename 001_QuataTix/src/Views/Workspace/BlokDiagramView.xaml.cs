@@ -1,0 +1,46 @@
+using System.Windows;
+using System.Windows.Controls;
+
+
+using QuataTix.Logs;
+using QuataTix.DataBase;
+using QuataTix.Devices;
+using QuataTix.RequestProviders;
+using QuataTix.Templates;
+using QuataTix.Algorithms;
+using QuataTix.OscilloscopeAlgorithm;
+using QuataTix.DownChannel;
+
+
+using MathNet.Filtering.FIR;
+using QuataTix.Properties;
+using QuataTix.Styles;
+using Abt.Controls.SciChart.Visuals.Axes;
+using Abt.Controls.SciChart.Model.DataSeries;
+using QuataTix.Models;
+using Abt.Controls.SciChart.Visuals.RenderableSeries;
+using MathNet.Filtering;
+using MathNet.Filtering.Median;
+using MathNet.Filtering.IIR;
+
+
+
+
+namespace QuataTix.Views.Workspace
+{
+    /// <summary>
+    /// Логика взаимодействия для BlockDiagramView.xaml
+    /// </summary>
+    public partial class BlockDiagramView : InternalControls.LocalizedUserControl
+    {
+        /// <summary>
+        /// The radio buttons that switch between the inverter, current, speed and position diagrams
+        /// are declared in XAML. This constructor adds no behaviour beyond loading that markup.
+        /// </summary>
+        public BlockDiagramView()
+            : base()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using QuataTix.Helpers.Extensions;
+using QuataTix.Helpers.Wpf.ImportExport;
+using QuataTix.ViewModels.Settings;
+using QuataTix.Views.InternalControls;
+
+namespace QuataTix.Views.Workspace.Settings
+{
+    /// <summary>
+    /// Interaction logic for StatusSettingsView.xaml
+    /// </summary>
+    public partial class StatusSettingsView
+    {
+        public StatusSettingsView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs the base update, then refreshes the grid's collection view so rows are rebuilt and
+        /// cells re-read.
+        /// </summary>
+        protected override void UpdateBindings()
+        {
+            base.UpdateBindings();
+            (MainDataGrid.Items as CollectionView).Refresh();
+        }
+    }
+}

@@ -1,0 +1,107 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using QuataTix.ViewModels.Workspace;
+using QuataTix.Views.Behaviors;
+using QuataTix.Views.InternalControls;
+
+namespace QuataTix.Views.Workspace
+{
+    public partial class StatusView
+    {
+        public StatusView()
+        {
+            InitializeComponent();
+        }
+
+        protected override void UpdateBindings()
+        {
+            base.UpdateBindings();
+            StatusDataGrid.Items.Refresh();
+        }
+
+        private void DatagridOnLostFocus(object sender, RoutedEventArgs e)
+        {
+            var focusedItems = FocusManager.GetFocusedElement(Application.Current.MainWindow) as Control;
+            if (focusedItems?.Parent != null && focusedItems.Parent.GetType() != typeof(DataGridCell))
+                StatusDataGrid.UnselectAll();
+        }
+
+        private void DataGridOnLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            var keyboardElements = Keyboard.FocusedElement as Control;
+            // Selection is kept while focus is inside a cell or on a CheckBox, so the inversion
+            // check box can take focus without clearing the row.
+            if (keyboardElements?.Parent?.GetType() != typeof(DataGridCell))
+            {
+                if (keyboardElements?.GetType() != typeof(CheckBox))
+                    StatusDataGrid.UnselectAll();
+            }
+        }
+
+        /// <summary>
+        /// Same redirection as in the parameter table, except that focus goes to the InversionBox
+        /// check box, and only while that column is visible.
+        /// </summary>
+        private void DataGridOnGotFocus(object sender, RoutedEventArgs e)
+        {
+            var type = e.OriginalSource.GetType();
+            if (type == typeof(DataGridCell))
+            {
+                //индкс первой колонки доступной для редактирования
+                var indexCol = StatusDataGrid.Columns.ToList().FindIndex(col => col.IsReadOnly == false);
+                var row = DataGridRow.GetRowContainingElement((DataGridCell)e.OriginalSource);
+                if (row == null) return;
+                row.IsSelected = true;
+                //Проверка на видимость колонки "Инверсия"
+                if (((StatusViewModel)DataContext)?.InversionVisibility == Visibility.Visible)
+                {
+                    // GetCell is called only when the inversion column is visible, and indexCol is
+                    // taken to be the column holding the check box.
+                    var cell = GetCell(row, indexCol);
+                    if (cell != null &&
+                        !ReferenceEquals(cell, e.OriginalSource) &&
+                        !ReferenceEquals(Keyboard.FocusedElement, cell))
+                    {
+                        //Ищем CheckBox и даем ему фокус
+                        Keyboard.Focus(cell.FindChild(b => b.Name == "InversionBox", typeof(CheckBox)) as CheckBox
+                            );
+                        // The row is selected again after the focus move, in case a lost-focus
+                        // handler has cleared it.
+                        row.IsSelected = true;
+                    }
+                }
+            }
+        }
+
+        public DataGridCell GetCell(DataGridRow rowContainer, int column)
+        {
+            if (rowContainer == null) return null;
+            // Throws if the row has no cells presenter.
+            var presenter = GetVisualChild<DataGridCellsPresenter>(rowContainer);
+            var cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
+            if (cell == null)
+            {
+                StatusDataGrid.ScrollIntoView(rowContainer, StatusDataGrid.Columns[column]);
+                cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
+            }
+
+            return (DataGridCell)cell;
+        }
+
+        /// <summary>
+        /// Keeps the row selected while keyboard focus is on any of its cells.
+        /// </summary>
+        private void DataGridOnGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            if (Keyboard.FocusedElement is DataGridCell dataGridCell)
+            {
+                var row = DataGridRow.GetRowContainingElement(dataGridCell);
+                if (row == null) return;
+                row.IsSelected = true;
+            }
+        }
+    }
+}

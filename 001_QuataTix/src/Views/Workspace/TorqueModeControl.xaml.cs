@@ -1,0 +1,76 @@
+using System.Collections.Immutable;
+
+using System.Windows;
+using System.Windows.Controls;
+
+
+using QuataTix.Logs;
+using QuataTix.DataBase;
+using QuataTix.Devices;
+using QuataTix.RequestProviders;
+using QuataTix.Templates;
+using QuataTix.Algorithms;
+using QuataTix.OscilloscopeAlgorithm;
+using QuataTix.DownChannel;
+
+using MathNet.Filtering.FIR;
+using QuataTix.Properties;
+using QuataTix.Styles;
+using Abt.Controls.SciChart.Visuals.Axes;
+using Abt.Controls.SciChart.Model.DataSeries;
+using QuataTix.Models;
+using Abt.Controls.SciChart.Visuals.RenderableSeries;
+using MathNet.Filtering;
+using MathNet.Filtering.Median;
+using MathNet.Filtering.IIR;
+
+namespace QuataTix.Views.Workspace
+{
+    /// <summary>
+    /// Логика взаимодействия для AsyncOscilloscopeView.BodeDiagramContol.xaml
+    /// </summary>
+    public partial class AsyncOscilloscopeViewBodeDiagramControl : InternalControls.LocalizedUserControl
+    {
+        /// <summary>
+        /// Registers MaxDynamicWidth as a double defaulting to 400. Every change goes through
+        /// MaxWidthChanged, which copies the value onto the grid column.
+        /// </summary>
+        public static readonly DependencyProperty MaxDynamicWidthProperty = DependencyProperty
+                                                                           .Register(nameof(MaxDynamicWidth),
+                                                                                     typeof(double),
+                                                                                     typeof(AsyncOscilloscopeViewBodeDiagramControl),
+                                                                                     new UIPropertyMetadata(400.0, MaxWidthChanged));
+
+
+        /// <summary>
+        /// The CLR wrapper is typed object, but the getter casts to double. Assigning a non-double
+        /// makes SetValue reject it, because the registered type is double.
+        /// </summary>
+        public object MaxDynamicWidth
+        {
+            get { return (double)GetValue(MaxDynamicWidthProperty); }
+            set { SetValue(MaxDynamicWidthProperty, value); }
+        }
+
+        public AsyncOscilloscopeViewBodeDiagramControl()
+            : base()
+        {
+            InitializeComponent();
+        }
+
+
+        /// <summary>
+        /// Caps the width of the single column that holds both the Bode magnitude and phase
+        /// surfaces. Zero or a negative value gives a MaxWidth of 0, which collapses the column.
+        /// For example, -50 becomes 0 and 250 stays 250.
+        /// </summary>
+        private static void MaxWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (AsyncOscilloscopeViewBodeDiagramControl)d;
+
+            var value = (double)e.NewValue;
+            // NaN fails the > 0 test, so it also becomes 0.
+            view.MainColoumn.MaxWidth = value > 0 ? value : 0;
+        }
+    }
+}
