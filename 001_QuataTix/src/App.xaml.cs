@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace QuataTix
+{
+    /// <summary>
+    /// The WPF application. Its resources hold the bootstrapper, which shows the main window.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
