@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using MathNet.Numerics.LinearAlgebra;
@@ -21,6 +22,37 @@ namespace QuataTix.Models.BusinessLogic.Extensions
         }
 
         public static Matrix<double> ToMatrix(this double value) => new[] { new[] { value } }.ToMatrix();
+
+        /// <summary>
+        /// Each inner array becomes a row.
+        /// </summary>
+        public static Matrix<double> ToMatrix(this double[][] rows) => Matrix<double>.Build.DenseOfRowArrays(rows);
+
+        /// <summary>
+        /// The values become one column.
+        /// </summary>
+        public static Matrix<double> ToMatrix(this IEnumerable<double> values) => Matrix<double>.Build.DenseOfColumns(new[] { values });
+
+        /// <summary>
+        /// Converts radians to degrees in place.
+        /// </summary>
+        public static void RadianToDegree(this double[] values)
+        {
+            for (var i = 0; i < values.Length; i++)
+                values[i] = MathNet.Numerics.Trig.RadianToDegree(values[i]);
+        }
+
+        /// <summary>
+        /// Lifts every value below the limit by whole steps until it is at or above the limit, and
+        /// returns the same array.
+        /// </summary>
+        public static double[] LimitFalling(this double[] values, double limit, double step)
+        {
+            for (var i = 0; i < values.Length; i++)
+                while (values[i] < limit)
+                    values[i] += step;
+            return values;
+        }
 
         public static byte[] ToBitArray(this double value)
         {
