@@ -109,8 +109,8 @@ namespace QuataTix.Models.BusinessLogic.Core
             // sent in both protocol formats and the leftover bytes are discarded before probing.
             void StopOscilloscopes()
             {
-                var message = MessageSerializer.Serialize(new ControlCommand(Protocol.SCPv07, 0xF5, Command.StopOscilloscope, null));
-                var messageV08 = MessageSerializer.Serialize(new ControlCommand(Protocol.SCPv08, 0xF5, Command.StopOscilloscope, null));
+                var message = MessageSerializer.Serialize(new ControlCommand(Protocol.SCPv07, 0xF5, Command.Stopmnt, null));
+                var messageV08 = MessageSerializer.Serialize(new ControlCommand(Protocol.SCPv08, 0xF5, Command.Stopmnt, null));
                 serialPort.Write(message, 0, message.Length);
                 serialPort.Write(messageV08, 0, messageV08.Length);
                 Thread.Sleep(Timeout);

@@ -50,8 +50,8 @@ namespace QuataTix.Models.BusinessLogic.Core
         private static int GetPeriod()
         {
             var frequency = ApplicationSettings.GetSettingByKey("MonitorUpdateFrequency", 1.0);
-            if (Math.Abs(frequency) < 0.01) return 100 * 1000; // 100 seconds
-            if (Math.Abs(frequency) > 20) return 50;
+            if (System.Math.Abs(frequency) < 0.01) return 100 * 1000; // 100 seconds
+            if (System.Math.Abs(frequency) > 20) return 50;
             return Convert.ToInt32(1000.0 / frequency);
         }
 

@@ -16,7 +16,7 @@ namespace QuataTix.Models.BusinessLogic.Extensions
         /// </summary>
         public static string ToInvariantString(this double value, int decimals)
         {
-            return Math
+            return System.Math
                 .Round(value, decimals, MidpointRounding.AwayFromZero)
                 .ToString("0.#############################", CultureInfo.InvariantCulture);
         }

@@ -45,7 +45,7 @@ namespace QuataTix.Models.BusinessLogic.Filters
                 // Turns dB into a ratio with the sign flipped. At Frequency the response is 1/_g:
                 // GainFactor −6 gives _g ≈ 1.995, about −6 dB. GainFactor 0 gives _g = 1, so B
                 // equals A and the response is flat.
-                _g = Convert.ToDecimal(Math.Pow(10, -Convert.ToDouble(GainFactor) / 20));
+                _g = Convert.ToDecimal(System.Math.Pow(10, -Convert.ToDouble(GainFactor) / 20));
                 // QualityFactor 0 passes validation and would divide by zero, so the coefficients
                 // are zeroed and the plots stay empty.
                 if (_q != 0)
@@ -77,15 +77,15 @@ namespace QuataTix.Models.BusinessLogic.Filters
             var q = Convert.ToDouble(_q);
             var g = Convert.ToDouble(_g);
             //Ограничение Natural-Scale сверху ВЧ частотой квантования
-            for (var i = 20 * Math.PI; i <= WiLimit; i += Math.Log10(i))
+            for (var i = 20 * System.Math.PI; i <= WiLimit; i += System.Math.Log10(i))
             {
                 var a = W0 * W0 - i * i;
                 var b = a * a + W0 * W0 * (g * g) / (q * q) * (i * i);
                 var fpk = (a * a + W0 * W0 * g / (q * q) * (i * i)) / b;
                 var fmk = W0 * (1 - g) / q * i * a / b;
                 var hf = new Complex(fpk, fmk);
-                _bodePhase.Append(i / (2 * Math.PI), hf.Phase * 180 / Math.PI);
-                _bodeMagnitude.Append(i / (2 * Math.PI), 20 * Math.Log10(hf.Magnitude));
+                _bodePhase.Append(i / (2 * System.Math.PI), hf.Phase * 180 / System.Math.PI);
+                _bodeMagnitude.Append(i / (2 * System.Math.PI), 20 * System.Math.Log10(hf.Magnitude));
             }
             NotifyOfPropertyChange(() => BodeMagnitude);
             NotifyOfPropertyChange(() => BodePhase);

@@ -25,7 +25,7 @@ namespace QuataTix.Models.BusinessLogic.Filters
         /// This is the upper plot limit in rad/s: 2000π is 1000 Hz. Plots start at 20π, which is 10
         /// Hz.
         /// </summary>
-        protected const double WiLimit = 2000 * Math.PI;
+        protected const double WiLimit = 2000 * System.Math.PI;
         protected FilterParameters _filterParameters;
         protected abstract void Recalculate();
         protected abstract void Redraw();
@@ -129,9 +129,9 @@ namespace QuataTix.Models.BusinessLogic.Filters
             FilterParameters = new FilterParameters { A = new decimal[3], B = new decimal[3] };
             // Frequency 1000 gives OmegaTs = 2π·1000/8000 ≈ 0.785 and K = tan(0.393) ≈ 0.414. W0
             // is Frequency in rad/s, used for the plots.
-            OmegaTs = Convert.ToDecimal(2 * Math.PI) * Frequency / 8000;
-            K = Convert.ToDecimal(Math.Tan(Convert.ToDouble(OmegaTs) / 2));
-            W0 = 2 * Math.PI * Convert.ToDouble(Frequency);
+            OmegaTs = Convert.ToDecimal(2 * System.Math.PI) * Frequency / 8000;
+            K = Convert.ToDecimal(System.Math.Tan(Convert.ToDouble(OmegaTs) / 2));
+            W0 = 2 * System.Math.PI * Convert.ToDouble(Frequency);
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace QuataTix.Models.BusinessLogic.Filters
                 // GainFactor sets the damping here and QualityFactor is not used. _g =
                 // 10^(GainFactor/20) is always positive, so no zero check is needed. GainFactor 0
                 // gives _g = 1, and 6 gives about 1.995.
-                _g = Convert.ToDecimal(Math.Pow(10, Convert.ToDouble(GainFactor) / 20));
+                _g = Convert.ToDecimal(System.Math.Pow(10, Convert.ToDouble(GainFactor) / 20));
                 var z = 1 + K / _g + K * K;
                 FilterParameters.B[0] = Decimal.Round(K * K / z, 3);
                 FilterParameters.B[1] = Decimal.Round(2 * K * K / z, 3);
@@ -55,7 +55,7 @@ namespace QuataTix.Models.BusinessLogic.Filters
             BodeMagnitude = new XyDataSeries<double, double>();
             var g = Convert.ToDouble(_g);
             //Ограничение Natural-Scale сверху ВЧ частотой квантования
-            for (var i = 20 * Math.PI; i <= WiLimit; i += Math.Log10(i))
+            for (var i = 20 * System.Math.PI; i <= WiLimit; i += System.Math.Log10(i))
             {
                 // Plots W0²/(W0² − ω² + j·W0·ω/g). At ω = W0 the magnitude is g, so GainFactor in
                 // dB shows as the level at Frequency.
@@ -63,8 +63,8 @@ namespace QuataTix.Models.BusinessLogic.Filters
                 var fpk = W0 * W0 * (W0 * W0 - i * i) / a;
                 var fmk = -(W0 * W0 * W0 * (i / g)) / a;
                 var hf = new Complex(fpk, fmk);
-                _bodePhase.Append(i / Math.PI / 2, hf.Phase * 180 / Math.PI);
-                _bodeMagnitude.Append(i / Math.PI / 2, 20 * Math.Log10(hf.Magnitude));
+                _bodePhase.Append(i / System.Math.PI / 2, hf.Phase * 180 / System.Math.PI);
+                _bodeMagnitude.Append(i / System.Math.PI / 2, 20 * System.Math.Log10(hf.Magnitude));
             }
             NotifyOfPropertyChange(() => BodeMagnitude);
             NotifyOfPropertyChange(() => BodePhase);

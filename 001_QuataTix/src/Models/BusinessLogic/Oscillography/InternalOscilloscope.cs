@@ -11,7 +11,6 @@ using QuataTix.Infrastructure;
 using QuataTix.Models.BusinessLogic.Core;
 using QuataTix.Models.BusinessLogic.Extensions;
 using QuataTix.Models.BusinessLogic.Helpers;
-using QuataTix.Models.BusinessLogic.Language;
 using QuataTix.Models.BusinessLogic.Oscillography.Triggers;
 using QuataTix.Models.DTO;
 using QuataTix.Models.POCO;
