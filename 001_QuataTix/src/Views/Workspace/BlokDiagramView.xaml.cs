@@ -12,16 +12,12 @@ using QuataTix.OscilloscopeAlgorithm;
 using QuataTix.DownChannel;
 
 
-using MathNet.Filtering.FIR;
 using QuataTix.Properties;
 using QuataTix.Styles;
 using Abt.Controls.SciChart.Visuals.Axes;
 using Abt.Controls.SciChart.Model.DataSeries;
 using QuataTix.Models;
 using Abt.Controls.SciChart.Visuals.RenderableSeries;
-using MathNet.Filtering;
-using MathNet.Filtering.Median;
-using MathNet.Filtering.IIR;
 
 
 
