@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using QuataTix.Infrastructure;
 using QuataTix.Models.BusinessLogic.DataReceive;
 using QuataTix.Models.POCO;
-using QuataTix.Models.POCO.UplinkSettings;
 using Newtonsoft.Json;
 using File = System.IO.File;
 
