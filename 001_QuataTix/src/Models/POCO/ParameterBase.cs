@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Runtime.CompilerServices;
-using System.Xml.Serialization;
 using Caliburn.Micro;
 
 namespace QuataTix.Models.POCO
@@ -19,11 +18,9 @@ namespace QuataTix.Models.POCO
         private decimal _maxValue;
 
         /// <summary>
-        /// Switches change notification on and off; runtime state only, neither stored nor written
-        /// to parameter files.
+        /// Switches change notification on and off; runtime state only, not stored.
         /// </summary>
         [NotMapped]
-        [XmlIgnore]
         public override bool IsNotifying
         {
             get => base.IsNotifying;
