@@ -1,0 +1,142 @@
+// Stand-in for SciChart (not served): the chart control, plain (presentation only). It draws each
+// visible series as a polyline across its width, scaled to the X axis range (or the data's X extent)
+// and to the series' own Y extent; axes, annotations and modifiers are held but not drawn.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Abt.Controls.SciChart.Model.DataSeries;
+using Abt.Controls.SciChart.Visuals.Annotations;
+using Abt.Controls.SciChart.Visuals.Axes;
+using Abt.Controls.SciChart.Visuals.RenderableSeries;
+
+namespace Abt.Controls.SciChart.Visuals
+{
+    public class SciChartSurface : Control
+    {
+        public SciChartSurface()
+        {
+            XAxis = new SurfaceXAxis(this);
+            ViewportManager = new ViewportManager(this);
+            RenderableSeries.CollectionChanged += (sender, args) => InvalidateVisual();
+        }
+
+        public ObservableCollection<IRenderableSeries> RenderableSeries { get; } = new ObservableCollection<IRenderableSeries>();
+
+        public AnnotationCollection Annotations { get; } = new AnnotationCollection();
+
+        public IAxis XAxis { get; }
+
+        public AxisCollection YAxes { get; } = new AxisCollection();
+
+        public ChartModifierBase ChartModifier { get; set; }
+
+        public ViewportManager ViewportManager { get; }
+
+        /// <summary>
+        /// The area the series are drawn on: the surface itself.
+        /// </summary>
+        public UIElement GridLinesPanel => this;
+
+        public void InvalidateElement() => InvalidateVisual();
+
+        /// <summary>
+        /// Renders the surface as it is now shown into a bitmap (at least 1 x 1 pixel).
+        /// </summary>
+        public BitmapSource ExportToBitmapSource()
+        {
+            var width = Math.Max(1, (int)Math.Ceiling(ActualWidth));
+            var height = Math.Max(1, (int)Math.Ceiling(ActualHeight));
+            var visual = new DrawingVisual();
+            using (var context = visual.RenderOpen())
+            {
+                context.DrawRectangle(Brushes.White, null, new Rect(0, 0, width, height));
+                context.DrawRectangle(new VisualBrush(this), null, new Rect(0, 0, width, height));
+            }
+
+            var bitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(visual);
+            bitmap.Freeze();
+            return bitmap;
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            drawingContext.DrawRectangle(Background ?? Brushes.Transparent, null, new Rect(0, 0, ActualWidth, ActualHeight));
+
+            var series = RenderableSeries.Where(s => s.IsVisible).Select(s => (s, Points(s.DataSeries).ToList()))
+                .Where(item => item.Item2.Count > 1).ToList();
+            var xRange = XAxis.VisibleRange as DoubleRange ?? DataXRange();
+            if (series.Count == 0 || xRange == null || xRange.Diff <= 0)
+                return;
+
+            foreach (var (renderable, points) in series)
+            {
+                var yMin = points.Min(p => p.Y);
+                var yDiff = points.Max(p => p.Y) - yMin;
+                var line = renderable as FastLineRenderableSeries;
+                var pen = new Pen(new SolidColorBrush(line?.SeriesColor ?? Colors.Black), line?.StrokeThickness ?? 1);
+                var geometry = new StreamGeometry();
+                using (var context = geometry.Open())
+                {
+                    var pixels = points.Select(p => new Point((p.X - xRange.Min) / xRange.Diff * ActualWidth,
+                        ActualHeight - (yDiff > 0 ? (p.Y - yMin) / yDiff : 0.5) * ActualHeight)).ToList();
+                    context.BeginFigure(pixels[0], false, false);
+                    context.PolyLineTo(pixels.Skip(1).ToList(), true, false);
+                }
+
+                drawingContext.PushClip(new RectangleGeometry(new Rect(0, 0, ActualWidth, ActualHeight)));
+                drawingContext.DrawGeometry(null, pen, geometry);
+                drawingContext.Pop();
+            }
+        }
+
+        /// <summary>
+        /// The X extent of all series' points, or null when there are none.
+        /// </summary>
+        internal DoubleRange DataXRange()
+        {
+            var xValues = RenderableSeries.SelectMany(s => Points(s.DataSeries)).Select(p => p.X).ToList();
+            return xValues.Count == 0 ? null : new DoubleRange(xValues.Min(), xValues.Max());
+        }
+
+        private static IEnumerable<Point> Points(IDataSeries series)
+        {
+            switch (series)
+            {
+                case IDataSeries<double, double> doubles:
+                    return doubles.XValues.Zip(doubles.YValues, (x, y) => new Point(x, y));
+                case IDataSeries<double, byte> bytes:
+                    return bytes.XValues.Zip(bytes.YValues, (x, y) => new Point(x, y));
+                default:
+                    return Enumerable.Empty<Point>();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Zooms the surface it belongs to.
+    /// </summary>
+    public class ViewportManager
+    {
+        private readonly SciChartSurface _surface;
+
+        internal ViewportManager(SciChartSurface surface)
+        {
+            _surface = surface;
+        }
+
+        /// <summary>
+        /// Sets the X axis range to the X extent of the data, and redraws.
+        /// </summary>
+        public void ZoomExtentsX()
+        {
+            _surface.XAxis.VisibleRange = _surface.DataXRange();
+            _surface.InvalidateVisual();
+        }
+    }
+}
