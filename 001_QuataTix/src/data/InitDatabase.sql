@@ -105,7 +105,8 @@ CREATE TABLE "Parameters" (
     "Value" TEXT NOT NULL DEFAULT '0',
     "MinValue" TEXT NOT NULL DEFAULT '-32768',
     "MaxValue" TEXT NOT NULL DEFAULT '32767',
-    "Scale" TEXT NOT NULL DEFAULT '1'
+    "Scale" TEXT NOT NULL DEFAULT '1',
+    "DefaultValue" TEXT NULL
 );
 
 -- IndexSW is that of the status word (a parameter) the bit belongs to.
@@ -426,6 +427,8 @@ INSERT INTO "LogicOscilloscopeSignals" ("Id", "IndexBS", "IndexSW", "BitNumber",
     (2, 'p2', 65, 1, 'DI1', 'DI1', 302);
 
 -- No translations yet: the Russian and Chinese texts repeat the English ones.
+-- The seeded value of each writable parameter is its factory default.
+UPDATE "Parameters" SET "DefaultValue" = "Value" WHERE "ReadOnly" = 0;
 UPDATE "Descriptions" SET "NameRus" = "NameEng", "NameZho" = "NameEng";
 UPDATE "Units" SET "NameRus" = "NameEng", "NameZho" = "NameEng";
 UPDATE "UpdateConditions" SET "NameRus" = "NameEng", "NameZho" = "NameEng";

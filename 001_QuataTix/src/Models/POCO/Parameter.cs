@@ -32,6 +32,11 @@ namespace QuataTix.Models.POCO
         public bool ReadOnly { get; set; }
 
         /// <summary>
+        /// Factory value written by "default values"; null where the parameter has none.
+        /// </summary>
+        public decimal? DefaultValue { get; set; }
+
+        /// <summary>
         /// Group in the parameter tree.
         /// </summary>
         [XmlIgnore]

@@ -35,7 +35,7 @@ namespace QuataTix.ViewModels.Workspace
             // sized one smaller to match the Skip, so with 10 groups only 9 are copied.
             var hideRate = ApplicationSettings
                 .GetSettingByKey<bool>(
-                    ApplicationSettings.AppSettingsKeys.DeveloperMode.ToString(), false)
+                    "DeveloperMode", false)
                 ? 0
                 : 1;
 
