@@ -9,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using QuataTix.Crc;
 
@@ -210,10 +211,15 @@ namespace DriveStandIn
         private void Send(params byte[] body)
         {
             var frame = new List<byte>(2 * body.Length + 4) { 0xE1 };
-            foreach (var b in (byte[])[.. body, Crc8.ComputeChecksum(body)])
+            foreach (var b in body.Append(Crc8.ComputeChecksum(body)))
             {
-                if (b is 0xE1 or 0xE2 or 0xE4) frame.AddRange(new byte[] { 0xE4, (byte)(b == 0xE1 ? 0x02 : b == 0xE2 ? 0x03 : 0x00) });
-                else frame.Add(b);
+                switch (b)
+                {
+                    case 0xE1: frame.AddRange(new byte[] { 0xE4, 0x02 }); break;
+                    case 0xE2: frame.AddRange(new byte[] { 0xE4, 0x03 }); break;
+                    case 0xE4: frame.AddRange(new byte[] { 0xE4, 0x00 }); break;
+                    default: frame.Add(b); break;
+                }
             }
             frame.Add(0xE2);
             lock (_writeLock) _terminal.Write(frame.ToArray(), () => _disposed || _silent);
