@@ -103,7 +103,7 @@ namespace QuataTix.Infrastructure
         {
             // The drive is deactivated first, before the log window and help server are shut down.
             IoC.Get<Models.BusinessLogic.Core.IDrive>()?.Deactivate();
-            IoC.Get<LogViewModel>()?.TryClose();
+            IoC.Get<LogViewModel>()?.TryCloseAsync();
             IoC.Get<IHelpServer>()?.Stop();
             _logger?.Info("Application closed");
         }

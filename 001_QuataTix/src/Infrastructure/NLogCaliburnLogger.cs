@@ -14,7 +14,7 @@ namespace QuataTix.Infrastructure
         public NLogCaliburnLogger(Type type)
         {
             // The logger is named after the short type name, without namespace.
-            _innerLogger = LogManager.GetLogger(type.Name);
+            _innerLogger = NLog.LogManager.GetLogger(type.Name);
         }
 
         public void Error(Exception exception)

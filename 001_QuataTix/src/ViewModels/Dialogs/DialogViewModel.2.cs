@@ -13,7 +13,7 @@ namespace QuataTix.ViewModels.Dialogs
     {
         private readonly TaskCompletionSource<TResult> _tcs;
 
-        private readonly Logger _logger = LogManager.GetLogger("Dialog");
+        private readonly Logger _logger = NLog.LogManager.GetLogger("Dialog");
 
         internal Task<TResult> Task
         {

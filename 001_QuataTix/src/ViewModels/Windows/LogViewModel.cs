@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -120,9 +121,9 @@ namespace QuataTix.ViewModels.Windows
             }
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivatedAsync(cancellationToken);
 
             if (!_logFileExists)
             {
@@ -134,7 +135,7 @@ namespace QuataTix.ViewModels.Windows
             _watcher.EnableRaisingEvents = true;
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             try
             {
@@ -154,7 +155,7 @@ namespace QuataTix.ViewModels.Windows
             }
             finally
             {
-                base.OnDeactivate(close);
+                await base.OnDeactivateAsync(close, cancellationToken);
             }
         }
 

@@ -36,7 +36,7 @@ namespace QuataTix.ViewModels.Windows
 {
     public sealed class QuataTixViewModel : Conductor<object>, IOscillogramActivator
     {
-        private static readonly NLog.Logger Logger = LogManager.GetLogger("QuataTix");
+        private static readonly NLog.Logger Logger = NLog.LogManager.GetLogger("QuataTix");
 
         private readonly IWindowManager _windowManager;
         private readonly IDatabaseContext _db;
@@ -444,13 +444,13 @@ namespace QuataTix.ViewModels.Windows
 
         public void OpenSettings()
         {
-            ActivateItem(new SettingsViewModel(_db));
+            ActivateItemAsync(new SettingsViewModel(_db));
         }
 
         private void CloseSettings()
         {
             if (ActiveItem is SettingsViewModel)
-                ActivateItem(_statusViewModel);
+                ActivateItemAsync(_statusViewModel);
         }
 
         public void CloseSerialPortConnection()
@@ -460,7 +460,7 @@ namespace QuataTix.ViewModels.Windows
         
         public void OpenBlockDiagram()
         {
-            ActivateItem(_blockDiagramViewModel.Value);
+            ActivateItemAsync(_blockDiagramViewModel.Value);
         }
 
         public void OpenSynchronousOscilloscope()
@@ -471,10 +471,10 @@ namespace QuataTix.ViewModels.Windows
                     IoC.GetInstance(Type.GetType("QuataTix.Views.Workspace.SyncOscilloscopeView"), "SyncOscillogramReaderView") as SyncOscilloscopeView,
                     null));
 
-                ActivateItem(_oscillogramReaderViewModel);
+                ActivateItemAsync(_oscillogramReaderViewModel);
                 return;
             }
-            ActivateItem(_syncOscilloscopeViewModel);
+            ActivateItemAsync(_syncOscilloscopeViewModel);
         }
 
         public void OpenAsynchronousOscilloscope()
@@ -485,10 +485,10 @@ namespace QuataTix.ViewModels.Windows
                     IoC.GetInstance(Type.GetType("QuataTix.Views.Workspace.AsyncOscilloscopeView"), "AsyncOscillogramReaderView") as AsyncOscilloscopeView,
                     null));
 
-                ActivateItem(_oscillogramReaderViewModel);
+                ActivateItemAsync(_oscillogramReaderViewModel);
                 return;
             }
-            ActivateItem(_asyncOscilloscopeViewModel);
+            ActivateItemAsync(_asyncOscilloscopeViewModel);
         }
 
         public void OpenOscillogramFromFile()
@@ -533,7 +533,7 @@ namespace QuataTix.ViewModels.Windows
                 Execute.OnUIThread(() => ViewModelBinder.Bind(_oscillogramReaderViewModel,
                     IoC.GetInstance(Type.GetType("QuataTix.Views.Workspace.SyncOscilloscopeView"), "SyncOscillogramReaderView") as SyncOscilloscopeView,
                     null));
-                ActivateItem(_oscillogramReaderViewModel);
+                ActivateItemAsync(_oscillogramReaderViewModel);
                 (_oscillogramReaderViewModel as SyncOscillogramReaderViewModel)?.Initialize(syncOscillogramData);
                 return;
             }
@@ -545,7 +545,7 @@ namespace QuataTix.ViewModels.Windows
                 Execute.OnUIThread(() => ViewModelBinder.Bind(_oscillogramReaderViewModel,
                     IoC.GetInstance(Type.GetType("QuataTix.Views.Workspace.AsyncOscilloscopeView"), "AsyncOscillogramReaderView") as AsyncOscilloscopeView,
                     null));
-                ActivateItem(_oscillogramReaderViewModel);
+                ActivateItemAsync(_oscillogramReaderViewModel);
                 (_oscillogramReaderViewModel as AsyncOscillogramReaderViewModel)?.Initialize(asyncOscillogramData);
             }
         }
@@ -553,21 +553,21 @@ namespace QuataTix.ViewModels.Windows
         public void CloseOscillogram()
         {
             if (_oscillogramReaderViewModel is SyncOscillogramReaderViewModel)
-                ActivateItem(_syncOscilloscopeViewModel);
+                ActivateItemAsync(_syncOscilloscopeViewModel);
             else if (_oscillogramReaderViewModel is AsyncOscilloscopeViewModel)
-                ActivateItem(_asyncOscilloscopeViewModel);
+                ActivateItemAsync(_asyncOscilloscopeViewModel);
 
             _oscillogramReaderViewModel = null;
         }
 
         public void OpenFilterCalculator()
         {
-            ActivateItem(_filterCalculationViewModel);
+            ActivateItemAsync(_filterCalculationViewModel);
         }
 
         public void OpenFunctionalGeneratorSettings()
         {
-            ActivateItem(_functionalGeneratorSettingsViewModel);
+            ActivateItemAsync(_functionalGeneratorSettingsViewModel);
         }
 
         public void OpenLog()
@@ -577,17 +577,17 @@ namespace QuataTix.ViewModels.Windows
 
         public void OpenStatus()
         {
-            ActivateItem(_statusViewModel);
+            ActivateItemAsync(_statusViewModel);
         }
 
         public void OpenParameters()
         {
-            ActivateItem(_parameterViewModel.Value);
+            ActivateItemAsync(_parameterViewModel.Value);
         }
 
         public void OpenTests()
         {
-            ActivateItem(_testsViewModel.Value);
+            ActivateItemAsync(_testsViewModel.Value);
         }
 
         public async void ShowSerialPortSettings()
@@ -627,7 +627,7 @@ namespace QuataTix.ViewModels.Windows
 
         public void Exit()
         {
-            TryClose();
+            TryCloseAsync();
         }
         #endregion
 

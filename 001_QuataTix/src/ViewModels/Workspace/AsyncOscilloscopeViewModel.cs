@@ -6,6 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using Abt.Controls.SciChart;
@@ -760,9 +761,9 @@ namespace QuataTix.ViewModels.Workspace
             (GetView() as AsyncOscilloscopeView)?.BodeDiagram.BodePhaseSurface.ViewportManager.ZoomExtentsX();
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, System.Threading.CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             _timer?.Dispose();
         }
 
@@ -968,7 +969,7 @@ namespace QuataTix.ViewModels.Workspace
         #endregion Logic analyzer
         #region Private fields
 
-        private static readonly Logger Logger = LogManager.GetLogger("AsyncOscilloscope");
+        private static readonly Logger Logger = NLog.LogManager.GetLogger("AsyncOscilloscope");
         private readonly IDialogManager _dialogManager;
         private Parameter _triggerType;
         private Parameter _triggerSource;

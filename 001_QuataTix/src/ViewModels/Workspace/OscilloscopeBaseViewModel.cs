@@ -1,6 +1,8 @@
 using QuataTix.Models.BusinessLogic.Core;
 using QuataTix.Models.POCO;
 using System.Collections.ObjectModel;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Data;
 using Caliburn.Micro;
 using Abt.Controls.SciChart;
@@ -102,9 +104,9 @@ namespace QuataTix.ViewModels.Workspace
             ActualizeOscilloscope();
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivatedAsync(cancellationToken);
 
             // The screen refreshes on each activation, so it never shows data left over from an
             // earlier visit.

@@ -2,6 +2,8 @@ using QuataTix.Infrastructure;
 using QuataTix.ViewModels.Workspace.Settings;
 using QuataTix.Views.InternalControls;
 using Caliburn.Micro;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace QuataTix.ViewModels.Workspace
 {
@@ -34,49 +36,49 @@ namespace QuataTix.ViewModels.Workspace
             switch (item)
             {
                 case "ParameterSettings":
-                    ActivateItem(IoC.Get<ParameterSettingsViewModel>());
+                    ActivateItemAsync(IoC.Get<ParameterSettingsViewModel>());
                     break;
                 case "ParameterGroupManagement":
-                    ActivateItem(IoC.Get<ParameterGroupManagementViewModel>());
+                    ActivateItemAsync(IoC.Get<ParameterGroupManagementViewModel>());
                     break;
                 case "ParameterDetailManagement":
-                    ActivateItem(IoC.Get<ParameterDetailManagementViewModel>());
+                    ActivateItemAsync(IoC.Get<ParameterDetailManagementViewModel>());
                     break;
                 case "UnitsManagement":
-                    ActivateItem(IoC.Get<UnitsSettingsViewModel>());
+                    ActivateItemAsync(IoC.Get<UnitsSettingsViewModel>());
                     break;
                 case "StatusSettings":
-                    ActivateItem(IoC.Get<StatusSettingsViewModel>());
+                    ActivateItemAsync(IoC.Get<StatusSettingsViewModel>());
                     break;
                 case "StatusGroupManagement":
-                    ActivateItem(IoC.Get<StatusGroupManagementViewModel>());
+                    ActivateItemAsync(IoC.Get<StatusGroupManagementViewModel>());
                     break;
                 case "OscilloscopeSignalsSettings":
-                    ActivateItem(IoC.Get<OscilloscopeSignalSettingsViewModel>());
+                    ActivateItemAsync(IoC.Get<OscilloscopeSignalSettingsViewModel>());
                     break;
                 case "OscilloscopeLogicSignalsSettings":
-                    ActivateItem(IoC.Get<OscilloscopeLogicSignalSettingsViewModel>());
+                    ActivateItemAsync(IoC.Get<OscilloscopeLogicSignalSettingsViewModel>());
                     break;
                 case "SignalGroupSettings":
-                    ActivateItem(IoC.Get<SignalGroupsSettingsViewModel>());
+                    ActivateItemAsync(IoC.Get<SignalGroupsSettingsViewModel>());
                     break;
                 case "CalculationSettings":
                     // Closes the current page so that nothing is shown for this entry.
-                    DeactivateItem(ActiveItem, close: true);
+                    DeactivateItemAsync(ActiveItem, close: true);
                     break;
                 case "MotorManagement":
-                    ActivateItem(IoC.Get<MotorManagementViewModel>());
+                    ActivateItemAsync(IoC.Get<MotorManagementViewModel>());
                     break;
                 case "DriveTypeManagement":
-                    ActivateItem(IoC.Get<DriveTypeManagementViewModel>());
+                    ActivateItemAsync(IoC.Get<DriveTypeManagementViewModel>());
                     break;
 
                 case "InstructionTypeSettings":
-                    ActivateItem(IoC.Get<InstructionTypeSettingsViewModel>());
+                    ActivateItemAsync(IoC.Get<InstructionTypeSettingsViewModel>());
                     break;
 
                 case "SamplingRateSettings":
-                    ActivateItem(IoC.Get<SamplingRateSettingsViewModel>());
+                    ActivateItemAsync(IoC.Get<SamplingRateSettingsViewModel>());
                     break;
             }
         }
@@ -93,20 +95,20 @@ namespace QuataTix.ViewModels.Workspace
 
         /// <summary>
         /// Unsaved edits are discarded when leaving, and the auto-save and auto-track flags are set
-        /// back to the opposite of their values in OnActivate.
+        /// back to the opposite of their values in OnActivatedAsync.
         /// </summary>
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             _db.UndoChanges();
             _db.AutoTrackChangesEnabled = false;
             _db.AutoSaveChangesEnabled = true;
             // The base is always passed false, whatever the close argument was.
-            base.OnDeactivate(false);
+            await base.OnDeactivateAsync(false, cancellationToken);
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivatedAsync(cancellationToken);
             // Auto-save is turned off so that edits stay pending until SaveChanges or
             // DiscardChanges is called.
             _db.AutoSaveChangesEnabled = false;

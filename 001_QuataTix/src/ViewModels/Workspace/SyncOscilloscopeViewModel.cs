@@ -824,16 +824,16 @@ namespace QuataTix.ViewModels.Workspace
             }
         }
 
-        protected override void OnActivate()
+        protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            base.OnActivate();
+            await base.OnActivatedAsync(cancellationToken);
             
             this.NotifyOfPropertyChange(() => StopAfterTime);
         }
 
-        protected override void OnDeactivate(bool close)
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            base.OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
             this.IsResponseAreaOpen = false;
         }
 

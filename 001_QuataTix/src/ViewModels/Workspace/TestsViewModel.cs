@@ -174,7 +174,7 @@ namespace QuataTix.ViewModels.Workspace
 
 		public void CloseResultAndDeselect()
 		{
-			DeactivateItem(ActiveItem, true);
+			DeactivateItemAsync(ActiveItem, true);
 			SelectedTest = null;
 		}
 
@@ -193,12 +193,12 @@ namespace QuataTix.ViewModels.Workspace
 			{
 				case FrequencyResponseResult _:
 					_frequencyResponseResultViewModel.Initialize((FrequencyResponseResult)test.Result);
-					ActivateItem(_frequencyResponseResultViewModel);
+					ActivateItemAsync(_frequencyResponseResultViewModel);
 					break;
 				default:
 					// Only frequency-response results have a view, so any other result type closes
 					// the active item.
-					DeactivateItem(ActiveItem, true);
+					DeactivateItemAsync(ActiveItem, true);
 					break;
 			}
 		}
