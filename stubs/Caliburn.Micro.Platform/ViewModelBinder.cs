@@ -1,5 +1,6 @@
 // Replacement for Caliburn.Micro's WPF platform (not served): binds a view to its view model and
 // applies the name conventions the views rely on.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -61,7 +62,7 @@ namespace Caliburn.Micro
             foreach (var namedElement in namedElements.ToList())
             {
                 if (namedElement.Value is ButtonBase button
-                    && modelType.GetMethod(namedElement.Key, new System.Type[0]) is { } method)
+                    && modelType.GetMethod(namedElement.Key, Type.EmptyTypes) is { } method)
                 {
                     button.Click += (sender, e) => method.Invoke(viewModel, null);
                 }
