@@ -1,4 +1,5 @@
 using WPFLocalizeExtension.Engine;
+using WPFLocalizeExtension.Extensions;
 
 namespace QuataTix.Infrastructure
 {
@@ -26,6 +27,15 @@ namespace QuataTix.Infrastructure
             // Reads a sibling property named with the language suffix, for example Name gives
             // NameRus; a missing property or null value gives an empty string.
             return obj.GetType().GetProperty(propertyName + lang)?.GetValue(obj)?.ToString() ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Returns the string of the key in the current culture, from the program's string table.
+        /// </summary>
+        /// <returns>The localized string, or null when the table lacks the key.</returns>
+        public static string Localize(this string key)
+        {
+            return LocExtension.GetLocalizedValue<string>(key);
         }
     }
 }
