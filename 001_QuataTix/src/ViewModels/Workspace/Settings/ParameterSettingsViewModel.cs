@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using QuataTix.Infrastructure;
-using QuataTix.Infrastructure.Messages;
 using QuataTix.Models.BusinessLogic.Helpers;
 using QuataTix.Models.POCO;
 using QuataTix.ViewModels.Dialogs;

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using QuataTix.Infrastructure;
-using QuataTix.Models.BusinessLogic.DataReceive;
 using QuataTix.Models.POCO;
 using Newtonsoft.Json;
 using File = System.IO.File;

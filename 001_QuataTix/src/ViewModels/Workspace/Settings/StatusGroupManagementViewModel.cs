@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using QuataTix.Helpers;
 using QuataTix.Infrastructure;
 using QuataTix.Models.POCO;
 using QuataTix.ViewModels.Dialogs;

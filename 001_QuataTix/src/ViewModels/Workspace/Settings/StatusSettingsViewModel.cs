@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using QuataTix.Helpers;
 using QuataTix.Infrastructure;
 using QuataTix.Models.POCO;
 using QuataTix.ViewModels.Dialogs;
