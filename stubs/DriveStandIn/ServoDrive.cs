@@ -5,7 +5,8 @@
 // records them, and on Startmnt streams the data-transfer frames of the mode OSCMOD selects until
 // Stopmnt: synchronous (OSCMOD 1) one frame per sample at the rate of the Startmnt code, or the
 // internal recorder (OSCMOD 0) 4 x 2048 frames once triggered, then silence, with the trigger
-// sample in OSCTRG. The signals come from a chirp driving first-order lags.
+// sample in OSCTRG. The signals come from a chirp driving first-order lags (in the recorder with a
+// dead time).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -100,6 +101,18 @@ namespace DriveStandIn
         /// Time constant of each first-order lag, in samples.
         /// </summary>
         public double LagSamples { get; set; } = 8;
+
+        /// <summary>
+        /// Dead time of each further recorder channel after its lag, in samples, as in a real
+        /// control loop; it turns the phase past -180°.
+        /// </summary>
+        public int DelaySamples { get; set; } = 4;
+
+        /// <summary>
+        /// Whether the source of an edge trigger (TRGTYP 1, 2) crosses its level once the recorder
+        /// is armed; while false an armed edge trigger waits.
+        /// </summary>
+        public bool EdgeOccurs { get; set; } = true;
 
         #region Receiving and answering
 
@@ -290,12 +303,13 @@ namespace DriveStandIn
 
         /// <summary>
         /// The armed recorder triggers when the functional generator runs, or at once for the
-        /// trigger types that need no generator (TRGTYP other than 1 and 4).
+        /// trigger types that need no generator (TRGTYP other than 1 and 4); an edge trigger only
+        /// when its edge occurs.
         /// </summary>
         private void FireRecorder()
         {
             var type = Values[TrgtypIndex];
-            if (!_armed || (!_motion && (type == 1 || type == 4))) return;
+            if (!_armed || (!_motion && (type == 1 || type == 4)) || (!EdgeOccurs && (type == 1 || type == 2))) return;
             _armed = false;
             StartStream(Record);
         }
@@ -303,7 +317,7 @@ namespace DriveStandIn
         /// <summary>
         /// 4 channels x 2048 samples, channel by channel in ascending ticks: channel 1 the chirp,
         /// starting at the trigger sample TRGPOS (reported in OSCTRG), each further channel a
-        /// first-order lag of the one before.
+        /// first-order lag of the one before delayed by DelaySamples.
         /// </summary>
         private void Record()
         {
@@ -313,10 +327,14 @@ namespace DriveStandIn
             for (var tick = trigger; tick < RecorderPoints; tick++) channel[tick] = Chirp(tick - trigger);
             for (var number = 0; number < 4; number++)
             {
-                var output = 0.0;
+                if (number > 0)
+                {
+                    var output = 0.0;
+                    var lagged = channel.Select(input => output = Lag(output, input)).ToArray();
+                    channel = Enumerable.Range(0, RecorderPoints).Select(tick => tick < DelaySamples ? 0 : lagged[tick - DelaySamples]).ToArray();
+                }
                 for (var tick = 0; tick < RecorderPoints; tick++)
                 {
-                    if (number > 0) channel[tick] = output = Lag(output, channel[tick]);
                     if (StreamStops) return;
                     SendSample((byte)((number + 1) << 5 | tick >> 8), (byte)tick, channel[tick]);
                 }
