@@ -215,7 +215,7 @@ namespace QuataTix.Tests
             }
             var response = ReadWhenWritten(File("response.mat"), ReadMat);
             Assert.Equal(oscillogram.BodePhase.YValues, response["BodePhase"]);
-            Assert.Equal(raw[1], response["OutputSignal"]);
+            Assert.Equal(data.ChannelsData[1].Select(p => p.Value), response["OutputSignal"]);
         }
 
         [Fact]
@@ -247,7 +247,7 @@ namespace QuataTix.Tests
         {
             var commands = _f.StandIn.Commands.Count;
             var run = TestManager.Run(new SpeedControllerTest());
-            WaitFor(() => CommandsSince(commands).Contains(Start), 20);
+            WaitFor(() => CommandsSince(commands).Contains(Enable), 20);
 
             TestManager.Stop();
 

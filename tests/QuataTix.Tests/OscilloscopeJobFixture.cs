@@ -26,6 +26,7 @@ namespace QuataTix.Tests
     {
         private readonly string _settings = ApplicationDirectory.GetDataDirectory() + "\\settings.json";
         private readonly string _settingsText;
+        private readonly Func<Type, string, object> _getInstance = IoC.GetInstance;
 
         public OscilloscopeJobFixture()
         {
@@ -132,6 +133,7 @@ namespace QuataTix.Tests
         public void Dispose()
         {
             Drive.Deactivate();
+            IoC.GetInstance = _getInstance;
             StandIn.Dispose();
             Db.AutoSaveChangesEnabled = false;
             Db.Dispose();
