@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using DriveStandIn;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -9,7 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Abt.Controls.SciChart.Model.DataSeries;
 using ClosedXML.Excel;
-using QuataTix.Events;
+using DriveStandIn;
 using QuataTix.Models.BusinessLogic.Communication;
 using QuataTix.Models.BusinessLogic.Core;
 using QuataTix.Models.BusinessLogic.Extensions;
