@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using QuataTix.Helpers.Extensions;
-using QuataTix.Helpers.Wpf.ImportExport;
-using QuataTix.ViewModels.Settings;
 using QuataTix.Views.InternalControls;
 
 namespace QuataTix.Views.Workspace.Settings
