@@ -1,3 +1,6 @@
+using System.Windows;
+using QuataTix.ViewModels.Dialogs;
+
 namespace QuataTix.Views.Dialogs
 {
     /// <summary>
@@ -12,6 +15,22 @@ namespace QuataTix.Views.Dialogs
         {
             // Must run before any other use of the dialog's content.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Adds the signal through the view model, which closes the dialog unless adding fails.
+        /// </summary>
+        private void OnAddClick(object sender, RoutedEventArgs e)
+        {
+            ((NewOscilloscopeSignalViewModel)DataContext).Add();
+        }
+
+        /// <summary>
+        /// Closes the dialog without adding.
+        /// </summary>
+        private void OnCancelClick(object sender, RoutedEventArgs e)
+        {
+            ((NewOscilloscopeSignalViewModel)DataContext).Cancel();
         }
     }
 }

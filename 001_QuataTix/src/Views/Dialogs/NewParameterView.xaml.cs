@@ -1,4 +1,6 @@
 using Abt.Controls.SciChart.Drawing.Common;
+using System.Windows;
+using QuataTix.ViewModels.Dialogs;
 
 namespace QuataTix.Views.Dialogs
 {
@@ -15,5 +17,21 @@ namespace QuataTix.Views.Dialogs
 			// Must run before any other use of the dialog's content.
 			InitializeComponent();
 		}
+
+        /// <summary>
+        /// Adds the parameter through the view model, which closes the dialog unless adding fails.
+        /// </summary>
+        private void OnAddClick(object sender, RoutedEventArgs e)
+        {
+            ((NewParameterViewModel)DataContext).Add();
+        }
+
+        /// <summary>
+        /// Closes the dialog without adding.
+        /// </summary>
+        private void OnCancelClick(object sender, RoutedEventArgs e)
+        {
+            ((NewParameterViewModel)DataContext).Cancel();
+        }
     }
 }

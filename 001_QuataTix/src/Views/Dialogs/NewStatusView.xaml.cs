@@ -1,3 +1,6 @@
+using System.Windows;
+using QuataTix.ViewModels.Dialogs;
+
 namespace QuataTix.Views.Dialogs
 {
 
@@ -9,6 +12,22 @@ namespace QuataTix.Views.Dialogs
 		public NewStatusView()
 		{
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Adds the status through the view model, which closes the dialog unless adding fails.
+		/// </summary>
+		private void OnAddClick(object sender, RoutedEventArgs e)
+		{
+			((NewStatusViewModel)DataContext).Add();
+		}
+
+		/// <summary>
+		/// Closes the dialog without adding.
+		/// </summary>
+		private void OnCancelClick(object sender, RoutedEventArgs e)
+		{
+			((NewStatusViewModel)DataContext).Cancel();
 		}
 	}
 	

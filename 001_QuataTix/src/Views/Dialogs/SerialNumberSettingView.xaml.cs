@@ -1,4 +1,6 @@
 using System.Windows.Controls;
+using System.Windows;
+using QuataTix.ViewModels.Dialogs;
 
 namespace QuataTix.Views.Dialogs
 {
@@ -10,6 +12,22 @@ namespace QuataTix.Views.Dialogs
         public SerialNumberSettingView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Writes the serial number to the drive and closes the dialog.
+        /// </summary>
+        private void OnSetClick(object sender, RoutedEventArgs e)
+        {
+            ((SerialNumberSettingViewModel)DataContext).Set();
+        }
+
+        /// <summary>
+        /// Closes the dialog without writing.
+        /// </summary>
+        private void OnCancelClick(object sender, RoutedEventArgs e)
+        {
+            ((SerialNumberSettingViewModel)DataContext).Cancel();
         }
     }
 }

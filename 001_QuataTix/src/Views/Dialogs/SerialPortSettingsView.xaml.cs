@@ -1,4 +1,6 @@
 using Abt.Controls.SciChart.Drawing.Common;
+using System.Windows;
+using QuataTix.ViewModels.Dialogs;
 
 namespace QuataTix.Views.Dialogs
 {
@@ -13,6 +15,22 @@ namespace QuataTix.Views.Dialogs
 		public SerialPortSettingsView()
 		{
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Probes the port with the chosen settings; the view model closes the dialog either way.
+		/// </summary>
+		private void OnOpenClick(object sender, RoutedEventArgs e)
+		{
+			((SerialPortSettingsViewModel)DataContext).Open();
+		}
+
+		/// <summary>
+		/// Closes the dialog without settings.
+		/// </summary>
+		private void OnCancelClick(object sender, RoutedEventArgs e)
+		{
+			((SerialPortSettingsViewModel)DataContext).Cancel();
 		}
     }
 }

@@ -1,3 +1,6 @@
+using System.Windows;
+using QuataTix.ViewModels.Dialogs;
+
 namespace QuataTix.Views.Dialogs
 {
 	/// <summary>
@@ -11,6 +14,22 @@ namespace QuataTix.Views.Dialogs
 		public StressTestSafetyWarningView()
 		{
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Closes the dialog with consent to the stress test.
+		/// </summary>
+		private void OnConfirmClick(object sender, RoutedEventArgs e)
+		{
+			((StressTestSafetyWarningViewModel)DataContext).Confirm();
+		}
+
+		/// <summary>
+		/// Closes the dialog without consent.
+		/// </summary>
+		private void OnCancelClick(object sender, RoutedEventArgs e)
+		{
+			((StressTestSafetyWarningViewModel)DataContext).Cancel();
 		}
 	}
 }
