@@ -18,14 +18,26 @@ namespace Abt.Controls.SciChart.Visuals
 {
     public class SciChartSurface : Control
     {
+        /// <summary>
+        /// The series drawn; a view declares them in XAML or binds a view model's collection.
+        /// </summary>
+        public static readonly DependencyProperty RenderableSeriesProperty = DependencyProperty.Register(
+            nameof(RenderableSeries), typeof(ObservableCollection<IRenderableSeries>), typeof(SciChartSurface),
+            new PropertyMetadata(null, OnRenderableSeriesChanged));
+
         public SciChartSurface()
         {
             XAxis = new SurfaceXAxis(this);
             ViewportManager = new ViewportManager(this);
-            RenderableSeries.CollectionChanged += (sender, args) => InvalidateVisual();
+            YAxes.CollectionChanged += (sender, args) => AttachSeries(RenderableSeries);
+            SetCurrentValue(RenderableSeriesProperty, new ObservableCollection<IRenderableSeries>());
         }
 
-        public ObservableCollection<IRenderableSeries> RenderableSeries { get; } = new ObservableCollection<IRenderableSeries>();
+        public ObservableCollection<IRenderableSeries> RenderableSeries
+        {
+            get => (ObservableCollection<IRenderableSeries>)GetValue(RenderableSeriesProperty);
+            set => SetValue(RenderableSeriesProperty, value);
+        }
 
         public AnnotationCollection Annotations { get; } = new AnnotationCollection();
 
@@ -93,6 +105,45 @@ namespace Abt.Controls.SciChart.Visuals
                 drawingContext.DrawGeometry(null, pen, geometry);
                 drawingContext.Pop();
             }
+        }
+
+        private static void OnRenderableSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var surface = (SciChartSurface)d;
+            if (e.OldValue is ObservableCollection<IRenderableSeries> oldSeries)
+                oldSeries.CollectionChanged -= surface.OnSeriesCollectionChanged;
+            if (e.NewValue is ObservableCollection<IRenderableSeries> newSeries)
+                newSeries.CollectionChanged += surface.OnSeriesCollectionChanged;
+            surface.AttachSeries(e.NewValue as IEnumerable<IRenderableSeries>);
+        }
+
+        private void OnSeriesCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            AttachSeries(e.NewItems?.OfType<IRenderableSeries>());
+        }
+
+        /// <summary>
+        /// Gives each series the surface's DataContext (for its bindings), its Y axis by id, and a
+        /// redraw when its data series changes; then redraws.
+        /// </summary>
+        private void AttachSeries(IEnumerable<IRenderableSeries> series)
+        {
+            foreach (var renderable in series ?? Enumerable.Empty<IRenderableSeries>())
+            {
+                if (renderable is FastLineRenderableSeries line)
+                {
+                    if (!line.IsAttached)
+                    {
+                        line.IsAttached = true;
+                        line.SetBinding(DataContextProperty, new System.Windows.Data.Binding(nameof(DataContext)) { Source = this });
+                        line.DataSeriesChanged += InvalidateVisual;
+                    }
+
+                    renderable.YAxis ??= YAxes.GetAxisById(line.YAxisId);
+                }
+            }
+
+            InvalidateVisual();
         }
 
         /// <summary>

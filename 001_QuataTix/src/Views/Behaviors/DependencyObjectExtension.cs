@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace QuataTix.Views.Behaviors
@@ -87,6 +88,19 @@ namespace QuataTix.Views.Behaviors
                 }
             }
             return foundChild;
+        }
+
+        /// <summary>
+        /// Takes keyboard and logical focus from the element being edited in the focus scope of
+        /// surface and gives it to focusDefault (none when null), so a text box commits its value
+        /// before the click that follows acts on it.
+        /// </summary>
+        public static void RemoveFocus(DependencyObject surface, IInputElement focusDefault, RoutedEventArgs e)
+        {
+            Keyboard.ClearFocus();
+            FocusManager.SetFocusedElement(FocusManager.GetFocusScope(surface), focusDefault);
+            if (focusDefault != null)
+                Keyboard.Focus(focusDefault);
         }
     }
 }

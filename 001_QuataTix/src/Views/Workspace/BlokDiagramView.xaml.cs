@@ -2,18 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using QuataTix.Logs;
-using QuataTix.DataBase;
-using QuataTix.Devices;
-using QuataTix.RequestProviders;
-using QuataTix.Templates;
-using QuataTix.Algorithms;
-using QuataTix.OscilloscopeAlgorithm;
-using QuataTix.DownChannel;
 
 
-using QuataTix.Properties;
-using QuataTix.Styles;
 using Abt.Controls.SciChart.Visuals.Axes;
 using Abt.Controls.SciChart.Model.DataSeries;
 using QuataTix.Models;

@@ -1,5 +1,5 @@
 using System.Windows;
-using QuataTix.ViewModels.OtherViewModels;
+using QuataTix.Views.Behaviors;
 
 namespace QuataTix.Views.Workspace
 {
@@ -11,10 +11,9 @@ namespace QuataTix.Views.Workspace
         }
 
         /// <summary>
-        /// The handler casts DataContext, so it assumes the view is always bound to an
-        /// OscilloscopeFilterCalculatorViewModel.
+        /// Focus leaves the edited value, so it is committed before the clicked action runs.
         /// </summary>
         private void RemoveFocus(object sender, RoutedEventArgs e) =>
-              ((OscilloscopeFilterCalculatorViewModel) DataContext).RemoveFocus(e.OriginalSource);
+              DependencyObjectExtension.RemoveFocus(this, null, e);
     }
 }

@@ -44,11 +44,8 @@ namespace QuataTix.Views.Workspace
         /// </summary>
         public object MaxDynamicWidth
         {
-            // The accessors use MaxWidthProperty rather than MaxDynamicWidthProperty, so setting
-            // this CLR property does not run MaxWidthChanged. Only bindings or styles that target
-            // MaxDynamicWidth do.
-            get => (double)GetValue(MaxWidthProperty);
-            set => SetValue(MaxWidthProperty, value);
+            get => (double)GetValue(MaxDynamicWidthProperty);
+            set => SetValue(MaxDynamicWidthProperty, value);
         }
     }
 }

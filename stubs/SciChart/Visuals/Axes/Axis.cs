@@ -69,4 +69,25 @@ namespace Abt.Controls.SciChart.Visuals.Axes
             return _owner.ActualWidth > 0 ? range.Min + pixelCoordinate / _owner.ActualWidth * range.Diff : range.Min;
         }
     }
+
+    /// <summary>
+    /// A value axis the views declare by its id; the series on it name that id.
+    /// </summary>
+    public class NumericAxis : IAxis
+    {
+        public string Id { get; set; }
+
+        public IRange VisibleRange { get; set; }
+
+        public Visibility Visibility { get; set; }
+
+        public AxisAlignment AxisAlignment { get; set; }
+
+        public bool DrawMajorGridLines { get; set; } = true;
+
+        /// <summary>
+        /// A value axis is not drawn: the lower bound of its range.
+        /// </summary>
+        public IComparable GetDataValue(double pixelCoordinate) => (VisibleRange as DoubleRange)?.Min ?? 0d;
+    }
 }

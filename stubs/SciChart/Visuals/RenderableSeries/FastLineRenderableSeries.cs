@@ -1,4 +1,5 @@
 // Stand-in for SciChart (not served): the series a surface draws, plain (presentation only).
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Abt.Controls.SciChart.Model.DataSeries;
@@ -17,17 +18,39 @@ namespace Abt.Controls.SciChart.Visuals.RenderableSeries
     }
 
     /// <summary>
-    /// A series drawn as a line through its points.
+    /// A series drawn as a line through its points. The views bind its data series; the surface
+    /// that holds it gives it the surface's DataContext and redraws when its data series changes.
     /// </summary>
-    public class FastLineRenderableSeries : IRenderableSeries
+    public class FastLineRenderableSeries : FrameworkContentElement, IRenderableSeries
     {
-        public IDataSeries DataSeries { get; set; }
+        public static readonly DependencyProperty DataSeriesProperty = DependencyProperty.Register(
+            nameof(DataSeries), typeof(IDataSeries), typeof(FastLineRenderableSeries),
+            new PropertyMetadata(null, (d, e) => ((FastLineRenderableSeries)d).DataSeriesChanged?.Invoke()));
+
+        public IDataSeries DataSeries
+        {
+            get => (IDataSeries)GetValue(DataSeriesProperty);
+            set => SetValue(DataSeriesProperty, value);
+        }
+
+        /// <summary>
+        /// Raised when another data series is set.
+        /// </summary>
+        internal event System.Action DataSeriesChanged;
+
+        /// <summary>
+        /// True once a surface holds the series.
+        /// </summary>
+        internal bool IsAttached { get; set; }
 
         public IAxis YAxis { get; set; }
 
         public bool IsVisible { get; set; } = true;
 
-        public string Name { get; set; }
+        /// <summary>
+        /// The series' name (its signal's abbreviation); a plain text, not a XAML name.
+        /// </summary>
+        public new string Name { get; set; }
 
         public string YAxisId { get; set; }
 
