@@ -4,7 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using QuataTix.Models.DTO;
 using QuataTix.Models.POCO;
+using QuataTix.ViewModels.Workspace;
 using QuataTix.Views.InternalControls;
 
 namespace QuataTix.Views.Workspace
@@ -23,6 +25,21 @@ namespace QuataTix.Views.Workspace
             // change notification.
             ParametersDataGrid.Items.Refresh();
         }
+
+        /// <summary>
+        /// Shows the parameters of the group chosen in the tree.
+        /// </summary>
+        private void OnParameterGroupSelected(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (e.NewValue is ParameterGroupsTree group)
+                ((ParameterViewModel)DataContext)?.SetSelectedItem(group.Node.Name);
+        }
+
+        /// <summary>
+        /// An edited value is written to the drive, or dropped.
+        /// </summary>
+        private void OnCellEditEnding(object sender, DataGridCellEditEndingEventArgs e) =>
+            ((ParameterViewModel)DataContext)?.ValueEditing(sender, e);
 
         /// <summary>
         /// КейсЫ горячих клавиш, при условии что сфокусированы на таблице

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using QuataTix.Models.POCO;
 using QuataTix.ViewModels.Workspace;
 using QuataTix.Views.Behaviors;
 using QuataTix.Views.InternalControls;
@@ -90,6 +91,24 @@ namespace QuataTix.Views.Workspace
 
             return (DataGridCell)cell;
         }
+
+        /// <summary>
+        /// Shows the statuses of the group chosen in the tree.
+        /// </summary>
+        private void OnStatusGroupSelected(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (e.NewValue is StatusGroup group)
+                ((StatusViewModel)DataContext)?.StatusSetSelectedItem(group);
+        }
+
+        /// <summary>
+        /// A changed inversion is written to the drive.
+        /// </summary>
+        private void OnInversionClick(object sender, RoutedEventArgs e) =>
+            ((StatusViewModel)DataContext)?.UpdateInversion();
+
+        private void OnStatusDataGridKeyDown(object sender, KeyEventArgs e) =>
+            ((StatusViewModel)DataContext)?.UpdateInversion(sender, e);
 
         /// <summary>
         /// Keeps the row selected while keyboard focus is on any of its cells.
