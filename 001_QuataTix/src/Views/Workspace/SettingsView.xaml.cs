@@ -1,3 +1,5 @@
+using System.Windows.Controls;
+using QuataTix.ViewModels.Workspace;
 using QuataTix.Views.InternalControls;
 
 namespace QuataTix.Views.Workspace
@@ -6,8 +8,16 @@ namespace QuataTix.Views.Workspace
     {
         public SettingsView()
         {
-            // Only initializes the XAML. The view defines no extra behaviour.
             InitializeComponent();
         }        
+
+        /// <summary>
+        /// Shows the settings page chosen in the list, named by its item's tag.
+        /// </summary>
+        private void OnPageSelected(object sender, SelectionChangedEventArgs e)
+        {
+            if (((ListBox)sender).SelectedItem is ListBoxItem item)
+                ((SettingsViewModel)DataContext)?.ItemSelected((string)item.Tag);
+        }
     }
 }

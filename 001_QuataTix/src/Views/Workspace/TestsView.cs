@@ -1,3 +1,7 @@
+using System.Windows;
+using QuataTix.Models.BusinessLogic.Testing;
+using QuataTix.ViewModels.Workspace;
+
 namespace QuataTix.Views.Workspace
 {
     public partial class TestsView
@@ -9,5 +13,11 @@ namespace QuataTix.Views.Workspace
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// Runs the test of the list item whose button was clicked.
+        /// </summary>
+        private void OnRunTestClick(object sender, RoutedEventArgs e) =>
+            ((TestsViewModel)DataContext)?.RunTest((ITest)((FrameworkElement)sender).DataContext);
     }
 }

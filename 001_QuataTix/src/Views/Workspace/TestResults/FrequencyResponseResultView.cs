@@ -3,7 +3,7 @@ namespace QuataTix.Views.Workspace.TestResults
     public partial class FrequencyResponseResultView
     {
         /// <summary>
-        /// Loads the XAML, which holds only an empty Grid.
+        /// Loads the XAML.
         /// </summary>
         public FrequencyResponseResultView()
         {
