@@ -1,4 +1,7 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using QuataTix.ViewModels.Workspace;
 
 namespace QuataTix.Views.Workspace
 {
@@ -11,5 +14,24 @@ namespace QuataTix.Views.Workspace
         {
             InitializeComponent();
         }
+
+        private SyncOscilloscopeViewModel ViewModel => DataContext as SyncOscilloscopeViewModel;
+
+        /// <summary>
+        /// A signal chosen for channel 1 goes to the drive.
+        /// </summary>
+        private void OnChannelOneUpdated(object sender, DataTransferEventArgs e) => ViewModel?.ChannelOneSelected();
+
+        /// <summary>
+        /// A signal chosen for channel 2 goes to the drive.
+        /// </summary>
+        private void OnChannelTwoUpdated(object sender, DataTransferEventArgs e) => ViewModel?.ChannelTwoSelected();
+
+        /// <summary>
+        /// A chosen monitored frequency goes to the drive.
+        /// </summary>
+        private void OnFrequencyUpdated(object sender, DataTransferEventArgs e) => ViewModel?.UpdateFrequency();
+
+        private void OnSaveOscillogramClick(object sender, RoutedEventArgs e) => ViewModel?.SaveOscillogram();
     }
 }

@@ -1,4 +1,5 @@
 using System.Windows;
+using QuataTix.ViewModels.Workspace;
 using QuataTix.Views.InternalControls;
 
 namespace QuataTix.Views.Workspace
@@ -12,6 +13,9 @@ namespace QuataTix.Views.Workspace
         {
             InitializeComponent();
         }
+
+        private void OnSaveResponsesClick(object sender, RoutedEventArgs e) =>
+            (DataContext as SyncOscilloscopeViewModel)?.SaveResponses();
 
         /// <summary>
         /// Зависимое свойство, отвечающее за определение контролом максимальной ширины диаграммы

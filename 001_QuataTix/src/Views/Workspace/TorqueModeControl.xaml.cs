@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using Abt.Controls.SciChart.Visuals.Axes;
 using Abt.Controls.SciChart.Model.DataSeries;
 using QuataTix.Models;
+using QuataTix.ViewModels.Workspace;
 using Abt.Controls.SciChart.Visuals.RenderableSeries;
 
 namespace QuataTix.Views.Workspace
@@ -43,6 +44,9 @@ namespace QuataTix.Views.Workspace
         {
             InitializeComponent();
         }
+
+        private void OnSaveResponsesClick(object sender, RoutedEventArgs e) =>
+            (DataContext as AsyncOscilloscopeViewModel)?.SaveResponses();
 
 
         /// <summary>
