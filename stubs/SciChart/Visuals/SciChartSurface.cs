@@ -80,7 +80,7 @@ namespace Abt.Controls.SciChart.Visuals
         {
             drawingContext.DrawRectangle(Background ?? Brushes.Transparent, null, new Rect(0, 0, ActualWidth, ActualHeight));
 
-            var series = RenderableSeries.Where(s => s.IsVisible).Select(s => (s, Points(s.DataSeries).ToList()))
+            var series = (RenderableSeries ?? Enumerable.Empty<IRenderableSeries>()).Where(s => s.IsVisible).Select(s => (s, Points(s.DataSeries).ToList()))
                 .Where(item => item.Item2.Count > 1).ToList();
             var xRange = XAxis.VisibleRange as DoubleRange ?? DataXRange();
             if (series.Count == 0 || xRange == null || xRange.Diff <= 0)
@@ -151,7 +151,7 @@ namespace Abt.Controls.SciChart.Visuals
         /// </summary>
         internal DoubleRange DataXRange()
         {
-            var xValues = RenderableSeries.SelectMany(s => Points(s.DataSeries)).Select(p => p.X).ToList();
+            var xValues = (RenderableSeries ?? Enumerable.Empty<IRenderableSeries>()).SelectMany(s => Points(s.DataSeries)).Select(p => p.X).ToList();
             return xValues.Count == 0 ? null : new DoubleRange(xValues.Min(), xValues.Max());
         }
 
