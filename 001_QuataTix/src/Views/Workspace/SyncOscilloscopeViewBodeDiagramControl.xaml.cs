@@ -1,4 +1,5 @@
 using System.Windows;
+using QuataTix.ViewModels.Workspace;
 using QuataTix.Views.InternalControls;
 
 namespace QuataTix.Views.Workspace
@@ -12,6 +13,9 @@ namespace QuataTix.Views.Workspace
         {
             InitializeComponent();
         }
+
+        private void OnSaveResponsesClick(object sender, RoutedEventArgs e) =>
+            (DataContext as SyncOscilloscopeViewModel)?.SaveResponses();
 
         /// <summary>
         /// Зависимое свойство, отвечающее за определение контролом максимальной ширины диаграммы
@@ -44,11 +48,8 @@ namespace QuataTix.Views.Workspace
         /// </summary>
         public object MaxDynamicWidth
         {
-            // The accessors use MaxWidthProperty rather than MaxDynamicWidthProperty, so setting
-            // this CLR property does not run MaxWidthChanged. Only bindings or styles that target
-            // MaxDynamicWidth do.
-            get => (double)GetValue(MaxWidthProperty);
-            set => SetValue(MaxWidthProperty, value);
+            get => (double)GetValue(MaxDynamicWidthProperty);
+            set => SetValue(MaxDynamicWidthProperty, value);
         }
     }
 }

@@ -4,20 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using QuataTix.Logs;
-using QuataTix.DataBase;
-using QuataTix.Devices;
-using QuataTix.RequestProviders;
-using QuataTix.Templates;
-using QuataTix.Algorithms;
-using QuataTix.OscilloscopeAlgorithm;
-using QuataTix.DownChannel;
 
-using QuataTix.Properties;
-using QuataTix.Styles;
 using Abt.Controls.SciChart.Visuals.Axes;
 using Abt.Controls.SciChart.Model.DataSeries;
 using QuataTix.Models;
+using QuataTix.ViewModels.Workspace;
 using Abt.Controls.SciChart.Visuals.RenderableSeries;
 
 namespace QuataTix.Views.Workspace
@@ -53,6 +44,9 @@ namespace QuataTix.Views.Workspace
         {
             InitializeComponent();
         }
+
+        private void OnSaveResponsesClick(object sender, RoutedEventArgs e) =>
+            (DataContext as AsyncOscilloscopeViewModel)?.SaveResponses();
 
 
         /// <summary>
