@@ -308,6 +308,10 @@ INSERT INTO "Descriptions" ("Id", "NameEng") VALUES
     (204, 'Speed setpoint'),
     (205, 'Actual speed'),
     (206, 'Digital inputs'),
+    (207, 'Position setpoint'),
+    (208, 'Actual position'),
+    (209, 'Encoder Z signal state'),
+    (210, 'Commutation state'),
     (301, 'Digital input 0'),
     (302, 'Digital input 1');
 INSERT INTO "Parameters" ("Id", "IndexBS", "IndexSW", "Abbreviation", "Value", "MinValue", "MaxValue", "Scale", "ReadOnly", "GroupId", "DescriptionId", "UnitId", "UpdateConditionId", "DetailId") VALUES
@@ -421,7 +425,11 @@ INSERT INTO "OscilloscopeSignals" ("Id", "IndexSW", "Abbreviation", "ShortNameEn
     (3, 4, 'IactAF', 'Iact', '0.01', 1, 0, 2, 2, 3, 203),
     (4, 7, 'NsetPI', 'Nset', '1.0', 1, 0, 3, 1, 2, 204),
     (5, 8, 'NactAF', 'Nact', '1.0', 1, 0, 4, 1, 2, 205),
-    (6, 65, 'DINW', 'DIN', '1.0', 0, 1, 5, 4, 1, 206);
+    (6, 65, 'DINW', 'DIN', '1.0', 0, 1, 5, 4, 1, 206),
+    (7, 11, 'PsetPI', 'Pset', '1.0', 1, 0, 6, 3, 7, 207),
+    (8, 12, 'PactAF', 'Pact', '1.0', 1, 0, 7, 3, 7, 208),
+    (9, 66, 'APXSTA', 'Z', '1.0', 0, 0, 8, 3, 1, 209),
+    (10, 67, 'CMMS', 'CMMS', '1.0', 0, 0, 9, 3, 1, 210);
 INSERT INTO "LogicOscilloscopeSignals" ("Id", "IndexBS", "IndexSW", "BitNumber", "Abbreviation", "ShortNameEng", "DescriptionId") VALUES
     (1, 'p1', 65, 0, 'DI0', 'DI0', 301),
     (2, 'p2', 65, 1, 'DI1', 'DI1', 302);
