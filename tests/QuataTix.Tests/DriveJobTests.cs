@@ -94,11 +94,12 @@ namespace QuataTix.Tests
         {
             using (var empty = new ServoDrive { Silent = true })
                 Assert.Equal(Protocol.Unknown, Connector.TestPort(new SerialPort(empty.PortName, 115200)));
-            Assert.Equal(Protocol.SCPv08, Connector.TestPort(new SerialPort(_standIn.PortName, 115200)));
+            var protocol = Connector.TestPort(new SerialPort(_standIn.PortName, 115200));
+            Assert.Equal(Protocol.SCPv08, protocol);
 
             await StartAsync(shift: 1);
             Assert.Equal("Test motor", _drive.Motor.Type);
-            await _drive.Connect(Connector.InitializeSettings(_standIn.PortName, Protocol.SCPv08));
+            await _drive.Connect(Connector.InitializeSettings(_standIn.PortName, protocol));
 
             Assert.True(_drive.IsOnline && _drive.IsInitialized);
             Assert.Equal(_standIn.PortName, _drive.PortName);

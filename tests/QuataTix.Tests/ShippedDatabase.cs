@@ -12,6 +12,12 @@ namespace QuataTix.Tests
     internal static class ShippedDatabase
     {
         /// <summary>
+        /// Held from Create to Delete: the file lies beside the dotnet host, so the test runs of
+        /// every clone on the machine share it.
+        /// </summary>
+        private static FileStream _lock;
+
+        /// <summary>
         /// The path DatabaseContext opens: the data folder of ApplicationDirectory plus "\db.sqlite";
         /// on Linux the backslashes are part of the file name.
         /// </summary>
@@ -19,8 +25,21 @@ namespace QuataTix.Tests
 
         public static void Create()
         {
-            Delete();
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Path)!);
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (_lock == null)
+            {
+                try
+                {
+                    _lock = new FileStream(Path + ".lock", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                }
+                catch (IOException) when (watch.Elapsed < System.TimeSpan.FromMinutes(5))
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+            SqliteConnection.ClearAllPools();
+            File.Delete(Path);
             var script = File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data", "InitDatabase.sql"));
             using var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path, Pooling = false }.ConnectionString);
             connection.Open();
@@ -33,6 +52,8 @@ namespace QuataTix.Tests
         {
             SqliteConnection.ClearAllPools();
             File.Delete(Path);
+            _lock?.Dispose();
+            _lock = null;
         }
     }
 }
