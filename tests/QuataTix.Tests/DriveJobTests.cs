@@ -79,9 +79,9 @@ namespace QuataTix.Tests
                 _standIn.Values[p.IndexSW] = (ushort)(Raw(p) + (p.Abbreviation == "DT" ? 0 : shift));
         }
 
-        private async Task ConnectAsync(int shift = 0)
+        private async Task ConnectAsync()
         {
-            await StartAsync(shift);
+            await StartAsync();
             await _drive.Connect(Connector.InitializeSettings(_standIn.PortName, Protocol.SCPv08));
             Assert.True(_drive.IsOnline && _drive.IsInitialized);
         }
