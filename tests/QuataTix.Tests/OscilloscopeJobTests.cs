@@ -30,7 +30,7 @@ namespace QuataTix.Tests
     /// classes as the program joins them.
     /// </summary>
     [Collection("Database")]
-    public sealed class DriveJobTests : IClassFixture<OscilloscopeJobFixture>, IDisposable
+    public sealed class OscilloscopeJobTests : IClassFixture<OscilloscopeJobFixture>, IDisposable
     {
         private const byte Startmnt = 0x63, Stopmnt = 0x64, Start = 0x60, Stop = 0x61, Enable = 0x6D, Disable = 0x6E, Calccg = 0x68, Calcpara = 0x69;
 
@@ -38,7 +38,7 @@ namespace QuataTix.Tests
         private readonly Drive _drive;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "QuataTixJobs" + Guid.NewGuid().ToString("N"));
 
-        public DriveJobTests(OscilloscopeJobFixture fixture)
+        public OscilloscopeJobTests(OscilloscopeJobFixture fixture)
         {
             _f = fixture;
             _drive = fixture.Drive;
