@@ -13,9 +13,9 @@ namespace Caliburn.Micro
     /// <summary>
     /// Makes the view model the view's DataContext, attaches the view to it and, once per view,
     /// applies the conventions to the elements named in the view's XAML:
-    /// a button whose name is a parameterless method of the view model calls it on click, and a
-    /// content control whose name is a property of the view model shows that property's view
-    /// model (<see cref="View.ModelProperty"/>).
+    /// a button or menu item whose name is a parameterless method of the view model calls it on
+    /// click, and a content control whose name is a property of the view model shows that
+    /// property's view model (<see cref="View.ModelProperty"/>).
     /// </summary>
     public static class ViewModelBinder
     {
@@ -65,6 +65,11 @@ namespace Caliburn.Micro
                     && modelType.GetMethod(namedElement.Key, Type.EmptyTypes) is { } method)
                 {
                     button.Click += (sender, e) => method.Invoke(viewModel, null);
+                }
+                else if (namedElement.Value is MenuItem menuItem
+                         && modelType.GetMethod(namedElement.Key, Type.EmptyTypes) is { } menuMethod)
+                {
+                    menuItem.Click += (sender, e) => menuMethod.Invoke(viewModel, null);
                 }
                 else if (namedElement.Value is ContentControl contentControl
                          && modelType.GetProperty(namedElement.Key) != null)

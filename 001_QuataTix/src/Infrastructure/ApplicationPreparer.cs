@@ -109,6 +109,20 @@ namespace QuataTix.Infrastructure
 
             fileTarget.FileName = LogFilePath;
             fileTarget.Encoding = Encoding.UTF8;
+            // NLog now keeps the file open by default; closed between writes, the live log can be
+            // read by the log window.
+            fileTarget.KeepFileOpen = false;
+
+            // NLog has no qpc renderer any more: this one gives the seconds elapsed since the
+            // previous message.
+            var stopwatch = Stopwatch.StartNew();
+            long previous = 0;
+            NLog.LogManager.Setup().SetupExtensions(extensions => extensions.RegisterLayoutRenderer("qpc", logEvent =>
+            {
+                var now = stopwatch.ElapsedTicks;
+                return ((now - System.Threading.Interlocked.Exchange(ref previous, now)) / (double)Stopwatch.Frequency)
+                    .ToString("0.0000", CultureInfo.InvariantCulture);
+            }));
 
             CsvLayout csvLayout = new()
             {
@@ -120,8 +134,8 @@ namespace QuataTix.Infrastructure
             // Negative padding left-aligns each column to a fixed width. With a space delimiter
             // and no quoting, this produces a plain aligned text log.
             csvLayout.Columns.Add(new CsvColumn() { Name = "Time", Layout = "${time:padding=-14}" });
-            // qpc with difference=true logs the time elapsed since the previous message.
-            csvLayout.Columns.Add(new CsvColumn() { Name = "DiffTime", Layout = "${qpc:difference=true:padding=-9}" });
+            // qpc logs the time elapsed since the previous message.
+            csvLayout.Columns.Add(new CsvColumn() { Name = "DiffTime", Layout = "${qpc:padding=-9}" });
             csvLayout.Columns.Add(new CsvColumn() { Name = "Level", Layout = "${level:padding=-8}" });
             csvLayout.Columns.Add(new CsvColumn() { Name = "Sender", Layout = "${logger:padding=-22}" });
             csvLayout.Columns.Add(new CsvColumn() { Name = "Message", Layout = "${message}" });

@@ -47,7 +47,7 @@ namespace QuataTix.Infrastructure
                 };
                 fakeWindow.Show();
 
-                if (MessageBox.Show(
+                if (System.Windows.MessageBox.Show(
                     fakeWindow,
                     ex.Message,
                     "Error",

@@ -264,7 +264,7 @@ namespace QuataTix.ViewModels.Workspace
         public void SaveOscillogram()
         {
             // Falls back to 0 Hz in the file name when the stored rate code matches no known rate.
-            var frequency = RecordingFrequencies.FirstOrDefault(f => f.AsyncCode == Oscillogram.Data.SamplingRate)?.Frequency ?? default;
+            var frequency = RecordingFrequencies.FirstOrDefault(f => f.AsyncCode == ((AsyncOscillogramData)Oscillogram.Data).SamplingRate)?.Frequency ?? default;
             var dialog = new SaveFileDialog
             {
                 Filter = "FileDialog_SaveOscillogramFilter".Localize(),
