@@ -1,6 +1,7 @@
 // Replacement for Caliburn.Micro's WPF platform (not served): the window manager that creates,
 // binds and conducts the windows of view models.
 using System.Windows;
+using System.Windows.Data;
 
 namespace Caliburn.Micro
 {
@@ -56,6 +57,13 @@ namespace Caliburn.Micro
             }
 
             ViewModelBinder.Bind(rootModel, window, null);
+
+            // A window without a title of its own shows the view model's display name.
+            if (rootModel is IHaveDisplayName && !BindingOperations.IsDataBound(window, Window.TitleProperty)
+                && string.IsNullOrEmpty(window.Title))
+            {
+                window.SetBinding(Window.TitleProperty, new Binding(nameof(IHaveDisplayName.DisplayName)) { Mode = BindingMode.TwoWay });
+            }
 
             if (rootModel is IDeactivate deactivatable)
             {
