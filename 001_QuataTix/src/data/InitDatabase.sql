@@ -210,7 +210,7 @@ INSERT INTO "Descriptions" ("Id", "NameEng") VALUES
     (9, 'Digital inputs'),
     (10, 'Errors'),
     (11, 'Warnings'),
-    (12, 'Oscilloscope mode: 0 - synchronous, 1 - internal recorder'),
+    (12, 'Oscilloscope mode: 0 - internal recorder, 1 - synchronous'),
     (13, 'Operation mode'),
     (14, 'Instruction interface'),
     (15, 'Enable mode'),
@@ -378,7 +378,7 @@ INSERT INTO "Parameters" ("Id", "IndexBS", "IndexSW", "Abbreviation", "Value", "
     (61, 'p61', 96, 'F1TYPE', '0', '0', '4', '1', 0, 6, 61, 1, 3, NULL),
     (62, 'p62', 97, 'F1FRE', '1000', '0', '32767', '1', 0, 6, 62, 5, 3, NULL),
     (63, 'p63', 98, 'F1QUA', '0.7', '0', '327.67', '0.01', 0, 6, 63, 1, 3, NULL),
-    (64, 'p64', 99, 'F1GL', '1', '0', '327.67', '0.01', 0, 6, 64, 1, 3, NULL),
+    (64, 'p64', 99, 'F1GL', '1', '-327.68', '327.67', '0.01', 0, 6, 64, 1, 3, NULL),
     (65, 'p65', 100, 'F1NUM0', '1', '-3.2768', '3.2767', '0.0001', 0, 6, 65, 1, 3, NULL),
     (66, 'p66', 101, 'F1NUM1', '0', '-3.2768', '3.2767', '0.0001', 0, 6, 66, 1, 3, NULL),
     (67, 'p67', 102, 'F1NUM2', '0', '-3.2768', '3.2767', '0.0001', 0, 6, 67, 1, 3, NULL),
@@ -387,7 +387,7 @@ INSERT INTO "Parameters" ("Id", "IndexBS", "IndexSW", "Abbreviation", "Value", "
     (70, 'p70', 105, 'F2TYPE', '0', '0', '4', '1', 0, 6, 70, 1, 3, NULL),
     (71, 'p71', 106, 'F2FRE', '1000', '0', '32767', '1', 0, 6, 71, 5, 3, NULL),
     (72, 'p72', 107, 'F2QUA', '0.7', '0', '327.67', '0.01', 0, 6, 72, 1, 3, NULL),
-    (73, 'p73', 108, 'F2GL', '1', '0', '327.67', '0.01', 0, 6, 73, 1, 3, NULL),
+    (73, 'p73', 108, 'F2GL', '1', '-327.68', '327.67', '0.01', 0, 6, 73, 1, 3, NULL),
     (74, 'p74', 109, 'F2NUM0', '1', '-3.2768', '3.2767', '0.0001', 0, 6, 74, 1, 3, NULL),
     (75, 'p75', 110, 'F2NUM1', '0', '-3.2768', '3.2767', '0.0001', 0, 6, 75, 1, 3, NULL),
     (76, 'p76', 111, 'F2NUM2', '0', '-3.2768', '3.2767', '0.0001', 0, 6, 76, 1, 3, NULL),
@@ -435,8 +435,9 @@ INSERT INTO "LogicOscilloscopeSignals" ("Id", "IndexBS", "IndexSW", "BitNumber",
     (2, 'p2', 65, 1, 'DI1', 'DI1', 302);
 
 -- No translations yet: the Russian and Chinese texts repeat the English ones.
--- The seeded value of each writable parameter is its factory default.
-UPDATE "Parameters" SET "DefaultValue" = "Value" WHERE "ReadOnly" = 0;
+-- The seeded value of each writable parameter is its factory default, but for the unit's own
+-- converter, motor and serial number.
+UPDATE "Parameters" SET "DefaultValue" = "Value" WHERE "ReadOnly" = 0 AND "Abbreviation" NOT IN ('DT', 'MT', 'SNH', 'SNL');
 UPDATE "Descriptions" SET "NameRus" = "NameEng", "NameZho" = "NameEng";
 UPDATE "Units" SET "NameRus" = "NameEng", "NameZho" = "NameEng";
 UPDATE "UpdateConditions" SET "NameRus" = "NameEng", "NameZho" = "NameEng";
