@@ -1,6 +1,5 @@
 using QuataTix.Models.BusinessLogic.Core;
 using QuataTix.Models.BusinessLogic.Extensions;
-using NLog;
 
 namespace QuataTix.Models.BusinessLogic.Testing
 {
@@ -8,11 +7,8 @@ namespace QuataTix.Models.BusinessLogic.Testing
     /// Measures the current-loop frequency response in current mode, from the current set value
     /// IsetPI to the actual current IactAF.
     /// </summary>
-    public class CurrentControllerTest : FrequencyResponseTest
+    public class CurrentControllerTest : SpeedControllerTest
     {
-        private static readonly NLog.Logger TestLogger = LogManager.GetLogger(nameof(CurrentControllerTest));
-
-        protected override NLog.Logger Logger => TestLogger;
         protected override string TestNameKey => "Tests_CurrentControllerTestName";
         protected override string RepeatsSettingKey => "CurrentTestRepeats";
         protected override OperationMode Mode => OperationMode.Current;

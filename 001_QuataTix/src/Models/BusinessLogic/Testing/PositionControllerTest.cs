@@ -1,6 +1,5 @@
 using QuataTix.Models.BusinessLogic.Core;
 using QuataTix.Models.BusinessLogic.Extensions;
-using NLog;
 
 namespace QuataTix.Models.BusinessLogic.Testing
 {
@@ -8,11 +7,8 @@ namespace QuataTix.Models.BusinessLogic.Testing
     /// Measures the position-loop frequency response in position mode, from the position set value
     /// PsetPI to the actual position PactAF.
     /// </summary>
-    public class PositionControllerTest : FrequencyResponseTest
+    public class PositionControllerTest : SpeedControllerTest
     {
-        private static readonly NLog.Logger TestLogger = LogManager.GetLogger(nameof(PositionControllerTest));
-
-        protected override NLog.Logger Logger => TestLogger;
         protected override string TestNameKey => "Tests_PositionControllerTestName";
         protected override string RepeatsSettingKey => "PositionTestRepeats";
         protected override OperationMode Mode => OperationMode.Position;

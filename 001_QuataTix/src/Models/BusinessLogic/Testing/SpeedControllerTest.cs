@@ -29,11 +29,44 @@ namespace QuataTix.Models.BusinessLogic.Testing
         private static readonly NLog.Logger Logger = LogManager.GetLogger(nameof(SpeedControllerTest));
         private ITestResult _result;
 
+        /// <summary>
+        /// Key of the test name in the string table.
+        /// </summary>
+        protected virtual string TestNameKey => "Tests_SpeedControllerTestName";
 
-        public string TestName => LocExtension.GetLocalizedValue<string>("Tests_SpeedControllerTestName");
+        /// <summary>
+        /// Setting key of the number of recordings averaged.
+        /// </summary>
+        protected virtual string RepeatsSettingKey => "SpeedTestRepeats";
+
+        /// <summary>
+        /// OPMOD of the loop under test.
+        /// </summary>
+        protected virtual OperationMode Mode => OperationMode.Speed;
+
+        /// <summary>
+        /// IndexSW and name of the set value (channel 1) and the actual value (channel 2).
+        /// </summary>
+        protected virtual int InputSignal => 7;
+        protected virtual string InputName => "NsetPI";
+        protected virtual int OutputSignal => 8;
+        protected virtual string OutputName => "NactAF";
+
+        /// <summary>
+        /// Highest frequency of the chirp, Hz.
+        /// </summary>
+        protected virtual decimal ChirpFrequency => 300m;
+
+        /// <summary>
+        /// Chirp amplitude in the units of IIP1V: 7.5 % of the nominal speed.
+        /// </summary>
+        protected virtual decimal GetAmplitude(IDrive drive) => 0.075m * drive.GetParameter("MRV").Value;
+
+
+        public string TestName => LocExtension.GetLocalizedValue<string>(TestNameKey);
 
         public string InvariantTestName =>
-            LocExtension.GetLocalizedValue<string>("Tests_SpeedControllerTestName", culture: CultureInfo.GetCultureInfo("en-US"));
+            LocExtension.GetLocalizedValue<string>(TestNameKey, culture: CultureInfo.GetCultureInfo("en-US"));
 
         /// <summary>
         /// Zero means a loss of drive conditions cancels this test at once.
@@ -66,7 +99,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
 
             // Устанавливаем режим работы ЭДВ в Ручной.
             Logger.Trace("Setting operation mode");
-            result = result & drive.SetParameterValue("OPMOD", 0x2);
+            result = result & drive.SetParameterValue("OPMOD", (int)Mode);
 
             // Подготовка задающего генератора.
             result = result & PrepareFunctinalGenerator(drive);
@@ -81,9 +114,8 @@ namespace QuataTix.Models.BusinessLogic.Testing
         {
             var result = true;
 
-            var nominalRevs = drive.GetParameter("MRV").Value;
             // Example: MRV 3000 gives 225; MRV 3010 gives 225.75, rounded to 226.
-            var voltage = 0.075m * nominalRevs;
+            var voltage = GetAmplitude(drive);
             // Округление до 0
             voltage = decimal.Round(voltage, 0, MidpointRounding.AwayFromZero);
 
@@ -91,7 +123,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
             result = result & drive.SetParameterValue("IIT", 4m);
             result = result & drive.SetParameterValue("IIP1V", voltage);
             result = result & drive.SetParameterValue("IIP2V", 0m);
-            result = result & drive.SetParameterValue("IIP3V", 300m);
+            result = result & drive.SetParameterValue("IIP3V", ChirpFrequency);
             result = result & drive.SetParameterValue("IIP4V", 0m);
             result = result & drive.SetParameterValue("PCRT", 1m);
             result = result & drive.SetParameterValue("IIP1U", 0m);
@@ -111,8 +143,8 @@ namespace QuataTix.Models.BusinessLogic.Testing
 
             Logger.Trace("Setting oscilloscope parameters");
             result = result & drive.SetParameterValue("RCFREQ", 1m);
-            result = result & drive.SetParameterValue("CH1SEL", 7m);
-            result = result & drive.SetParameterValue("CH2SEL", 8m);
+            result = result & drive.SetParameterValue("CH1SEL", InputSignal);
+            result = result & drive.SetParameterValue("CH2SEL", OutputSignal);
             result = result & drive.SetParameterValue("CH3SEL", 0m);
             result = result & drive.SetParameterValue("CH4SEL", 0m);
             result = result & drive.SetParameterValue("TRGTYP", 4m);
@@ -122,7 +154,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
 
         public async Task<ITestResult> Act(IDrive drive, IInternalOscilloscope oscilloscope, CancellationToken token)
         {
-            var oscillogramCount = ApplicationSettings.GetSettingByKey<int>("SpeedTestRepeats", 10);
+            var oscillogramCount = ApplicationSettings.GetSettingByKey<int>(RepeatsSettingKey, 10);
 
             DisableSpeedFilters(drive);
             // Filters stay off only for the recording and are restored before the error check, so
@@ -188,9 +220,9 @@ namespace QuataTix.Models.BusinessLogic.Testing
             Result = new FrequencyResponseResult
             {
                 Input = input,
-                InputName = "NsetPI",
+                InputName = InputName,
                 Output = output,
-                OutputName = "NactAF",
+                OutputName = OutputName,
                 Amplitude = amp,
                 AmplitudeFitted = fittedLine,
                 Bandwidth = bandwidth,
