@@ -46,10 +46,12 @@ namespace QuataTix.Tests
             StandIn.OsctrgIndex = Index("OSCTRG");
             StandIn.SyncFrequency = code => Db.SamplingRates.Local.First(r => r.IsSync && r.SyncCode == code).Frequency;
 
-            // Two recordings per speed test (the stand-in repeats itself exactly) and a short
-            // stress test; the settings file is put back as it was.
+            // Two recordings per frequency-response test (the stand-in repeats itself exactly) and
+            // a short stress test; the settings file is put back as it was.
             _settingsText = File.Exists(_settings) ? File.ReadAllText(_settings) : null;
             ApplicationSettings.SetSettingByKey("SpeedTestRepeats", 2);
+            ApplicationSettings.SetSettingByKey("CurrentTestRepeats", 2);
+            ApplicationSettings.SetSettingByKey("PositionTestRepeats", 2);
             ApplicationSettings.SetSettingByKey("StressTestDuration", 2);
 
             Drive = new Drive(Db, Dialogs);

@@ -242,6 +242,19 @@ namespace QuataTix.Tests
         }
 
         [Fact]
+        public async Task RunAll_GivesEveryTestItsResult_TheZSignalTestLeavesTrgposAsItFoundIt()
+        {
+            Assert.True(_drive.SetParameterValue("TRGPOS", 0m));
+
+            // TestsViewModel.RunAllTests runs them so.
+            await TestManager.RunAll();
+
+            Assert.IsType<EncoderZSignalTestResult>(TestManager.Tests[0].Result);
+            Assert.Equal(new[] { "IsetPI", "NsetPI", "PsetPI" }, TestManager.Tests.Skip(1).Select(t => Assert.IsType<FrequencyResponseResult>(t.Result).InputName));
+            Assert.Equal(0, Value("TRGPOS"));
+        }
+
+        [Fact]
         public async Task SpeedControllerTest_StoppedWhileRecording_IsCancelled()
         {
             var commands = _f.StandIn.Commands.Count;

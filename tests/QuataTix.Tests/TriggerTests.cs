@@ -17,26 +17,23 @@ namespace QuataTix.Tests
     public class TriggerTests
     {
         /// <summary>
-        /// An IDrive that records the commands it is given and answers each with the state set for
-        /// it (executed unless told otherwise).
+        /// An IDrive that records the commands it is given and answers each as executed.
         /// </summary>
         public class CommandRecorder : DispatchProxy
         {
             public List<Command> Commands { get; } = new List<Command>();
-            public Dictionary<Command, CommandExecutionState> States { get; } = new Dictionary<Command, CommandExecutionState>();
 
             protected override object Invoke(MethodInfo targetMethod, object[] args)
             {
                 if (targetMethod.Name != nameof(IDrive.ExecuteCommand))
                     return null;
-                var command = (Command)args[0];
-                Commands.Add(command);
-                return States.TryGetValue(command, out var state) ? state : CommandExecutionState.HasBeenExecuted;
+                Commands.Add((Command)args[0]);
+                return CommandExecutionState.HasBeenExecuted;
             }
         }
 
         [Fact]
-        public async Task FallingEdge_RunsTheGeneratorFromFireToCleanUp()
+        public async Task FallingEdge_WaitsForTheInputsEdgeWithoutADriveAction()
         {
             var drive = DispatchProxy.Create<IDrive, CommandRecorder>();
             var recorder = (CommandRecorder)(object)drive;
@@ -53,15 +50,9 @@ namespace QuataTix.Tests
             }
 
             Assert.True(await trigger.Prepare());
-            Assert.Empty(recorder.Commands);
             Assert.True(await trigger.Fire());
-            Assert.Equal(new[] { Command.Enable, Command.Start }, recorder.Commands);
-
-            // A refused stop fails the clean-up, but the servo is still disabled.
-            recorder.Commands.Clear();
-            recorder.States[Command.Stop] = CommandExecutionState.CannotBeExecuted;
-            Assert.False(await trigger.CleanUp());
-            Assert.Equal(new[] { Command.Stop, Command.Disable }, recorder.Commands);
+            Assert.True(await trigger.CleanUp());
+            Assert.Empty(recorder.Commands);
         }
     }
 }

@@ -40,6 +40,11 @@ namespace QuataTix.Models.BusinessLogic.Testing
 
         private ITestResult _result;
 
+        /// <summary>
+        /// TRGPOS as the test found it; Act writes it back after the recording.
+        /// </summary>
+        private decimal _previousTrgpos;
+
 
         public string TestName => LocExtension.GetLocalizedValue<string>("Tests_EncoderZSignalTestName");
 
@@ -116,6 +121,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
             result = result & drive.SetParameterValue("TRGTYP", 1m);
             result = result & drive.SetParameterValue("TRGSRC", 1m);
             result = result & drive.SetParameterValue("TRGLEV", 1m);
+            _previousTrgpos = drive.GetParameter("TRGPOS").Value;
             result = result & drive.SetParameterValue("TRGPOS", 1024m);
 
             return result;
@@ -124,6 +130,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
         public async Task<ITestResult> Act(IDrive drive, IInternalOscilloscope oscilloscope, CancellationToken token)
         {
             var oscillogram = await oscilloscope.TakeOscillogram(token, Timeout);
+            drive.SetParameterValue("TRGPOS", _previousTrgpos);
 
             if (CheckForError(token, oscillogram) is ErrorTestResult error)
             {

@@ -1,45 +1,26 @@
 using System.Threading.Tasks;
-using QuataTix.Models.BusinessLogic.Core;
-using QuataTix.Models.BusinessLogic.Extensions;
-using Caliburn.Micro;
 
 namespace QuataTix.Models.BusinessLogic.Oscillography.Triggers
 {
     /// <summary>
-    /// The falling-edge counterpart of RisingEdgeTriggerWithFunctionalGenerator: the drive waits
-    /// for its own edge, so the motion that produces the edge starts on Fire and stops on CleanUp.
+    /// The falling-edge counterpart of RisingEdgeTrigger: the recorder waits for the input's own
+    /// edge, so no phase takes a drive action and each reports success.
     /// </summary>
     public partial class FallingEdgeTrigger
     {
-        private readonly IDrive _drive = IoC.Get<IDrive>();
-
         public override Task<bool> Prepare()
         {
             return Task.FromResult(true);
         }
 
-        public override async Task<bool> Fire()
+        public override Task<bool> Fire()
         {
-            bool result = true;
-
-            result &= _drive.EnableServoBySoftware() == Communication.CommandExecutionState.HasBeenExecuted;
-            // One second between servo enable and motion start.
-            await Task.Delay(1000);
-            result &= _drive.StartMotion() == Communication.CommandExecutionState.HasBeenExecuted;
-
-            return result;
+            return Task.FromResult(true);
         }
 
         public override Task<bool> CleanUp()
         {
-            bool result = true;
-
-            // Motion is stopped before servo is disabled; a failure of either makes the result
-            // false.
-            result &= _drive.StopMotion() == Communication.CommandExecutionState.HasBeenExecuted;
-            result &= _drive.DisableServoBySoftware() == Communication.CommandExecutionState.HasBeenExecuted;
-
-            return Task.FromResult(result);
+            return Task.FromResult(true);
         }
     }
 }
