@@ -1,5 +1,9 @@
+using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using QuataTix.Help;
 using Xunit;
@@ -10,7 +14,7 @@ namespace QuataTix.Tests
     {
         /// <summary>
         /// Help is clicked again and again: the server keeps its address, and serves each
-        /// language's page, shipped beside the program, on loopback.
+        /// language's page, shipped beside the program, on loopback, and nothing outside its folder.
         /// </summary>
         [Fact]
         public async Task Start_ServesEachLanguagesPageOnLoopback_AndStartsOnce()
@@ -31,6 +35,11 @@ namespace QuataTix.Tests
                     Assert.Contains($"lang=\"{culture}\"", await response.Content.ReadAsStringAsync());
                 }
                 Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync(address + "xx-XX/")).StatusCode);
+
+                // Sent as it is: HttpClient would drop the "..".
+                using var tcp = new TcpClient("127.0.0.1", new Uri(address).Port);
+                tcp.GetStream().Write(Encoding.ASCII.GetBytes("GET /../data/InitDatabase.sql HTTP/1.1\r\n\r\n"));
+                Assert.Equal("HTTP/1.1 404 Not Found", new StreamReader(tcp.GetStream()).ReadLine());
             }
             finally
             {

@@ -10,7 +10,7 @@ namespace QuataTix.Help
 {
     /// <summary>
     /// Serves the files of the Help folder beside the program over HTTP on a free loopback port.
-    /// A path ending in "/" serves the folder's index.html.
+    /// A path ending in "/" serves the folder's index.html; a path outside the folder is not found.
     /// </summary>
     public class HelpServer : IHelpServer
     {
@@ -75,9 +75,10 @@ namespace QuataTix.Help
                 var path = Uri.UnescapeDataString(target.Split('?')[0]).TrimStart('/');
                 if (path.Length == 0 || path.EndsWith("/"))
                     path += "index.html";
-                var file = Path.Combine(_folder, path);
+                var file = Path.GetFullPath(Path.Combine(_folder, path));
 
-                var found = File.Exists(file);
+                // Only files inside the Help folder are served.
+                var found = file.StartsWith(Path.GetFullPath(_folder) + Path.DirectorySeparatorChar) && File.Exists(file);
                 var body = found ? File.ReadAllBytes(file) : Encoding.UTF8.GetBytes("Not found");
                 var contentType = found && Path.GetExtension(file) != ".html" ? "application/octet-stream" : "text/html; charset=utf-8";
                 var header = Encoding.ASCII.GetBytes(

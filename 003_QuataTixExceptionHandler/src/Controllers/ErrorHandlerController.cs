@@ -88,7 +88,7 @@ namespace QuataTix.ExceptionHandler.Controllers
                 return;
             }
 
-            Process.Start(filePath);
+            Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
         }
 
         private void ShowDetailInfoException(bool isShow)
