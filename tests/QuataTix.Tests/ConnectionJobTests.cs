@@ -135,6 +135,21 @@ namespace QuataTix.Tests
         }
 
         [Fact]
+        public async Task SetDefaultValues_WritesTheFactoryValues_ButNotTheUnitsSerialNumber()
+        {
+            await ConnectAsync();
+            // An equalizer cut and the unit's serial number.
+            Assert.True(_drive.SetParameterValue("F1GL", -9m));
+            Assert.True(_drive.SetParameterValue("SNL", 1234m));
+
+            var result = await _drive.SetDefaultParametersValues();
+
+            Assert.Equal(1, result.SettedCount);
+            Assert.Equal(100, _standIn.Values[Index("F1GL")]);
+            Assert.Equal(1234, _standIn.Values[Index("SNL")]);
+        }
+
+        [Fact]
         public async Task Pollers_StatusesFollowTheStatusWordBits_MonitorValuesUpdate()
         {
             await ConnectAsync();
