@@ -8,7 +8,8 @@ namespace QuataTix.Views.Windows
     public partial class LogView : UserControl
     {
         /// <summary>
-        /// Code-behind adds no logic; the XAML declares only an empty FlowDocumentScrollViewer.
+        /// Code-behind adds no logic; the XAML declares the log's name above an empty
+        /// FlowDocumentScrollViewer.
         /// </summary>
         public LogView()
         {
