@@ -1,6 +1,7 @@
 // Stand-in for SciChart (not served): the chart control, plain (presentation only). It draws each
 // visible series as a polyline across its width, scaled to the X axis range (or the data's X extent)
-// and to the series' own Y extent; axes, annotations and modifiers are held but not drawn.
+// and to the series' own Y extent, and draws again when a series' points or an axis' range change;
+// axes, annotations and modifiers are held but not drawn.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -25,12 +26,31 @@ namespace Abt.Controls.SciChart.Visuals
             nameof(RenderableSeries), typeof(ObservableCollection<IRenderableSeries>), typeof(SciChartSurface),
             new PropertyMetadata(null, OnRenderableSeriesChanged));
 
+        /// <summary>
+        /// The X axis; a view declares it in XAML (or sets it from a style) to bind its range.
+        /// </summary>
+        public static readonly DependencyProperty XAxisProperty = DependencyProperty.Register(
+            nameof(XAxis), typeof(IAxis), typeof(SciChartSurface), new PropertyMetadata(null, OnXAxisChanged));
+
+        /// <summary>
+        /// The annotations held; a view declares them in XAML or binds a view model's collection.
+        /// </summary>
+        public static readonly DependencyProperty AnnotationsProperty = DependencyProperty.Register(
+            nameof(Annotations), typeof(AnnotationCollection), typeof(SciChartSurface),
+            new PropertyMetadata(null, OnAnnotationsChanged));
+
         public SciChartSurface()
         {
-            XAxis = new SurfaceXAxis(this);
             ViewportManager = new ViewportManager(this);
-            YAxes.CollectionChanged += (sender, args) => AttachSeries(RenderableSeries);
+            YAxes.CollectionChanged += (sender, args) =>
+            {
+                foreach (var axis in args.NewItems?.OfType<NumericAxis>() ?? Enumerable.Empty<NumericAxis>())
+                    AttachAxis(axis);
+                AttachSeries(RenderableSeries);
+            };
             SetCurrentValue(RenderableSeriesProperty, new ObservableCollection<IRenderableSeries>());
+            SetCurrentValue(XAxisProperty, new NumericAxis());
+            SetCurrentValue(AnnotationsProperty, new AnnotationCollection());
         }
 
         public ObservableCollection<IRenderableSeries> RenderableSeries
@@ -39,9 +59,17 @@ namespace Abt.Controls.SciChart.Visuals
             set => SetValue(RenderableSeriesProperty, value);
         }
 
-        public AnnotationCollection Annotations { get; } = new AnnotationCollection();
+        public AnnotationCollection Annotations
+        {
+            get => (AnnotationCollection)GetValue(AnnotationsProperty);
+            set => SetValue(AnnotationsProperty, value);
+        }
 
-        public IAxis XAxis { get; }
+        public IAxis XAxis
+        {
+            get => (IAxis)GetValue(XAxisProperty);
+            set => SetValue(XAxisProperty, value);
+        }
 
         public AxisCollection YAxes { get; } = new AxisCollection();
 
@@ -136,7 +164,7 @@ namespace Abt.Controls.SciChart.Visuals
                     {
                         line.IsAttached = true;
                         line.SetBinding(DataContextProperty, new System.Windows.Data.Binding(nameof(DataContext)) { Source = this });
-                        line.DataSeriesChanged += InvalidateVisual;
+                        line.DataSeriesChanged += RedrawOnDispatcher;
                     }
 
                     renderable.YAxis ??= YAxes.GetAxisById(line.YAxisId);
@@ -145,6 +173,63 @@ namespace Abt.Controls.SciChart.Visuals
 
             InvalidateVisual();
         }
+
+        private static void OnXAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var surface = (SciChartSurface)d;
+            if (e.OldValue is NumericAxis oldAxis)
+            {
+                oldAxis.Owner = null;
+                oldAxis.VisibleRangeChanged -= surface.InvalidateVisual;
+            }
+
+            if (e.NewValue is NumericAxis newAxis)
+            {
+                newAxis.Owner = surface;
+                surface.AttachAxis(newAxis);
+            }
+
+            surface.InvalidateVisual();
+        }
+
+        /// <summary>
+        /// Gives the axis the surface's DataContext (for its bindings) and a redraw when its
+        /// visible range changes.
+        /// </summary>
+        private void AttachAxis(NumericAxis axis)
+        {
+            axis.SetBinding(DataContextProperty, new System.Windows.Data.Binding(nameof(DataContext)) { Source = this });
+            axis.VisibleRangeChanged += InvalidateVisual;
+        }
+
+        private static void OnAnnotationsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var surface = (SciChartSurface)d;
+            if (e.OldValue is AnnotationCollection oldAnnotations)
+                oldAnnotations.CollectionChanged -= surface.OnAnnotationsCollectionChanged;
+            if (e.NewValue is AnnotationCollection newAnnotations)
+                newAnnotations.CollectionChanged += surface.OnAnnotationsCollectionChanged;
+            surface.AttachAnnotations(e.NewValue as AnnotationCollection);
+        }
+
+        private void OnAnnotationsCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            AttachAnnotations(e.NewItems?.OfType<AnnotationBase>());
+        }
+
+        /// <summary>
+        /// Gives each annotation the surface's DataContext, for its bindings.
+        /// </summary>
+        private void AttachAnnotations(IEnumerable<AnnotationBase> annotations)
+        {
+            foreach (var annotation in annotations ?? Enumerable.Empty<AnnotationBase>())
+                annotation.SetBinding(DataContextProperty, new System.Windows.Data.Binding(nameof(DataContext)) { Source = this });
+        }
+
+        /// <summary>
+        /// Redraws on the surface's thread: a series' points may change on another one.
+        /// </summary>
+        private void RedrawOnDispatcher() => Dispatcher.InvokeAsync(InvalidateVisual);
 
         /// <summary>
         /// The X extent of all series' points, or null when there are none.
@@ -155,16 +240,24 @@ namespace Abt.Controls.SciChart.Visuals
             return xValues.Count == 0 ? null : new DoubleRange(xValues.Min(), xValues.Max());
         }
 
+        /// <summary>
+        /// A copy of the series' points, taken under its lock: it may be appended meanwhile.
+        /// </summary>
         private static IEnumerable<Point> Points(IDataSeries series)
         {
-            switch (series)
+            if (series == null)
+                return Enumerable.Empty<Point>();
+            lock (series.SyncRoot)
             {
-                case IDataSeries<double, double> doubles:
-                    return doubles.XValues.Zip(doubles.YValues, (x, y) => new Point(x, y));
-                case IDataSeries<double, byte> bytes:
-                    return bytes.XValues.Zip(bytes.YValues, (x, y) => new Point(x, y));
-                default:
-                    return Enumerable.Empty<Point>();
+                switch (series)
+                {
+                    case IDataSeries<double, double> doubles:
+                        return doubles.XValues.Zip(doubles.YValues, (x, y) => new Point(x, y)).ToList();
+                    case IDataSeries<double, byte> bytes:
+                        return bytes.XValues.Zip(bytes.YValues, (x, y) => new Point(x, y)).ToList();
+                    default:
+                        return Enumerable.Empty<Point>();
+                }
             }
         }
     }
@@ -182,11 +275,14 @@ namespace Abt.Controls.SciChart.Visuals
         }
 
         /// <summary>
-        /// Sets the X axis range to the X extent of the data, and redraws.
+        /// Sets the X axis range to the X extent of the data, and redraws; without data the range
+        /// is kept.
         /// </summary>
         public void ZoomExtentsX()
         {
-            _surface.XAxis.VisibleRange = _surface.DataXRange();
+            var range = _surface.DataXRange();
+            if (range != null)
+                _surface.XAxis.VisibleRange = range;
             _surface.InvalidateVisual();
         }
     }

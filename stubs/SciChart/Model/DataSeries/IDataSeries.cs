@@ -34,6 +34,17 @@ namespace Abt.Controls.SciChart.Model.DataSeries
         /// </summary>
         ISciChartSurface ParentSurface { get; }
 
+        /// <summary>
+        /// Held while the points change; a reader on another thread holds it while it copies
+        /// them.
+        /// </summary>
+        object SyncRoot { get; }
+
+        /// <summary>
+        /// Raised after points are appended or cleared, on the thread that changed them.
+        /// </summary>
+        event EventHandler DataSeriesChanged;
+
         void Clear();
 
         /// <summary>

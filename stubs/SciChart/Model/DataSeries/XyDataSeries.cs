@@ -36,16 +36,37 @@ namespace Abt.Controls.SciChart.Model.DataSeries
 
         public ISciChartSurface ParentSurface => NoSurface.Instance;
 
+        /// <summary>
+        /// The X values' list, so a deserialized series has it too.
+        /// </summary>
+        public object SyncRoot => _xValues;
+
+        [field: NonSerialized]
+        public event EventHandler DataSeriesChanged;
+
         public void Append(TX x, TY y)
         {
-            _xValues.Add(x);
-            _yValues.Add(y);
+            lock (SyncRoot)
+            {
+                _xValues.Add(x);
+                _yValues.Add(y);
+            }
+
+            DataSeriesChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void Append(IEnumerable<TX> x, IEnumerable<TY> y)
         {
-            foreach (var (xValue, yValue) in x.Zip(y))
-                Append(xValue, yValue);
+            lock (SyncRoot)
+            {
+                foreach (var (xValue, yValue) in x.Zip(y))
+                {
+                    _xValues.Add(xValue);
+                    _yValues.Add(yValue);
+                }
+            }
+
+            DataSeriesChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void Append(TX x, params TY[] y) => Append(x, y[0]);
@@ -54,8 +75,13 @@ namespace Abt.Controls.SciChart.Model.DataSeries
 
         public void Clear()
         {
-            _xValues.Clear();
-            _yValues.Clear();
+            lock (SyncRoot)
+            {
+                _xValues.Clear();
+                _yValues.Clear();
+            }
+
+            DataSeriesChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public int FindIndex(IComparable x, SearchMode searchMode)

@@ -2,6 +2,7 @@
 // settings and draw nothing.
 using System;
 using System.Collections.ObjectModel;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -30,9 +31,31 @@ namespace Abt.Controls.SciChart.Visuals.Annotations
 
     public abstract class AnnotationBase : Control
     {
+        public static readonly DependencyProperty X1Property = DependencyProperty.Register(
+            nameof(X1), typeof(IComparable), typeof(AnnotationBase));
+
+        public static readonly DependencyProperty X2Property = DependencyProperty.Register(
+            nameof(X2), typeof(IComparable), typeof(AnnotationBase));
+
         public string YAxisId { get; set; }
 
-        public IComparable X1 { get; set; }
+        /// <summary>
+        /// Bindable, as the surface that holds the annotation gives it its DataContext.
+        /// </summary>
+        public IComparable X1
+        {
+            get => (IComparable)GetValue(X1Property);
+            set => SetValue(X1Property, value);
+        }
+
+        /// <summary>
+        /// The right edge of an annotation that spans a segment; bindable like X1.
+        /// </summary>
+        public IComparable X2
+        {
+            get => (IComparable)GetValue(X2Property);
+            set => SetValue(X2Property, value);
+        }
 
         public IComparable Y1 { get; set; }
 
@@ -62,6 +85,13 @@ namespace Abt.Controls.SciChart.Visuals.Annotations
     }
 
     public class VerticalLineAnnotation : LineAnnotationBase
+    {
+    }
+
+    /// <summary>
+    /// A box over the chart's segment from X1 to X2.
+    /// </summary>
+    public class BoxAnnotation : AnnotationBase
     {
     }
 

@@ -42,42 +42,23 @@ namespace Abt.Controls.SciChart.Visuals.Axes
     }
 
     /// <summary>
-    /// The X axis of a surface: maps pixels across the surface's width onto its visible range.
+    /// A value axis the views declare, by its id on the Y side (the series on it name that id), or
+    /// as a surface's X axis. Its visible range is bindable; a change of it redraws the surface that
+    /// holds the axis.
     /// </summary>
-    internal sealed class SurfaceXAxis : IAxis
+    public class NumericAxis : FrameworkContentElement, IAxis
     {
-        private readonly FrameworkElement _owner;
-
-        public SurfaceXAxis(FrameworkElement owner)
-        {
-            _owner = owner;
-        }
+        public static readonly DependencyProperty VisibleRangeProperty = DependencyProperty.Register(
+            nameof(VisibleRange), typeof(IRange), typeof(NumericAxis),
+            new PropertyMetadata(null, (d, e) => ((NumericAxis)d).VisibleRangeChanged?.Invoke()));
 
         public string Id { get; set; }
 
-        public IRange VisibleRange { get; set; }
-
-        public Visibility Visibility { get; set; }
-
-        public AxisAlignment AxisAlignment { get; set; }
-
-        public bool DrawMajorGridLines { get; set; }
-
-        public IComparable GetDataValue(double pixelCoordinate)
+        public IRange VisibleRange
         {
-            var range = VisibleRange as DoubleRange ?? new DoubleRange(0, 1);
-            return _owner.ActualWidth > 0 ? range.Min + pixelCoordinate / _owner.ActualWidth * range.Diff : range.Min;
+            get => (IRange)GetValue(VisibleRangeProperty);
+            set => SetValue(VisibleRangeProperty, value);
         }
-    }
-
-    /// <summary>
-    /// A value axis the views declare by its id; the series on it name that id.
-    /// </summary>
-    public class NumericAxis : IAxis
-    {
-        public string Id { get; set; }
-
-        public IRange VisibleRange { get; set; }
 
         public Visibility Visibility { get; set; }
 
@@ -86,8 +67,30 @@ namespace Abt.Controls.SciChart.Visuals.Axes
         public bool DrawMajorGridLines { get; set; } = true;
 
         /// <summary>
-        /// A value axis is not drawn: the lower bound of its range.
+        /// Raised when another visible range is set.
         /// </summary>
-        public IComparable GetDataValue(double pixelCoordinate) => (VisibleRange as DoubleRange)?.Min ?? 0d;
+        internal event Action VisibleRangeChanged;
+
+        /// <summary>
+        /// The surface whose X axis this is; null for a value axis.
+        /// </summary>
+        internal FrameworkElement Owner { get; set; }
+
+        /// <summary>
+        /// As an X axis, maps pixels across the surface's width onto the visible range; a value
+        /// axis is not drawn: the lower bound of its range.
+        /// </summary>
+        public IComparable GetDataValue(double pixelCoordinate)
+        {
+            var range = VisibleRange as DoubleRange ?? new DoubleRange(0, 1);
+            return Owner?.ActualWidth > 0 ? range.Min + pixelCoordinate / Owner.ActualWidth * range.Diff : range.Min;
+        }
+    }
+
+    /// <summary>
+    /// A logarithmic axis: holds its settings like the other axes; the surface draws it linearly.
+    /// </summary>
+    public class LogarithmicAxis : NumericAxis
+    {
     }
 }

@@ -19,13 +19,14 @@ namespace Abt.Controls.SciChart.Visuals.RenderableSeries
 
     /// <summary>
     /// A series drawn as a line through its points. The views bind its data series; the surface
-    /// that holds it gives it the surface's DataContext and redraws when its data series changes.
+    /// that holds it gives it the surface's DataContext and redraws when its data series changes,
+    /// or that series' points do.
     /// </summary>
     public class FastLineRenderableSeries : FrameworkContentElement, IRenderableSeries
     {
         public static readonly DependencyProperty DataSeriesProperty = DependencyProperty.Register(
             nameof(DataSeries), typeof(IDataSeries), typeof(FastLineRenderableSeries),
-            new PropertyMetadata(null, (d, e) => ((FastLineRenderableSeries)d).DataSeriesChanged?.Invoke()));
+            new PropertyMetadata(null, OnDataSeriesChanged));
 
         public IDataSeries DataSeries
         {
@@ -34,7 +35,8 @@ namespace Abt.Controls.SciChart.Visuals.RenderableSeries
         }
 
         /// <summary>
-        /// Raised when another data series is set.
+        /// Raised when another data series is set, or when the points of the set one are appended
+        /// or cleared (then on the thread that changed them).
         /// </summary>
         internal event System.Action DataSeriesChanged;
 
@@ -65,5 +67,17 @@ namespace Abt.Controls.SciChart.Visuals.RenderableSeries
         public ResamplingMode ResamplingMode { get; set; }
 
         public ControlTemplate RolloverMarkerTemplate { get; set; }
+
+        private static void OnDataSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var line = (FastLineRenderableSeries)d;
+            if (e.OldValue is IDataSeries oldSeries)
+                oldSeries.DataSeriesChanged -= line.OnPointsChanged;
+            if (e.NewValue is IDataSeries newSeries)
+                newSeries.DataSeriesChanged += line.OnPointsChanged;
+            line.DataSeriesChanged?.Invoke();
+        }
+
+        private void OnPointsChanged(object sender, System.EventArgs e) => DataSeriesChanged?.Invoke();
     }
 }
