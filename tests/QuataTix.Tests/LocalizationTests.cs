@@ -13,6 +13,9 @@ using Xunit;
 
 namespace QuataTix.Tests
 {
+    // The culture is the whole program's: no other test reads a text while these change it.
+    [CollectionDefinition(nameof(LocalizationTests), DisableParallelization = true)]
+    [Collection(nameof(LocalizationTests))]
     public class LocalizationTests
     {
         // The ways the program names a key: GetLocalizedValue<string>("key"...),

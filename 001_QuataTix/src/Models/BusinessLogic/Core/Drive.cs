@@ -166,6 +166,7 @@ namespace QuataTix.Models.BusinessLogic.Core
             InstructionInterfaceChanged = null;
             Deactivated?.Invoke();
             Deactivated = null;
+            WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.PropertyChanged -= OnLocalizationChanged;
             FinalizeActions();
             Logger.Trace("Deactivated");
         }
