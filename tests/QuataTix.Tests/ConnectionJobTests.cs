@@ -64,6 +64,9 @@ namespace QuataTix.Tests
             _db = new DatabaseContext();
             _db.Start();
             await Until(() => _db.SamplingRates.Local.Count > 0);
+            // Nothing here is saved; the save timer would change the context's entries while a
+            // test reads them.
+            _db.AutoSaveChangesEnabled = false;
             Shift(shift);
             _standIn.OscmodIndex = Index("OSCMOD");
             _standIn.TrgtypIndex = Index("TRGTYP");

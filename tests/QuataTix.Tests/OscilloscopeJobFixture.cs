@@ -34,6 +34,9 @@ namespace QuataTix.Tests
             Db = new DatabaseContext();
             Db.Start();
             WaitFor(() => Db.SamplingRates.Local.Count > 0, 20);
+            // The jobs here save nothing; the save timer would change the context's entries while
+            // a test reads them.
+            Db.AutoSaveChangesEnabled = false;
 
             // The drive holds the shipped values; its status word says powered, enabled by
             // hardware and ready, so the test conditions hold.
