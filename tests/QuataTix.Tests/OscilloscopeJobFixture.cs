@@ -140,7 +140,6 @@ namespace QuataTix.Tests
             Drive.Deactivate();
             IoC.GetInstance = _getInstance;
             StandIn.Dispose();
-            Db.AutoSaveChangesEnabled = false;
             Db.Dispose();
             ShippedDatabase.Delete();
             if (_settingsText == null) File.Delete(_settings);
