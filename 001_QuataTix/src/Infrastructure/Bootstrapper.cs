@@ -121,7 +121,7 @@ namespace QuataTix.Infrastructure
             }
             catch
             {
-                _logger.Trace("Drive deactivation error");
+                _logger?.Trace("Drive deactivation error");
             }
         }
         protected override object GetInstance(Type service, string key)

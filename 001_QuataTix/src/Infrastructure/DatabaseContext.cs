@@ -290,13 +290,15 @@ namespace QuataTix.Infrastructure
         {
             try
             {
-                // Modified entries are reset without restoring their old property values, deleted
-                // ones are re-read from the database, and added ones are dropped.
-                foreach (var entry in ChangeTracker.Entries())
+                // Modified entries get their original property values back, deleted ones are re-read
+                // from the database, and added ones are dropped. The entries are listed first, as
+                // detaching one changes the tracker's own collection.
+                foreach (var entry in ChangeTracker.Entries().ToList())
                 {
                     switch (entry.State)
                     {
                         case EntityState.Modified:
+                            entry.CurrentValues.SetValues(entry.OriginalValues);
                             entry.State = EntityState.Unchanged;
                             break;
                         case EntityState.Deleted:
@@ -338,8 +340,8 @@ namespace QuataTix.Infrastructure
         /// </summary>
         private void OnSaveTimerElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
         {
-            // Runs on a timer thread, not the UI thread.
-            if (AutoSaveChangesEnabled) SaveChanges();
+            // The timer runs on a pool thread; the save runs on the UI thread, which uses the context.
+            if (AutoSaveChangesEnabled) Caliburn.Micro.Execute.OnUIThread(() => SaveChanges());
         }
 
         #endregion
@@ -351,12 +353,13 @@ namespace QuataTix.Infrastructure
             {
                 try
                 {
-                    // Any save failure is swallowed, the pending changes stay tracked, and 0 is
+                    // A save failure is logged, the pending changes stay tracked, and 0 is
                     // returned, so the next tick tries again.
                     return base.SaveChanges();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Error(ex);
                 }
             }
 

@@ -28,16 +28,15 @@ namespace QuataTix.Infrastructure
         /// <summary>
         /// Возвращает начальный SQL-скрипт.
         /// </summary>
-        private static Task<string> GetInitialSqlScriptAsync()
+        private static async Task<string> GetInitialSqlScriptAsync()
         {
             // Reads the script embedded in the application under data/InitDatabase.sql; a missing
             // resource gives a null stream.
             using var resourceStream =
                 Application.GetResourceStream(new System.Uri("pack://application:,,,/data/InitDatabase.sql"))?.Stream;
             using var sr = new StreamReader(resourceStream!);
-            // The reader and stream are disposed when the method returns, possibly before this
-            // read task finishes.
-            return sr.ReadToEndAsync();
+            // Awaited here, so the reader and stream are disposed only once the read has finished.
+            return await sr.ReadToEndAsync();
         }
     }
 }

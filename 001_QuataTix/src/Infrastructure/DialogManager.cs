@@ -141,9 +141,9 @@ namespace QuataTix.Infrastructure
         /// </summary>
         public async Task CloseProgressDialogImmediately()
         {
-            // Blocks the calling thread until the dialog has opened; throws if no progress dialog
-            // was ever shown.
-            var controller = _controllerTask.Result;
+            // Waits, without blocking the calling thread, until the dialog has opened; throws if no
+            // progress dialog was ever shown.
+            var controller = await _controllerTask;
             if (controller != null) await controller.CloseAsync();
         }
     }

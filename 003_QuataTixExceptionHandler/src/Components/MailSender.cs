@@ -12,8 +12,8 @@ namespace QuataTix.ExceptionHandler.Components
         /// </summary>
         public static void SendEmail(string to, string copy, string from, string boby, string subject)
         {
-            var message = new MailMessage(from, to, subject, boby);
-            var mailClient = new SmtpClient
+            using var message = new MailMessage(from, to, subject, boby);
+            using var mailClient = new SmtpClient
             {
                 Host = Settings.ServerSMTP,
                 Port = Settings.PortSMTP,

@@ -22,11 +22,12 @@ namespace QuataTix.ViewModels.Dialogs
         public DriveredPort SelectedDrive { get; set; }
 
         /// <summary>
-        /// SelectedDrive must be set before Connect. The settings built from its device id and
-        /// protocol become the dialog result.
+        /// Without a selected drive the dialog stays open. The settings built from its device id
+        /// and protocol become the dialog result.
         /// </summary>
         public void Connect()
         {
+            if (SelectedDrive == null) return;
             Close(Connector.InitializeSettings(SelectedDrive.DeviceId, SelectedDrive.Protocol));
         }
 

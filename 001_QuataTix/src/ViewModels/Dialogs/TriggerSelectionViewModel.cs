@@ -229,11 +229,12 @@ namespace QuataTix.ViewModels.Dialogs
                     if (Convert.ToDecimal(ScaledTriggerLevel) % Convert.ToDecimal(scale) != 0)
                         errorMessage = string.Format(
                             "Parameter_DataErrorInfoScaleError".GetLocalizedValue<string>(), scale);
+
+                    // Only the level's validation updates HasErrors, so asking about other
+                    // properties leaves it as it is.
+                    HasErrors = !string.IsNullOrEmpty(errorMessage);
                 }
 
-                // Every validation query updates HasErrors, so asking about other properties
-                // clears it.
-                HasErrors = !string.IsNullOrEmpty(errorMessage);
                 return errorMessage;
             }
         }

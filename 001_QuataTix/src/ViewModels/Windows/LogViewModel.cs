@@ -26,6 +26,7 @@ namespace QuataTix.ViewModels.Windows
         private double _lastPosition;
         private readonly FileSystemWatcher _watcher;
         private bool _isLogTooBig;
+        private readonly SemaphoreSlim _readLock = new SemaphoreSlim(1, 1);
         private bool _logFileExists;
         /// <summary>
         /// Compared against stream positions, so the limit is in bytes.
@@ -78,6 +79,8 @@ namespace QuataTix.ViewModels.Windows
                 using var fs = new FileStream(_logPath, FileMode.Open, FileAccess.Read);
                 using var sr = new StreamReader(fs);
                 var doc = new FlowDocument();
+                // The document is built anew from the start of the file, so the limit is too.
+                _isLogTooBig = false;
                 while (!sr.EndOfStream)
                 {
                     // The byte position is checked before each line. Once it passes MaxLogSize, a
@@ -91,8 +94,8 @@ namespace QuataTix.ViewModels.Windows
                         break;
                     }
 
-                    // The flag persists for the lifetime of the view model, so once it is set no
-                    // further lines are read, including from later appends.
+                    // The flag persists until the next activation, so once it is set no further
+                    // lines are read, including from later appends.
                     if (_isLogTooBig)
                     {
                         break;
@@ -250,6 +253,8 @@ namespace QuataTix.ViewModels.Windows
                 return paragraphs;
             }
 
+            // One read at a time, so each resumes where the previous one ended.
+            await _readLock.WaitAsync();
             try
             {
                 using var fs = new FileStream(_logPath, FileMode.Open, FileAccess.Read);
@@ -260,6 +265,8 @@ namespace QuataTix.ViewModels.Windows
 
                 while (!sr.EndOfStream)
                 {
+                    _logLength = sr.BaseStream.Position;
+
                     if (!_isLogTooBig && _logLength > MaxLogSize)
                     {
                         _isLogTooBig = true;
@@ -282,6 +289,10 @@ namespace QuataTix.ViewModels.Windows
             catch (Exception)
             {
                 // nothing
+            }
+            finally
+            {
+                _readLock.Release();
             }
 
             return paragraphs;

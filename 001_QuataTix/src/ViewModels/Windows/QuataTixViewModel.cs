@@ -440,7 +440,7 @@ namespace QuataTix.ViewModels.Windows
         }
 
         public IEnumerable<InstructionType> DisplayedInstructionTypes 
-            => InstructionTypes.Where(i => i.IsControlMode == _currentInstruction.IsControlMode);
+            => InstructionTypes.Where(i => i.IsControlMode == _currentInstruction?.IsControlMode);
 
         public void OpenSettings()
         {
@@ -501,7 +501,7 @@ namespace QuataTix.ViewModels.Windows
             if (!(openFileDialog.ShowDialog() ?? false)) 
                 return;
 
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new OscillogramBinder() };
 
             Task.Run(() =>
             {
@@ -863,6 +863,7 @@ namespace QuataTix.ViewModels.Windows
 
                             ExcelHelper.FillParametersSheet(workbook.Worksheets.Add(sheetName), parameters);
                             workbook.SaveAs(fs);
+                            workbook.Dispose();
                             break;
                     }
                 }

@@ -227,7 +227,7 @@ namespace QuataTix.ViewModels.Workspace
         #endregion Properties
         #region Methods
 
-        public void SaveResponses()
+        public async void SaveResponses()
         {
             var dialog = new SaveFileDialog
             {
@@ -248,20 +248,21 @@ namespace QuataTix.ViewModels.Workspace
                         SaveResponsesAsImage(dialog.FileName);
                         break;
                     case 2:
-                        Oscillogram.SaveResponses(FileType.Matlab, dialog.FileName);
+                        await Oscillogram.SaveResponses(FileType.Matlab, dialog.FileName);
                         break;
                     case 3:
-                        Oscillogram.SaveResponses(FileType.Excel, dialog.FileName);
+                        await Oscillogram.SaveResponses(FileType.Excel, dialog.FileName);
                         break;
                 }
             }
             catch (Exception e)
             {
-                Logger.Debug(e);
+                Logger.Error(e);
+                Infrastructure.MessageBox.ShowError(e.Message);
             }
         }
 
-        public void SaveOscillogram()
+        public async void SaveOscillogram()
         {
             // Falls back to 0 Hz in the file name when the stored rate code matches no known rate.
             var frequency = RecordingFrequencies.FirstOrDefault(f => f.AsyncCode == ((AsyncOscillogramData)Oscillogram.Data).SamplingRate)?.Frequency ?? default;
@@ -282,19 +283,20 @@ namespace QuataTix.ViewModels.Workspace
                         SaveAsImage(dialog.FileName);
                         break;
                     case 2:
-                        Oscillogram.Save(FileType.Binary, dialog.FileName);
+                        await Oscillogram.Save(FileType.Binary, dialog.FileName);
                         break;
                     case 3:
-                        Oscillogram.Save(FileType.Matlab, dialog.FileName);
+                        await Oscillogram.Save(FileType.Matlab, dialog.FileName);
                         break;
                     case 4:
-                        Oscillogram.Save(FileType.Excel, dialog.FileName);
+                        await Oscillogram.Save(FileType.Excel, dialog.FileName);
                         break;
                 }
             }
             catch (Exception e)
             {
-                Logger.Debug(e);
+                Logger.Error(e);
+                Infrastructure.MessageBox.ShowError(e.Message);
             }
         }
 
@@ -681,9 +683,12 @@ namespace QuataTix.ViewModels.Workspace
                 !_drive.OscilloscopeMode.HasFlag(OscilloscopeMode.Async))
                 return;
 
-            foreach (var data in e.Data)
+            lock (this)
             {
-                _buffer.Enqueue(data);
+                foreach (var data in e.Data)
+                {
+                    _buffer.Enqueue(data);
+                }
             }
 
             // Each packet restarts the quiet-period timer, so OnLastDataReceieved runs only after
@@ -715,8 +720,8 @@ namespace QuataTix.ViewModels.Workspace
 
                 _drive.IsDataTransfer = false;
 
-                // If GetValidNonScaledPoints throws, pointsData stays an array of four null rows.
-                // The exception is only logged, and drawing still goes ahead.
+                // If GetValidNonScaledPoints throws, nothing is drawn and the download dialog is
+                // closed.
                 var pointsData = new IncomingData[4][];
                 try
                 {
@@ -725,7 +730,9 @@ namespace QuataTix.ViewModels.Workspace
                 }
                 catch (Exception ex)
                 {
-                    Logger.Debug(ex);
+                    Logger.Error(ex);
+                    _dialogManager.CloseProgressDialogImmediately();
+                    return;
                 }
 
                 // The order matters. Series are rebuilt before drawing, and the trigger position

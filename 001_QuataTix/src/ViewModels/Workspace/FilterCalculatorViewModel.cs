@@ -205,12 +205,12 @@ namespace QuataTix.ViewModels.Workspace
         }
 
         /// <summary>
-        /// Saves the current filter into the selected slot on the drive. It refuses while the
-        /// filter has errors, while the drive is offline, or while the servo is enabled.
+        /// Saves the current filter into the selected slot on the drive. It refuses while there is
+        /// no filter or it has errors, while the drive is offline, or while the servo is enabled.
         /// </summary>
         public void SaveFilter()
         {
-            if (CurrentFilter.HasErrors || !_drive.IsOnline)
+            if (CurrentFilter == null || CurrentFilter.HasErrors || !_drive.IsOnline)
             {
                 MessageBox.ShowError(WPFLocalizeExtension.Extensions.LocExtension.GetLocalizedValue<string>("Box_Error_CanNotSaveFilter"));
                 return;

@@ -505,10 +505,10 @@ namespace QuataTix.ViewModels.Workspace
         private void LimitChirpFrequency()
         {
             // For type 4, the IIP4 maximum is bound to the current IIP3 value; otherwise it goes
-            // back to the drive's IIP3 maximum.
+            // back to the drive's IIP4 maximum.
             InternalInstructionParameter[3].MaxValue = InternalInstructionType.Value == 4
                 ? InternalInstructionParameter[2].Value
-                : _drive.GetParameter($"IIP3V").MaxValue;
+                : _drive.GetParameter($"IIP4V").MaxValue;
             // Raising Value again makes the bound control recheck the value against its new
             // maximum.
             InternalInstructionParameter[3].NotifyOfPropertyChange("Value");

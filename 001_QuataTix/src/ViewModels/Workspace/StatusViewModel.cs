@@ -94,8 +94,9 @@ namespace QuataTix.ViewModels.Workspace
 
         public void UpdateInversion(object sender, KeyEventArgs e)
         {
-            // Only the left Alt key triggers the write, and then the inversion word is sent.
-            if (e.Key == Key.LeftAlt)
+            // Only the left Alt key triggers the write, and then the inversion word is sent. WPF
+            // reports Alt as a system key, under SystemKey.
+            if (e.Key == Key.LeftAlt || e.Key == Key.System && e.SystemKey == Key.LeftAlt)
             {
                 UpdateInversion();
             }

@@ -49,6 +49,7 @@ namespace QuataTix.ViewModels.Workspace
         private int _responseStartPosition;
         private int _responsePointsCount;
         private bool _isResponseAreaOpen;
+        private Thread _responseUpdaterThread;
 
         protected bool _useLogarithmicAxis;
 
@@ -246,13 +247,14 @@ namespace QuataTix.ViewModels.Workspace
                     }
 
                     // A new poller thread is started each time the area opens; the previous one
-                    // exits on its next check once the area closes.
+                    // exits on its next check, since it is no longer the current poller.
                     var thread = new Thread(this.UpdateResponseArea)
                     {
                         IsBackground = true,
                         Name = "SyncResponseUpdaterThread",
                         Priority = ThreadPriority.BelowNormal
                     };
+                    _responseUpdaterThread = thread;
                     thread.Start();
                 }
                 else
@@ -380,7 +382,7 @@ namespace QuataTix.ViewModels.Workspace
         /// </summary>
         private void UpdateResponseArea()
         {
-            while (this.IsResponseAreaOpen)
+            while (this.IsResponseAreaOpen && Thread.CurrentThread == _responseUpdaterThread)
             {
                 if (this._needUpdateResponse)
                 {
@@ -398,7 +400,7 @@ namespace QuataTix.ViewModels.Workspace
             }
         }
 
-        public void SaveOscillogram()
+        public async void SaveOscillogram()
         {
             var monitoredFrequency = this.MonitoredFrequencies
                 .FirstOrDefault(f => f.SyncCode == ((SyncOscillogramData)this.Oscillogram.Data).MonitoredFrequency)
@@ -423,19 +425,20 @@ namespace QuataTix.ViewModels.Workspace
                             this.SaveAsImage(saveDialog.FileName);
                             break;
                         case 2:
-                            this.Oscillogram.Save(FileType.Binary, saveDialog.FileName);
+                            await this.Oscillogram.Save(FileType.Binary, saveDialog.FileName);
                             break;
                         case 3:
-                            this.Oscillogram.Save(FileType.Matlab, saveDialog.FileName);
+                            await this.Oscillogram.Save(FileType.Matlab, saveDialog.FileName);
                             break;
                         case 4:
-                            this.Oscillogram.Save(FileType.Excel, saveDialog.FileName);
+                            await this.Oscillogram.Save(FileType.Excel, saveDialog.FileName);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
-                    Logger.Debug(ex);
+                    Logger.Error(ex);
+                    MessageBox.ShowError(ex.Message);
                 }
             }
         }
@@ -464,7 +467,7 @@ namespace QuataTix.ViewModels.Workspace
             };
         }
 
-        public void SaveResponses()
+        public async void SaveResponses()
         {
             var saveDialog = new SaveFileDialog()
             {
@@ -487,16 +490,17 @@ namespace QuataTix.ViewModels.Workspace
                         case 2:
                             // Only the MATLAB export is limited to the current response window;
                             // the Excel export gets no window.
-                            this.Oscillogram.SaveResponses(FileType.Matlab, saveDialog.FileName, this._responseStartPosition, this._responsePointsCount);
+                            await this.Oscillogram.SaveResponses(FileType.Matlab, saveDialog.FileName, this._responseStartPosition, this._responsePointsCount);
                             break;
                         case 3:
-                            this.Oscillogram.SaveResponses(FileType.Excel, saveDialog.FileName);
+                            await this.Oscillogram.SaveResponses(FileType.Excel, saveDialog.FileName);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
-                    Logger.Debug(ex);
+                    Logger.Error(ex);
+                    MessageBox.ShowError(ex.Message);
                 }
             }
         }
@@ -703,14 +707,14 @@ namespace QuataTix.ViewModels.Workspace
 
             this.FillChannelValues(ref y1, 0, in data);
             this.FillChannelValues(ref y2, 1, in data);
-            // A packet whose first sample is at time zero after data already exists is dropped as
-            // a restart of an earlier capture.
-            if (Math.Abs(x[0]) < 1E-6 && this.Oscillogram.ChannelsData[0].Count > 0)
+            if (x.Length == 0)
             {
                 return;
             }
 
-            if (x.Length == 0)
+            // A packet whose first sample is at time zero after data already exists is dropped as
+            // a restart of an earlier capture.
+            if (Math.Abs(x[0]) < 1E-6 && this.Oscillogram.ChannelsData[0].Count > 0)
             {
                 return;
             }

@@ -71,6 +71,7 @@ namespace QuataTix.Views.Behaviors
                     {
                         // recursively drill down the tree
                         foundChild = FindChild(child, predicate, childType);
+                        if (foundChild != null) break;
                     }
                     else if (predicate != null)
                     {

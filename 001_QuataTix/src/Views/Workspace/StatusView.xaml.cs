@@ -85,7 +85,7 @@ namespace QuataTix.Views.Workspace
             var cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
             if (cell == null)
             {
-                StatusDataGrid.ScrollIntoView(rowContainer, StatusDataGrid.Columns[column]);
+                StatusDataGrid.ScrollIntoView(rowContainer.Item, StatusDataGrid.Columns[column]);
                 cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
             }
 

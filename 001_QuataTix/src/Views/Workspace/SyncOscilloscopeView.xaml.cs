@@ -77,6 +77,10 @@ namespace QuataTix.Views.Workspace
 
         private void OnDataContextChanged(object? sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is SyncOscillogramReaderViewModel old)
+            {
+                old.OscillogramReceieved -= OnOscillogramReceieved;
+            }
             if (DataContext is SyncOscillogramReaderViewModel vm)
             {
                 vm.OscillogramReceieved += OnOscillogramReceieved;
@@ -134,9 +138,9 @@ namespace QuataTix.Views.Workspace
             // Takes the first sample less than one step to the left of the click, i.e. the first x
             // greater than mousePosition - step. For example, with step 0.5 and a click at 2.3,
             // this picks the first x above 1.8, which is 2.0. This is null only when the series is
-            // not XyDataSeries<double, double>. If no sample matches, FirstOrDefault yields 0.0.
+            // not XyDataSeries<double, double>, or when no sample matches.
             double? xVal = (Oscillo.RenderableSeries[0].DataSeries as XyDataSeries<double, double>)?.XValues
-                .FirstOrDefault(x => mousePosition - x < step);
+                .Select(x => (double?)x).FirstOrDefault(x => mousePosition - x < step);
             if (!xVal.HasValue)
             {
                 return;

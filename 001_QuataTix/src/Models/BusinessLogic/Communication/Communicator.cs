@@ -321,6 +321,7 @@ namespace QuataTix.Models.BusinessLogic.Communication
 	            _port.Close();
                 // Отписываемся от таймера проверки статуса подключения
                 _connectionTimer.Elapsed -= CheckConnection;
+                _connectionTimer.Dispose();
 	            _splitter.MessageAccumulated -= MessageReceived;
                 Logger.Info("Connection closed: " + portName);
             }

@@ -40,12 +40,12 @@ namespace QuataTix.Models.BusinessLogic.Core
             return Task.Run(() =>
             {
                 Logger.Trace("Starting the configuration setup: " + config.DriveType.GetInvariantName() + " - " + config.Motor.GetInvariantName());
-                UpdateDriveType(drive, config.DriveType);
-                UpdateMotor(drive, config.Motor);
                 try
                 {
                     // Any exception here is caught below and only reported to the user and the
                     // log, so the returned task completes normally even when the update fails.
+                    UpdateDriveType(drive, config.DriveType);
+                    UpdateMotor(drive, config.Motor);
                     CalculateParameters(drive, db, FullUpdateCalculatedParameters);
                     if(!silentMode)
                         dialogManager.CloseProgressDialog(
@@ -85,42 +85,45 @@ namespace QuataTix.Models.BusinessLogic.Core
         }
 
         /// <summary>
-        /// Monitoring stays suspended for the whole write-back. An exception thrown before the end
-        /// leaves it suspended, because there is no finally block.
+        /// Monitoring stays suspended for the whole write-back, and resumes even when it fails.
         /// </summary>
         public static void FullUpdateCalculatedParameters(IDrive drive, List<ParameterBase> calculatedParameters)
         {
             drive.SuspendMonitoring();
-
-            Logger.Trace("Set parameters limitations for: " + drive.DriveType.GetInvariantName() + " - " + drive.Motor.GetInvariantName());
-            foreach (var calculated in calculatedParameters)
+            try
             {
-                // First throws if a calculated parameter has no matching Id on the drive.
-                var parameter = drive.Parameters.First(p => p.Id == calculated.Id);
-                parameter.MinValue = calculated.GetRoundedDecimal(calculated.MinValue);
-                parameter.MaxValue = calculated.GetRoundedDecimal(calculated.MaxValue);
+                Logger.Trace("Set parameters limitations for: " + drive.DriveType.GetInvariantName() + " - " + drive.Motor.GetInvariantName());
+                foreach (var calculated in calculatedParameters)
+                {
+                    // First throws if a calculated parameter has no matching Id on the drive.
+                    var parameter = drive.Parameters.First(p => p.Id == calculated.Id);
+                    parameter.MinValue = calculated.GetRoundedDecimal(calculated.MinValue);
+                    parameter.MaxValue = calculated.GetRoundedDecimal(calculated.MaxValue);
+                }
+
+                Logger.Trace("Preparation to set calculated parameters values");
+                // Limits are set before the values, so each value is written within the new range. The
+                // device values are then read back, so that the comparison below can log where the
+                // converter's own result differs from ours.
+                drive.CalculateConfigurableParameters();
+                drive.SyncParameters(Direction.FromDevice);
+
+                Logger.Trace("Setting calculated parameters values for: " + drive.DriveType.GetInvariantName() + " - " + drive.Motor.GetInvariantName());
+                foreach (var calculated in calculatedParameters)
+                {
+                    var parameter = drive.Parameters.First(p => p.Id == calculated.Id);
+                    if (parameter.Value != calculated.GetRoundedValue()) Logger.Warn("Calculated value of the parameter {0} to be {1} {2}, but the calculated value by the converter is {3} {2}", 
+                            parameter.IndexBS, calculated.GetRoundedValue().ToInvariantString(), parameter.Unit.NameEng, parameter.Value.ToInvariantString());
+                    // The computed value always wins and is pushed to the device, even when it differs
+                    // from what the converter reported.
+                    parameter.Value = calculated.GetRoundedValue();
+                    drive.SyncParameter(parameter, Direction.ToDevice);
+                }
             }
-
-            Logger.Trace("Preparation to set calculated parameters values");
-            // Limits are set before the values, so each value is written within the new range. The
-            // device values are then read back, so that the comparison below can log where the
-            // converter's own result differs from ours.
-            drive.CalculateConfigurableParameters();
-            drive.SyncParameters(Direction.FromDevice);
-
-            Logger.Trace("Setting calculated parameters values for: " + drive.DriveType.GetInvariantName() + " - " + drive.Motor.GetInvariantName());
-            foreach (var calculated in calculatedParameters)
+            finally
             {
-                var parameter = drive.Parameters.First(p => p.Id == calculated.Id);
-                if (parameter.Value != calculated.GetRoundedValue()) Logger.Warn("Calculated value of the parameter {0} to be {1} {2}, but the calculated value by the converter is {3} {2}", 
-                        parameter.IndexBS, calculated.GetRoundedValue().ToInvariantString(), parameter.Unit.NameEng, parameter.Value.ToInvariantString());
-                // The computed value always wins and is pushed to the device, even when it differs
-                // from what the converter reported.
-                parameter.Value = calculated.GetRoundedValue();
-                drive.SyncParameter(parameter, Direction.ToDevice);
+                drive.ResumeMonitoring();
             }
-
-            drive.ResumeMonitoring();
         }
 
         /// <summary>

@@ -162,7 +162,7 @@ namespace QuataTix.Models.BusinessLogic.Core
                 }
 
                 var buffer = new byte[serialPort.BytesToRead];
-                serialPort.Read(buffer, 0, serialPort.BytesToRead);
+                serialPort.Read(buffer, 0, buffer.Length);
                 var echo = MessageSerializer.Deserialize(protocol, buffer);
                 serialPort.Close();
                 // The echo must deserialize, be valid, and match the request before the protocol
@@ -205,7 +205,7 @@ namespace QuataTix.Models.BusinessLogic.Core
                 // The whole buffer after the wait is taken as one reply. Bytes that arrive later
                 // are left in the buffer.
                 var buffer = new byte[serialPort.BytesToRead];
-                serialPort.Read(buffer, 0, serialPort.BytesToRead);
+                serialPort.Read(buffer, 0, buffer.Length);
                 var echo = MessageSerializer.Deserialize(protocol, buffer);
                 if (echo is ReadVariableEcho readVariableEcho && readVariableEcho.IsValid && ResponseVerifier.Verify(command, readVariableEcho))
                     dtValue = BitConverter.ToUInt16(readVariableEcho.Value, 0);
@@ -215,7 +215,7 @@ namespace QuataTix.Models.BusinessLogic.Core
                 serialPort.Write(message, 0, message.Length);
                 Thread.Sleep(Timeout);
                 buffer = new byte[serialPort.BytesToRead];
-                serialPort.Read(buffer, 0, serialPort.BytesToRead);
+                serialPort.Read(buffer, 0, buffer.Length);
                 echo = MessageSerializer.Deserialize(protocol, buffer);
                 if (echo is ReadVariableEcho readVariableEcho1 && readVariableEcho1.IsValid && ResponseVerifier.Verify(command, readVariableEcho1))
                     mtValue = BitConverter.ToUInt16(readVariableEcho1.Value, 0);

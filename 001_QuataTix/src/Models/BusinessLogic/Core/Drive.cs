@@ -498,8 +498,9 @@ namespace QuataTix.Models.BusinessLogic.Core
                 {
                     parameter.SetValueBinary(_device.GetParameterValue(parameter.IndexSW));
                 }
-                catch
+                catch (Exception e)
                 {
+                    Logger.Warn($"Could not read the value of parameter {parameter.IndexBS} ({parameter.Abbreviation} - 0x{parameter.IndexSW:X2}): {e.Message}");
                     return false;
                 }
             }
@@ -561,7 +562,7 @@ namespace QuataTix.Models.BusinessLogic.Core
             {
                 DownloadVerionParameters();
                 // Treated as factory-new only when HVER, FVER and SVER all read 0.
-                if (IsEmptyEEPROM()) InitEmptyEEPROM();
+                if (IsEmptyEEPROM()) await InitEmptyEEPROM();
             }
             // Handlers are attached after the EEPROM initialisation, so its reset cannot trigger
             // the timeout or data handlers.
@@ -578,10 +579,10 @@ namespace QuataTix.Models.BusinessLogic.Core
         }
 
         /// <summary>
-        /// Async void: the caller does not wait for this, so the one-second delay after Reset does
-        /// not hold back the sync that follows.
+        /// The caller waits for this, so the sync that follows starts only after the one-second
+        /// delay after Reset.
         /// </summary>
-        private async void InitEmptyEEPROM()
+        private async Task InitEmptyEEPROM()
         {
             Logger.Warn("Factory New EEPROM detected");
             Logger.Info("Start initialization of EEPROM");

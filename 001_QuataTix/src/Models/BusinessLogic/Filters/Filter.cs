@@ -76,8 +76,16 @@ namespace QuataTix.Models.BusinessLogic.Filters
         public bool HasErrors => _error != string.Empty;
 
         /// <summary>
-        /// A value inside its range and step triggers Recalculate. A rejected value keeps the
-        /// previous coefficients and plots.
+        /// The ranges and steps the indexer checks, met by all three values at once.
+        /// </summary>
+        private bool AreValuesValid =>
+            Frequency >= 1 && Frequency <= 2000 && Frequency % 1 == 0 &&
+            GainFactor >= -60 && GainFactor <= 60 && GainFactor % 0.01m == 0 &&
+            QualityFactor >= 0 && QualityFactor <= 100 && QualityFactor % 0.01m == 0;
+
+        /// <summary>
+        /// A value inside its range and step triggers Recalculate while the other two are valid as
+        /// well. A rejected value keeps the previous coefficients and plots.
         /// </summary>
         public string this[string columnName]
         {
@@ -92,7 +100,7 @@ namespace QuataTix.Models.BusinessLogic.Filters
                             _error = string.Format(LocExtension.GetLocalizedValue<string>("Parameter_DataErrorInfoMinMaxValue"), 1, 2000);
                         else if (Frequency % 1 != 0)
                             _error = string.Format(LocExtension.GetLocalizedValue<string>("Parameter_DataErrorInfoScaleError"), 1);
-                        else
+                        else if (AreValuesValid)
                             Recalculate();
                         break;
                     case nameof(GainFactor):
@@ -101,7 +109,7 @@ namespace QuataTix.Models.BusinessLogic.Filters
                             _error = string.Format(LocExtension.GetLocalizedValue<string>("Parameter_DataErrorInfoMinMaxValue"), -60, 60);
                         else if (GainFactor % 0.01m != 0)
                             _error = string.Format(LocExtension.GetLocalizedValue<string>("Parameter_DataErrorInfoScaleError"), (0.01m).ToInvariantString());
-                        else
+                        else if (AreValuesValid)
                             Recalculate();
                         break;
                     case nameof(QualityFactor):
@@ -110,7 +118,7 @@ namespace QuataTix.Models.BusinessLogic.Filters
                             _error = string.Format(LocExtension.GetLocalizedValue<string>("Parameter_DataErrorInfoMinMaxValue"), 0, 100);
                         else if (QualityFactor % 0.01m != 0)
                             _error = string.Format(LocExtension.GetLocalizedValue<string>("Parameter_DataErrorInfoScaleError"), (0.01m).ToInvariantString());
-                        else
+                        else if (AreValuesValid)
                             Recalculate();
                         break;
                     default:

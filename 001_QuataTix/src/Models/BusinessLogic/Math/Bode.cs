@@ -124,8 +124,8 @@ namespace QuataTix.Models.BusinessLogic.Math
 
             var phase1 = result1.GetPhase();
 
-            // Without chirp, phase is limited to the first 1024 bins, which assumes a 2048-sample
-            // record.
+            // Without chirp, both phases are limited to the first 1024 bins, the half spectrum of
+            // a 2048-sample record.
             var chirpCrozzIndex = 1024;
 
             if (isChirp)
@@ -133,9 +133,9 @@ namespace QuataTix.Models.BusinessLogic.Math
                 // For a chirp, keep only bins up to where the input phase first jumps down,
                 // doubled and capped at 1024.
                 chirpCrozzIndex = GetChirpMaxFrequencyIndex(phase1);
-                phase1 = phase1.Take(chirpCrozzIndex).ToArray();
             }
 
+            phase1 = phase1.Take(chirpCrozzIndex).ToArray();
             var phase2 = result2.GetPhase().Take(chirpCrozzIndex).ToArray();
 
             var phase = SubtractPhases(phase1, phase2);

@@ -236,14 +236,14 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
             freqResp.Cell(1, 1).Value = "Frequency, Hz";
             freqResp.Cell(1, 2).Value = "AFR";
             freqResp.Cell(1, 3).Value = "PFR";
-            // Writes exactly 1024 rows, starting at row 2 after the header. BodeMagnitude and
-            // BodePhase must each hold at least 1024 points, so this does not cover a
-            // chirp-truncated response or a same-channel pair with no phase.
-            for (int i = 2; i < 1024 + 2; i++)
+            // Writes up to 1024 rows, starting at row 2 after the header: fewer for a
+            // chirp-truncated response, and no phase for a same-channel pair, which has none.
+            for (int i = 2; i < System.Math.Min(1024, BodeMagnitude.Count) + 2; i++)
             {
                 freqResp.Cell(i, 1).Value = BodeMagnitude.XValues[i - 2].ToInvariantString();
                 freqResp.Cell(i, 2).Value = BodeMagnitude.YValues[i - 2].ToInvariantString();
-                freqResp.Cell(i, 3).Value = BodePhase.YValues[i - 2].ToInvariantString();
+                if (i - 2 < BodePhase.Count)
+                    freqResp.Cell(i, 3).Value = BodePhase.YValues[i - 2].ToInvariantString();
             }
             
             doc.SaveAs(fileName);

@@ -52,11 +52,11 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                 return incomingData;
             }
 
-            // A first sample with a nonzero tick gets its data bytes rewritten from the tick
-            // itself; the shift by 5 keeps only the low bits of the tick.
+            // A first sample with a nonzero tick is moved to tick 0; its header keeps the channel
+            // bits above the tick's five high bits.
             if (incomingData[0].AsyncTick != 0)
             {
-                incomingData[0].Data[0] = (byte) (incomingData[0].AsyncTick << 5);
+                incomingData[0].Data[0] = (byte) ((incomingData[0].AsyncChannel + 1) << 5);
                 incomingData[0].Data[1] = 0x00;
             }
 

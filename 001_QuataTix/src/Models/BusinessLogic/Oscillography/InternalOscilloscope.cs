@@ -78,6 +78,8 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
             if (!await Trigger.Self.Fire())
             {
                 Logger.Error("Failed to fire the trigger");
+                // Monitoring was started for this recording, so it stops with the failed fire.
+                Stop();
                 throw new OscilloscopeException("Cannot fire trigger");
             }
         }
@@ -146,7 +148,7 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                 // Осциллограмма близка по готовности осталась меньше, чем время таймера таймаута
                 if (_drive.IsDataTransfer)
                 {
-                    while (!IsOscillogramReady())
+                    while (!IsOscillogramReady() && _drive.IsDataTransfer)
                     {
                         await Task.Delay(50);
                     }
@@ -179,13 +181,14 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                 await Task.Delay(50);
             }
 
-            // Cancellation takes precedence over timeout when both hold.
-            if (token.IsCancellationRequested || watch.Elapsed >= timeout)
+            // Cancellation takes precedence over timeout when both hold; data that is ready by the
+            // timeout is taken.
+            if (token.IsCancellationRequested || watch.Elapsed >= timeout && !IsOscillogramReady())
             {
                 // Осциллограмма близка по готовности осталась меньше, чем время таймера таймаута
                 if (_drive.IsDataTransfer)
                 {
-                    while (!IsOscillogramReady())
+                    while (!IsOscillogramReady() && _drive.IsDataTransfer)
                     {
                         await Task.Delay(50);
                     }
@@ -435,9 +438,12 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                 return;
             }
 
-            foreach (IncomingData data in e.Data)
+            lock (this)
             {
-                _buffer.Enqueue(data);
+                foreach (IncomingData data in e.Data)
+                {
+                    _buffer.Enqueue(data);
+                }
             }
 
             // Stop then Start restarts the quiet-period countdown.
@@ -471,8 +477,8 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                 _drive.IsDataTransfer = false;
 
                 var validData = new IncomingData[4][];
-                // If parsing throws, validData stays an array of nulls, and GetPoints then throws
-                // on this timer thread.
+                // If parsing throws, no oscillogram is published, and the callers' wait ends
+                // without one.
                 try
                 {
                     validData = DataAnalyzer.GetValidNonScaledPoints(_buffer.ToArray());
@@ -480,7 +486,8 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                 }
                 catch (Exception ex)
                 {
-                    Logger.Debug(ex);
+                    Logger.Error(ex);
+                    return;
                 }
 
                 // The actual trigger position is read from the device before the result is

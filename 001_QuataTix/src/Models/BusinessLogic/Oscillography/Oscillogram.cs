@@ -119,13 +119,12 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
         protected abstract void UpdateResponses();
 
         /// <summary>
-        /// Runs on a background task and returns at once. The task is not returned, so exceptions
-        /// thrown inside it never reach the caller. This includes the one for Binary, which only
-        /// Save accepts.
+        /// Runs on a background task and returns it at once, so a caller that awaits it gets any
+        /// exception thrown inside it. This includes the one for Binary, which only Save accepts.
         /// </summary>
-        public void SaveResponses(FileType type, string fileName, params int[] position)
+        public Task SaveResponses(FileType type, string fileName, params int[] position)
         {
-            Task.Factory.StartNew(() =>
+            return Task.Factory.StartNew(() =>
             {
                 switch(type)
                 {
@@ -145,9 +144,9 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
 
         protected abstract void SaveResponsesMatlab(string fileName, params int[] position);
 
-        public void Save(FileType type, string fileName)
+        public Task Save(FileType type, string fileName)
         {
-            Task.Factory.StartNew(() =>
+            return Task.Factory.StartNew(() =>
             {
                 switch(type)
                 {

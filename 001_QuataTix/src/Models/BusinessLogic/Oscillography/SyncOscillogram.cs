@@ -43,8 +43,8 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
         {
             FillChannelsData(data);
 
-            // Null when no sampling rate matches the saved sync code; SaveExcel then fails when it
-            // builds the sheet name.
+            // Null when no sampling rate matches the saved sync code; SaveExcel then names 0 Hz in
+            // the sheet name.
             SelectedMonitoredFrequency = sampleRates.FirstOrDefault(sr => sr.SyncCode == data.MonitoredFrequency);
 
             SignalNames = new ObservableCollection<string>(data.SeriesNames);
@@ -295,7 +295,7 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
         {
             var workbook = new XLWorkbook();
 
-            string sheetName = $"{ChannelsData[0].SeriesName}-{ChannelsData[1].SeriesName}-{SelectedMonitoredFrequency.Frequency}Hz";
+            string sheetName = $"{ChannelsData[0].SeriesName}-{ChannelsData[1].SeriesName}-{SelectedMonitoredFrequency?.Frequency ?? 0}Hz";
 
             if (sheetName.Length > 30)
                 sheetName = sheetName.Substring(0, 30);

@@ -34,7 +34,7 @@ namespace QuataTix.ViewModels.Workspace.Settings
 
         /// <summary>
         /// Built anew on each read from Groups, so it reflects the current selection; it only
-        /// refreshes in the view when SelectedGroup raises its change notice.
+        /// refreshes in the view when SelectedGroup or Load raises its change notice.
         /// </summary>
         public ObservableCollection<ParameterGroup> ChildGroups => 
                 new ObservableCollection<ParameterGroup>(Groups.Where(g => !g.Equals(SelectedGroup)));
@@ -59,6 +59,7 @@ namespace QuataTix.ViewModels.Workspace.Settings
             // Replacing the whole collection rather than editing it lets Set raise one change
             // notice for the new list.
             Groups = _db.ParameterGroups.Local.ToObservableCollection();
+            NotifyOfPropertyChange(() => ChildGroups);
         }
     }
 }

@@ -87,13 +87,13 @@ namespace QuataTix.Models.BusinessLogic.Oscillography.Triggers
         /// </summary>
         public string GetName(IEnumerable<LogicOscilloscopeSignal> logicOscilloscopeSignals)
         {
-            // These three lines read TriggerSource.Source for every type, including 0, 3 and 4, so
-            // a null Source throws before the switch.
-            var analog = TriggerLevel * TriggerSource.Source.Scale;
+            // These three lines read TriggerSource.Source for every type; types 0, 3 and 4 do not
+            // use them, so a null Source is let through to their fixed texts.
+            var analog = TriggerLevel * TriggerSource.Source?.Scale;
             // For logic sources TriggerLevel holds a bit number, matched against BitNumber of the
             // same IndexSW.
-            var logic = logicOscilloscopeSignals.FirstOrDefault(ls => ls.IndexSW == TriggerSource.Source.IndexSW && ls.BitNumber == TriggerLevel);
-            var units = TriggerSource.Source.Unit.Name;
+            var logic = logicOscilloscopeSignals.FirstOrDefault(ls => ls.IndexSW == TriggerSource.Source?.IndexSW && ls.BitNumber == TriggerLevel);
+            var units = TriggerSource.Source?.Unit.Name;
 
             switch (TriggerType)
             {
