@@ -63,6 +63,8 @@ namespace QuataTix.Tests
             var amp = Bode.GetBodeAmplitude(input, output, phase.Length);
 
             Assert.Equal(1024, phase.Length);
+            // Without the chirp's cut, the phase takes the same 1024 bins.
+            Assert.Equal(phase, Bode.GetBodePhase(input, output, false));
             Assert.Equal(300 / (SampleTime * N), freq[300], 9);
             Assert.Equal(-10 * Math.Log10(2), amp[300], 6);
             Assert.Equal(-45, phase[300], 6);
@@ -118,6 +120,10 @@ namespace QuataTix.Tests
             var parameters = filter.FilterParameters;
             filter.Frequency = 2001;
             Assert.NotEmpty(filter[nameof(Filter.Frequency)]);
+            Assert.Same(parameters, filter.FilterParameters);
+            // So does a valid gain while the frequency is still refused.
+            filter.GainFactor = 3;
+            Assert.Empty(filter[nameof(Filter.GainFactor)]);
             Assert.Same(parameters, filter.FilterParameters);
 
             // W0²/(s² + W0·s/g + W0²): 0 dB far below, g (6 dB) and -90° at 500 Hz (the nearest

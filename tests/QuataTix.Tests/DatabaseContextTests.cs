@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
+using NLog;
+using NLog.Targets;
 using QuataTix.Infrastructure;
 using QuataTix.Models.POCO;
+using QuataTix.ViewModels.Workspace.Settings;
 using Xunit;
 
 namespace QuataTix.Tests
@@ -136,6 +141,43 @@ namespace QuataTix.Tests
             finally
             {
                 Stop(reread);
+            }
+        }
+
+        [Fact]
+        public async Task FailedSaveIsLogged_UndoPutsEditedValuesBackAndDropsAddedRows_TheSettingsPageReloads()
+        {
+            var db = await StartAsync();
+            var log = new MemoryTarget { Layout = "${level} ${logger}" };
+            LogManager.Setup().LoadConfiguration(c => c.ForLogger().WriteTo(log));
+            try
+            {
+                var groups = new ParameterGroupManagementViewModel(db);
+                var notices = new List<string>();
+                groups.PropertyChanged += (sender, e) => notices.Add(e.PropertyName);
+
+                var iset = db.Parameters.Local.Single(p => p.Abbreviation == "ISET");
+                var value = iset.Value;
+                iset.Value = 12.34m;
+                db.SetModifiedStateForParameterEntry(iset);
+                db.Descriptions.Add(new Description { NameEng = "Added" });
+                // A unit with the id of a saved one breaks the table's key, so the save fails.
+                var unit = db.Units.Local.First();
+                db.Entry(unit).State = EntityState.Detached;
+                db.Units.Add(new Unit { Id = unit.Id, NameEng = "Twin" });
+
+                Assert.Equal(0, db.SaveChanges());
+                Assert.Contains("Error Database", log.Logs);
+
+                db.UndoChanges();
+                Assert.Equal(value, iset.Value);
+                Assert.False(db.ChangeTracker.HasChanges());
+                Assert.Contains(nameof(ParameterGroupManagementViewModel.ChildGroups), notices);
+            }
+            finally
+            {
+                LogManager.Configuration = null;
+                Stop(db);
             }
         }
     }

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
+using ClosedXML.Excel;
 using QuataTix.Models.BusinessLogic.Core;
 using QuataTix.Models.BusinessLogic.Oscillography;
 using QuataTix.Models.BusinessLogic.Oscillography.Triggers;
@@ -15,6 +18,8 @@ namespace QuataTix.Tests
 {
     public class OscillogramRuleTests
     {
+        private static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), "QuataTix" + Guid.NewGuid().ToString("N") + extension);
+
         private static IncomingData Frame(int tick, int channel, int value) =>
             new IncomingData(tick, channel, BitConverter.GetBytes((ushort)value));
 
@@ -22,13 +27,14 @@ namespace QuataTix.Tests
         public void DataAnalyzer_MakesEachRecordedChannel2048SamplesInTickOrder()
         {
             // The recorder's frames, channels interleaved: channel 0 complete but for tick 3, whose
-            // frame comes with a corrupt tick 900, and one frame past the window; channel 1 stops
-            // after tick 999; channel 2 lost ticks 10..19; channel 3 sent nothing.
+            // frame comes with a corrupt tick 900, and one frame past the window; channel 1 starts
+            // at tick 3, which is moved to tick 0, and stops after tick 999; channel 2 lost ticks
+            // 10..19; channel 3 sent nothing.
             var frames = new List<IncomingData>();
             for (var tick = 0; tick < 2048; tick++)
             {
                 frames.Add(Frame(tick == 3 ? 900 : tick, 0, tick));
-                if (tick < 1000)
+                if (tick >= 3 && tick < 1000)
                     frames.Add(Frame(tick, 1, 5000 + tick));
                 if (tick < 10 || tick >= 20)
                     frames.Add(Frame(tick, 2, 2 * tick));
@@ -38,7 +44,7 @@ namespace QuataTix.Tests
             var channels = DataAnalyzer.GetValidNonScaledPoints(frames.ToArray());
 
             // A gap repeats the value before it; the samples after the last one are zero.
-            var expected = new Func<int, int>[] { i => i == 3 ? 2 : i, i => i < 1000 ? 5000 + i : 0, i => i >= 10 && i < 20 ? 18 : 2 * i };
+            var expected = new Func<int, int>[] { i => i == 3 ? 2 : i, i => i < 1000 ? 5000 + Math.Max(i, 3) : 0, i => i >= 10 && i < 20 ? 18 : 2 * i };
             for (var channel = 0; channel < 3; channel++)
             {
                 Assert.Equal(2048, channels[channel].Length);
@@ -53,7 +59,7 @@ namespace QuataTix.Tests
         }
 
         [Fact]
-        public void AsyncOscillogram_BuildsChannelsBitSeriesAndTheResponseBetweenTwoChannels()
+        public async Task AsyncOscillogram_BuildsChannelsBitSeriesAndTheResponseBetweenTwoChannels()
         {
             // 2048 samples at 10 kHz: channel 0 is 2·cos at bin 64 (312.5 Hz), channel 1 the same
             // tone halved and 60° late, channel 2 a logic word counting 0..7.
@@ -96,10 +102,26 @@ namespace QuataTix.Tests
             Assert.Equal(312.5, oscillogram.BodeMagnitude.XValues[64], 9);
             Assert.Equal(20 * Math.Log10(0.5), oscillogram.BodeMagnitude.YValues[64], 6);
             Assert.Equal(-60, oscillogram.BodePhase.YValues[64], 6);
+
+            // One channel in and out has a spectrum and no phase: its export has no phase column.
+            oscillogram.SelectedOutputSignal = 0;
+            var file = TempFile(".xlsx");
+            try
+            {
+                await oscillogram.SaveResponses(FileType.Excel, file);
+                using var workbook = new XLWorkbook(file);
+                var sheet = workbook.Worksheet("IN-IN");
+                Assert.Equal(1025, sheet.LastRowUsed().RowNumber());
+                Assert.Single(sheet.Column(3).CellsUsed());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]
-        public void SyncOscillogram_TakesTheResponseOfTheChosenSlice()
+        public async Task SyncOscillogram_TakesTheResponseOfTheChosenSlice()
         {
             // Two channels at 1 kHz; the tone repeats every 16 samples, so a 256-sample slice from
             // sample 100 holds it in bin 16 (62.5 Hz), and channel 1 is a quarter of it.
@@ -128,6 +150,23 @@ namespace QuataTix.Tests
             oscillogram.SelectedOutputSignal = 0;
             oscillogram.UpdateResponses(100, 256);
             Assert.Equal(1, oscillogram.BodeMagnitude.YValues[16], 9);
+
+            // Saved with a sync code no rate has, the sheet names 0 Hz; a failed save reaches the
+            // caller.
+            var unknownRate = new SyncOscillogram(data, new[] { new SamplingRate { SyncCode = 1 } });
+            var file = TempFile(".xlsx");
+            try
+            {
+                await unknownRate.Save(FileType.Excel, file);
+                using (var workbook = new XLWorkbook(file))
+                    Assert.Equal(1025, workbook.Worksheet("IN-OUT-0Hz").LastRowUsed().RowNumber());
+                await Assert.ThrowsAsync<DirectoryNotFoundException>(() => unknownRate.Save(FileType.Binary, Path.Combine(TempFile(""), "x.bmo")));
+                await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => unknownRate.SaveResponses(FileType.Binary, file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]
@@ -160,6 +199,9 @@ namespace QuataTix.Tests
             // A position at either end of the buffer is not marked, nor any trigger but an edge.
             Assert.False(falling.NeedToVisualize);
             Assert.False(Recorded(3, signals[0], 0, 530).NeedToVisualize);
+
+            // A source that is no longer among the signals still names a trigger that needs none.
+            Assert.Equal("No trigger", Recorded(0, Signal(9, "Gone", false), 0, 530).GetName(logicSignals));
         }
 
         // The drive, as far as the synchronizer asks it: online, and every read succeeds.

@@ -179,6 +179,12 @@ namespace QuataTix.Tests
 
         public void CloseProgressDialog(string header, string message) => Progress.Add(header);
 
-        public Task CloseProgressDialogImmediately() => Task.CompletedTask;
+        public int ClosedImmediately { get; private set; }
+
+        public Task CloseProgressDialogImmediately()
+        {
+            ClosedImmediately++;
+            return Task.CompletedTask;
+        }
     }
 }

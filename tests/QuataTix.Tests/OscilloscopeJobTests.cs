@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,6 +19,7 @@ using QuataTix.Models.BusinessLogic.Oscillography;
 using QuataTix.Models.BusinessLogic.Testing;
 using QuataTix.Models.BusinessLogic.Testing.Result;
 using QuataTix.Models.DTO;
+using QuataTix.Models.POCO;
 using QuataTix.ViewModels.Dialogs;
 using WPFLocalizeExtension.Extensions;
 using Xunit;
@@ -152,12 +155,10 @@ namespace QuataTix.Tests
                 Assert.Contains(workbook.Worksheet("Parameters").RowsUsed(), row => row.Cell(1).GetString() == "OSCMOD" && row.Cell(2).GetString() == "1");
             }
 
-            // QuataTixViewModel.OpenOscillogramFromFile reads the file, and ActivateOscillogram hands
-            // it to SyncOscillogramReaderViewModel.Initialize (not in the build), which builds the
-            // oscillogram with the sampling rates, highest first.
-#pragma warning disable SYSLIB0011
-            var data = ReadWhenWritten(File("sync.bmo"), f => { using var fs = new FileStream(f, FileMode.Open); return new BinaryFormatter().Deserialize(fs) as OscillogramData; });
-#pragma warning restore SYSLIB0011
+            // QuataTixViewModel.OpenOscillogramFromFile reads the file with the oscillogram binder,
+            // and ActivateOscillogram hands it to SyncOscillogramReaderViewModel.Initialize, which
+            // builds the oscillogram with the sampling rates, highest first.
+            var data = ReadOscillogram(File("sync.bmo"));
             var reopened = new SyncOscillogram(Assert.IsType<SyncOscillogramData>(data), _f.Db.SamplingRates.Local.OrderByDescending(s => s.Frequency).ToList());
             Assert.Same(rate, reopened.SelectedMonitoredFrequency);
             Assert.Equal(new[] { "NsetPI", "NactAF" }, reopened.SignalNames);
@@ -165,7 +166,25 @@ namespace QuataTix.Tests
             Assert.Equal(input, reopened.ChannelsData[0].YValues);
             Assert.Equal(output, reopened.ChannelsData[1].YValues);
             Assert.Equal(1m, reopened.PostReceiveParametersValues["OSCMOD"]);
+
+            // A file that holds anything but an oscillogram is refused.
+#pragma warning disable SYSLIB0011
+            using (var other = new FileStream(File("other.bmo"), FileMode.Create))
+                new BinaryFormatter().Serialize(other, new Version(1, 2));
+#pragma warning restore SYSLIB0011
+            Assert.Throws<SerializationException>(() => ReadOscillogram(File("other.bmo")));
         }
+
+        /// <summary>
+        /// Reads an oscillogram file as QuataTixViewModel.OpenOscillogramFromFile reads it.
+        /// </summary>
+        private static OscillogramData ReadOscillogram(string file) => ReadWhenWritten(file, f =>
+        {
+            using var fs = new FileStream(f, FileMode.Open);
+#pragma warning disable SYSLIB0011
+            return new BinaryFormatter { Binder = new OscillogramBinder() }.Deserialize(fs) as OscillogramData;
+#pragma warning restore SYSLIB0011
+        });
 
         [Fact]
         public async Task InternalOscilloscope_RecordsFourChannelsFromTheTrigger_WithItsBode_SavedAsXlsxAndMat()
@@ -205,6 +224,7 @@ namespace QuataTix.Tests
 
             oscillogram.Save(FileType.Excel, File("async.xlsx"));
             oscillogram.SaveResponses(FileType.Matlab, File("response.mat"));
+            oscillogram.Save(FileType.Binary, File("async.bmo"));
             using (var workbook = ReadWhenWritten(File("async.xlsx"), f => new XLWorkbook(f)))
             {
                 var sheet = workbook.Worksheet("NsetPI-NactAF-IsetPI-IactAF");
@@ -215,6 +235,9 @@ namespace QuataTix.Tests
             var response = ReadWhenWritten(File("response.mat"), ReadMat);
             Assert.Equal(oscillogram.BodePhase.YValues, response["BodePhase"]);
             Assert.Equal(data.ChannelsData[1].Select(p => p.Value), response["OutputSignal"]);
+            var reopened = Assert.IsType<AsyncOscillogramData>(ReadOscillogram(File("async.bmo")));
+            Assert.Equal((2, 512u), (reopened.SamplingRate, reopened.Trigger.RealTriggerPosition));
+            Assert.Equal(data.ChannelsData[3].Select(p => p.Value), reopened.ChannelsData[3].Select(p => p.Value));
         }
 
         [Fact]
@@ -324,6 +347,38 @@ namespace QuataTix.Tests
             Assert.Equal(new[] { Calcpara }, CommandsSince(commands));
             Assert.Equal(5000m, _drive.GetParameter("ENCR").Value);
             Assert.Equal(new[] { "Progress_SetConfigTitle", "Box_ConfigurationSettedTitle" }.Select(k => k.GetLocalizedValue<string>()), _f.Dialogs.Progress.TakeLast(2));
+        }
+
+        /// <summary>
+        /// A drive without parameters, that records what it is asked.
+        /// </summary>
+        public class BareDrive : DispatchProxy
+        {
+            public List<string> Calls { get; } = new List<string>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                Calls.Add(method.Name);
+                if (method.Name == "get_Parameters") return new Parameter[0];
+                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            }
+        }
+
+        [Fact]
+        public async Task Configuration_ThatCannotBeWritten_ClosesItsProgress_AndMonitoringResumes()
+        {
+            // The drive lacks the DT parameter the converter's value is written to; the error box
+            // that follows has no WPF here.
+            var drive = DispatchProxy.Create<IDrive, BareDrive>();
+            var calls = ((BareDrive)(object)drive).Calls;
+            var closed = _f.Dialogs.ClosedImmediately;
+            var config = new DriveConfiguration(_f.Db.DriveTypes.Local.First(), _f.Db.Motors.Local.First());
+            await Assert.ThrowsAnyAsync<Exception>(() => ConfigurationManager.SetConfiguration(drive, _f.Dialogs, _f.Db, config));
+            Assert.Equal(closed + 1, _f.Dialogs.ClosedImmediately);
+
+            // A calculated parameter the drive lacks ends the write-back, and monitoring resumes.
+            Assert.ThrowsAny<Exception>(() => ConfigurationManager.FullUpdateCalculatedParameters(drive, new List<ParameterBase> { new ParameterBase() }));
+            Assert.Equal(new[] { nameof(IDrive.SuspendMonitoring), nameof(IDrive.ResumeMonitoring) }, calls.Where(c => c.EndsWith("Monitoring")));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.Serialization;
 using QuataTix.Models.DTO;
 
@@ -18,7 +17,8 @@ namespace QuataTix.Models.BusinessLogic.Helpers
             typeof(DataPoint), typeof(DataPoint[]), typeof(DataPoint[][]),
             typeof(List<string>), typeof(List<int>), typeof(Dictionary<string, decimal>),
             typeof(KeyValuePair<string, decimal>), typeof(KeyValuePair<string, decimal>[]),
-            EqualityComparer<string>.Default.GetType()
+            // The comparer a Dictionary<string, decimal> is saved with.
+            typeof(List<>).Assembly.GetType("System.Collections.Generic.GenericEqualityComparer`1").MakeGenericType(typeof(string))
         };
 
         public override Type BindToType(string assemblyName, string typeName)

@@ -22,8 +22,8 @@ namespace QuataTix.Models.BusinessLogic.Oscillography.Triggers
             TriggerPosition = data.TriggerPosition;
             RealTriggerPosition = data.RealTriggerPosition;
 
-            // Source stays null when no signal has IndexSW equal to TriggerSourceId, and GetName
-            // and TriggerSource.Name then throw on Source access.
+            // Source stays null when no signal has IndexSW equal to TriggerSourceId, and
+            // TriggerSource.Name and the edge triggers' GetName then throw on Source access.
             TriggerSource = new TriggerSource
             {
                 Value = data.TriggerChannelNumber,
