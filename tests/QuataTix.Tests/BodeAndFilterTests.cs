@@ -63,8 +63,10 @@ namespace QuataTix.Tests
             var amp = Bode.GetBodeAmplitude(input, output, phase.Length);
 
             Assert.Equal(1024, phase.Length);
-            // Without the chirp's cut, the phase takes the same 1024 bins.
-            Assert.Equal(phase, Bode.GetBodePhase(input, output, false));
+            // Without the chirp's cut, a record twice as long also gives 1024 bins, half as wide.
+            var longPhase = Bode.GetBodePhase(input.Concat(input), output.Concat(output), false);
+            Assert.Equal(1024, longPhase.Length);
+            Assert.Equal(-45, longPhase[600], 6);
             Assert.Equal(300 / (SampleTime * N), freq[300], 9);
             Assert.Equal(-10 * Math.Log10(2), amp[300], 6);
             Assert.Equal(-45, phase[300], 6);

@@ -241,6 +241,33 @@ namespace QuataTix.Tests
         }
 
         [Fact]
+        public async Task InternalOscilloscope_CancelledWhileReceiving_EndsWhenTheTransferEnds_EvenWithoutAnOscillogram()
+        {
+            // Channel 4 shows a signal the database lacks, so no oscillogram can be built from the
+            // recording; the recording is cancelled as soon as it arrives.
+            var (channel4, type) = (_drive.GetParameter("CH4SEL").Value, _drive.GetParameter("TRGTYP").Value);
+            using var cancel = new CancellationTokenSource();
+            void Cancel() => cancel.Cancel();
+            _drive.DataTransferStarted += Cancel;
+            try
+            {
+                foreach (var (abbreviation, value) in new[] { ("RCFREQ", 2m), ("CH4SEL", 200m), ("TRGTYP", 0m), ("TRGSRC", 1m) })
+                    Assert.True(_drive.SetParameterValue(abbreviation, value));
+
+                var take = _f.Oscilloscope.TakeOscillogram(cancel.Token, TimeSpan.FromSeconds(14));
+                Assert.Same(take, await Task.WhenAny(take, Task.Delay(TimeSpan.FromSeconds(20))));
+                Assert.Null(await take);
+                Assert.Equal(Stopmnt, CommandsSince(0).Last());
+            }
+            finally
+            {
+                _drive.DataTransferStarted -= Cancel;
+                Assert.True(_drive.SetParameterValue("CH4SEL", channel4));
+                Assert.True(_drive.SetParameterValue("TRGTYP", type));
+            }
+        }
+
+        [Fact]
         public async Task SpeedControllerTest_FindsTheBandwidthOfTheStandInsLag()
         {
             Assert.True(_drive.SetParameterValue("TRGPOS", 0m));

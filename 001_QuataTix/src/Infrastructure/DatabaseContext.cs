@@ -290,15 +290,14 @@ namespace QuataTix.Infrastructure
         {
             try
             {
-                // Modified entries get their original property values back, deleted ones are re-read
-                // from the database, and added ones are dropped. The entries are listed first, as
-                // detaching one changes the tracker's own collection.
-                foreach (var entry in ChangeTracker.Entries().ToList())
+                // Modified entries go back to Unchanged, which also puts their original property
+                // values back; deleted ones are re-read from the database, and added ones are
+                // dropped.
+                foreach (var entry in ChangeTracker.Entries())
                 {
                     switch (entry.State)
                     {
                         case EntityState.Modified:
-                            entry.CurrentValues.SetValues(entry.OriginalValues);
                             entry.State = EntityState.Unchanged;
                             break;
                         case EntityState.Deleted:
