@@ -241,7 +241,7 @@ namespace QuataTix.Tests
         }
 
         [Fact]
-        public async Task InternalOscilloscope_CancelledWhileReceiving_EndsWhenTheTransferEnds_EvenWithoutAnOscillogram()
+        public async Task InternalOscilloscope_CancelledWhileReceiving_EndsWithinARecordingsTime_EvenWithoutAnOscillogram()
         {
             // Channel 4 shows a signal the database lacks, so no oscillogram can be built from the
             // recording; the recording is cancelled as soon as it arrives.
@@ -255,7 +255,7 @@ namespace QuataTix.Tests
                     Assert.True(_drive.SetParameterValue(abbreviation, value));
 
                 var take = _f.Oscilloscope.TakeOscillogram(cancel.Token, TimeSpan.FromSeconds(14));
-                Assert.Same(take, await Task.WhenAny(take, Task.Delay(TimeSpan.FromSeconds(20))));
+                Assert.Same(take, await Task.WhenAny(take, Task.Delay(TimeSpan.FromSeconds(40))));
                 Assert.Null(await take);
                 Assert.Equal(Stopmnt, CommandsSince(0).Last());
             }

@@ -33,7 +33,8 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
         private Timer _timer;
         private readonly Queue<IncomingData> _buffer;
         /// <summary>
-        /// Recording wait limit for the overload without a token, in milliseconds.
+        /// Recording wait limit for the overload without a token, and for a transfer still
+        /// arriving at a cancellation or timeout, in milliseconds.
         /// </summary>
         private const int Timeout = 14000;
         private const int OscilloscopeMaxPoints = 2048;
@@ -146,9 +147,12 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
             if (token.IsCancellationRequested)
             {
                 // Осциллограмма близка по готовности осталась меньше, чем время таймера таймаута
+                // The wait is bounded like a recording, since no oscillogram comes when building
+                // it fails.
                 if (_drive.IsDataTransfer)
                 {
-                    while (!IsOscillogramReady() && _drive.IsDataTransfer)
+                    var wait = Stopwatch.StartNew();
+                    while (!IsOscillogramReady() && wait.ElapsedMilliseconds <= Timeout)
                     {
                         await Task.Delay(50);
                     }
@@ -186,9 +190,12 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
             if (token.IsCancellationRequested || watch.Elapsed >= timeout && !IsOscillogramReady())
             {
                 // Осциллограмма близка по готовности осталась меньше, чем время таймера таймаута
+                // The wait is bounded like a recording, since no oscillogram comes when building
+                // it fails.
                 if (_drive.IsDataTransfer)
                 {
-                    while (!IsOscillogramReady() && _drive.IsDataTransfer)
+                    var wait = Stopwatch.StartNew();
+                    while (!IsOscillogramReady() && wait.ElapsedMilliseconds <= Timeout)
                     {
                         await Task.Delay(50);
                     }
