@@ -1,6 +1,5 @@
 namespace QuataTix.Crc
 {
-	using System;
 	public static class Crc8
 	{
 		
@@ -32,20 +31,20 @@ namespace QuataTix.Crc
             all[all.Length - 1] = crc;
             // A CRC with zero start value and no final XOR leaves a remainder of zero once its own
             // checksum byte is appended, so zero means the block checks out.
-            return !Convert.ToBoolean(ComputeChecksum(all));
+            return ComputeChecksum(all) == 0;
         }
 
         public static bool Check(byte[] bytes)
         {
             // Expects the checksum as the last byte; a null or empty block yields 0 and so passes.
-            return !Convert.ToBoolean(ComputeChecksum(bytes));
+            return ComputeChecksum(bytes) == 0;
 
         }
 
         private static byte CreateTableEntry(int index)
         {
             int curByte = index;
-            for (int bit = 0; bit < 8; ++bit)
+            for (int bit = 0; bit < HashSize; ++bit)
             {
                 if ((curByte & 0x80) != 0)
                 {
