@@ -49,7 +49,7 @@ namespace QuataTix.ExceptionHandler
             }
             finally
             {
-                Logger?.Fatal(exception);
+                Logger.Fatal(exception);
                 Environment.Exit(1);
             }
         }

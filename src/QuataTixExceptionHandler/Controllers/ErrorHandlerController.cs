@@ -134,13 +134,13 @@ namespace QuataTix.ExceptionHandler.Controllers
                 return string.Empty;
 
             foreach (var fileInfo in filesInfo)
-                if (lastDateTime < Convert.ToDateTime(fileInfo.CreationTime))
+                if (lastDateTime < fileInfo.CreationTime)
                 {
-                    lastDateTime = Convert.ToDateTime(fileInfo.CreationTime);
+                    lastDateTime = fileInfo.CreationTime;
                     lastFilePath = fileInfo.FullName;
                 }
 
-            return !string.IsNullOrEmpty(lastFilePath) ? lastFilePath : string.Empty;
+            return lastFilePath;
         }
     }
 }

@@ -10,9 +10,9 @@ namespace QuataTix.ExceptionHandler.Components
         /// Throws on any SMTP failure and gives up after 5000 ms. The login uses ProgrammerEmail as
         /// the user name, not UserSMTP.
         /// </summary>
-        public static void SendEmail(string to, string copy, string from, string boby, string subject)
+        public static void SendEmail(string to, string copy, string from, string body, string subject)
         {
-            using var message = new MailMessage(from, to, subject, boby);
+            using var message = new MailMessage(from, to, subject, body);
             using var mailClient = new SmtpClient
             {
                 Host = Settings.ServerSMTP,
