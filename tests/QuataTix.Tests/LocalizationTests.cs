@@ -28,10 +28,10 @@ namespace QuataTix.Tests
         public void EveryKeyTheCodeUses_IsInTheStringTableAsAValidFormat()
         {
             var source = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(source.FullName, "001_QuataTix")))
+            while (!Directory.Exists(Path.Combine(source.FullName, "src", "QuataTix")))
                 source = source.Parent;
 
-            var keys = Directory.EnumerateFiles(Path.Combine(source.FullName, "001_QuataTix", "src"), "*.cs", SearchOption.AllDirectories)
+            var keys = Directory.EnumerateFiles(Path.Combine(source.FullName, "src", "QuataTix"), "*.cs", SearchOption.AllDirectories)
                 .SelectMany(file => KeyUse.Matches(File.ReadAllText(file)))
                 .Select(match => match.Groups.Values.Skip(1).First(group => group.Success).Value)
                 .Distinct()
