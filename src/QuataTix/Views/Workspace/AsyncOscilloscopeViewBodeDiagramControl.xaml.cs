@@ -1,73 +1,66 @@
+using System.Collections.Immutable;
+
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Data;
-using System.Windows.Media.Animation;
-using QuataTix.Models.POCO;
+
+
+
+using Abt.Controls.SciChart.Visuals.Axes;
+using Abt.Controls.SciChart.Model.DataSeries;
+using QuataTix.Models;
 using QuataTix.ViewModels.Workspace;
+using Abt.Controls.SciChart.Visuals.RenderableSeries;
 
 namespace QuataTix.Views.Workspace
 {
     /// <summary>
-    /// Логика взаимодействия для AsyncOscilloscopeView.SettingsControl.xaml
+    /// Логика взаимодействия для AsyncOscilloscopeViewBodeDiagramControl.xaml
     /// </summary>
-    public partial class AsyncOscilloscopeViewSettingsControl : InternalControls.LocalizedUserControl
+    public partial class AsyncOscilloscopeViewBodeDiagramControl : InternalControls.LocalizedUserControl
     {
-        public AsyncOscilloscopeViewSettingsControl()
+        /// <summary>
+        /// Registers MaxDynamicWidth as a double defaulting to 400. Every change goes through
+        /// MaxWidthChanged, which copies the value onto the grid column.
+        /// </summary>
+        public static readonly DependencyProperty MaxDynamicWidthProperty = DependencyProperty
+                                                                           .Register(nameof(MaxDynamicWidth),
+                                                                                     typeof(double),
+                                                                                     typeof(AsyncOscilloscopeViewBodeDiagramControl),
+                                                                                     new UIPropertyMetadata(400.0, MaxWidthChanged));
+
+
+        /// <summary>
+        /// The CLR wrapper is typed object, but the getter casts to double. Assigning a non-double
+        /// makes SetValue reject it, because the registered type is double.
+        /// </summary>
+        public object MaxDynamicWidth
+        {
+            get { return (double)GetValue(MaxDynamicWidthProperty); }
+            set { SetValue(MaxDynamicWidthProperty, value); }
+        }
+
+        public AsyncOscilloscopeViewBodeDiagramControl()
+            : base()
         {
             InitializeComponent();
         }
 
-        /// <summary>
-        /// Shared Click handler for the settings buttons. Clearing only keyboard focus would leave
-        /// the logical focus stored in the content's focus scope.
-        /// </summary>
-        private void RemoveFocus(object sender, RoutedEventArgs e)
-        {
-            Keyboard.ClearFocus();
-            // If Content is not a DependencyObject, the cast yields null and is passed on.
-            FocusManager.SetFocusedElement(Content as DependencyObject, null);
-        }
+        private void OnSaveResponsesClick(object sender, RoutedEventArgs e) =>
+            (DataContext as AsyncOscilloscopeViewModel)?.SaveResponses();
 
-        private AsyncOscilloscopeViewModel ViewModel => DataContext as AsyncOscilloscopeViewModel;
 
         /// <summary>
-        /// A signal chosen for a channel (its number in the combo box's tag) goes to the drive.
+        /// Caps the width of the single column that holds both the Bode magnitude and phase
+        /// surfaces. Zero or a negative value gives a MaxWidth of 0, which collapses the column.
+        /// For example, -50 becomes 0 and 250 stays 250.
         /// </summary>
-        private void OnChannelUpdated(object sender, DataTransferEventArgs e) =>
-            ViewModel?.ChannelSelected(int.Parse((string)((FrameworkElement)sender).Tag));
-
-        /// <summary>
-        /// A chosen sampling rate goes to the drive.
-        /// </summary>
-        private void OnFrequencyUpdated(object sender, DataTransferEventArgs e) => ViewModel?.UpdateFrequency();
-
-        private void OnChangeTriggerClick(object sender, RoutedEventArgs e)
+        private static void MaxWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            RemoveFocus(sender, e);
-            ViewModel?.ChangeTrigger();
+            var view = (AsyncOscilloscopeViewBodeDiagramControl)d;
+
+            var value = (double)e.NewValue;
+            // NaN fails the > 0 test, so it also becomes 0.
+            view.MainColoumn.MaxWidth = value > 0 ? value : 0;
         }
-
-        private void OnSaveOscillogramClick(object sender, RoutedEventArgs e)
-        {
-            RemoveFocus(sender, e);
-            ViewModel?.SaveOscillogram();
-        }
-
-        private void OnSelectSignalClick(object sender, RoutedEventArgs e)
-        {
-            RemoveFocus(sender, e);
-            ViewModel?.SelectSignal();
-        }
-
-        private void OnAddLogicSignalClick(object sender, RoutedEventArgs e) => ViewModel?.AddLogicSignal();
-
-        private void OnStopSelectSignalClick(object sender, RoutedEventArgs e) => ViewModel?.StopSelectSignal();
-
-        /// <summary>
-        /// Removes the logic signal of the list item whose button was clicked.
-        /// </summary>
-        private void OnLogicSignalRemoveClick(object sender, RoutedEventArgs e) =>
-            ViewModel?.OnLogicSignalRequestRemove((LogicOscilloscopeSignal)((FrameworkElement)sender).DataContext);
     }
 }
