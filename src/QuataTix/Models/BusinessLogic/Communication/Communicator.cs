@@ -40,8 +40,7 @@ namespace QuataTix.Models.BusinessLogic.Communication
         private int _timeout;
 	    private int _silenceTimeout;
 	    /// <summary>
-	    /// Serves both as the instruction code that marks a data transfer frame and as the wait in
-	    /// ms after a fire-and-forget command.
+	    /// The wait in ms after a fire-and-forget command.
 	    /// </summary>
 	    private const int CommandExecutionTime = 16;
 
@@ -104,7 +103,7 @@ namespace QuataTix.Models.BusinessLogic.Communication
 
             // Data transfer frames are routed to the stream handler and never become a response to
             // a pending request.
-            if (raw[1] == CommandExecutionTime)
+            if (raw[1] == (byte)InstructionCode.DataTransferring)
             {
                 if (!(MessageSerializer.Deserialize(_protocol, raw) is DataTransferring message) || !message.IsValid)
                 {

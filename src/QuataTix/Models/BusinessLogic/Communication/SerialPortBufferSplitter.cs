@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using QuataTix.Models.BusinessLogic.Communication.Messages;
 using NLog;
 
 namespace QuataTix.Models.BusinessLogic.Communication
@@ -18,13 +19,13 @@ namespace QuataTix.Models.BusinessLogic.Communication
         {
             // A new start byte discards an unfinished frame, so one lost end byte costs only that
             // frame.
-            if (part == 0xe1 && _buffer.Count > 0)
+            if (part == (byte)KeyCharacter.Stx && _buffer.Count > 0)
             {
                 _logger.Warn("Buffer overwritten: " + BitConverter.ToString(_buffer.ToArray()));
-                _buffer?.Clear();
+                _buffer.Clear();
             }
             _buffer.Enqueue(part);
-            if (part != 0xe2) return;
+            if (part != (byte)KeyCharacter.Etx) return;
             // Bytes before the first 0xE1 stay in the buffer and are handed on as part of the next
             // frame.
             MessageAccumulated?.Invoke(_buffer.ToArray());

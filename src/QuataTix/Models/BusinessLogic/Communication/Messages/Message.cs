@@ -73,6 +73,6 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages
         /// <summary>
         /// Проверка формата сообщения
         /// </summary>
-        protected bool IsCorrectFormat => (Raw[0] == 0xe1 && Raw[Raw.Length - 1] == 0xe2);
+        protected bool IsCorrectFormat => (Raw[0] == (byte)KeyCharacter.Stx && Raw[Raw.Length - 1] == (byte)KeyCharacter.Etx);
     }
 }

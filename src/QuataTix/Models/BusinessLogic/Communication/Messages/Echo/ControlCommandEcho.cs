@@ -103,11 +103,11 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Echo
         }
 
         /// <inheritdoc/>
-        protected override bool IsCorrectInsCode => Raw[1] == 0x70;
+        protected override bool IsCorrectInsCode => Raw[1] == (byte)InstructionCode.ControlCommandEcho;
         /// <summary>
         /// Only RES values 1, 2 and 3 are accepted. Any other status makes the whole echo invalid.
         /// </summary>
-        bool IsCorrectResult => Raw[2] == 2 || Raw[2] == 3 || Raw[2] == 1;
+        bool IsCorrectResult => Raw[2] == (byte)CommandExecutionState.IsExecuting || Raw[2] == (byte)CommandExecutionState.CannotBeExecuted || Raw[2] == (byte)CommandExecutionState.HasBeenExecuted;
 
         /// <summary>
         /// Gets the result of the execution of the command.

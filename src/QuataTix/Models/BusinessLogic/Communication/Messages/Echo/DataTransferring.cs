@@ -76,7 +76,7 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Echo
         /// </summary>
         public byte[] Data { get; }
         /// <inheritdoc/>
-        protected override bool IsCorrectInsCode => Raw[1] == 0x10;
+        protected override bool IsCorrectInsCode => Raw[1] == (byte)InstructionCode.DataTransferring;
         /// <summary>
         /// Gets whether the received current message response complies with the standard. 
         /// Can be unreliable and probably will not be used in the future.

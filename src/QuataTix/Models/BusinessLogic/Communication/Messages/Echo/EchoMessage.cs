@@ -19,7 +19,7 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Echo
             int escapeCount = EscapesCount(escaped);
             // Every 0xE4 in the frame must start a recognised pair. A lone 0xE4 or an unknown code
             // rejects the whole frame with null.
-            if (escaped.Count(t => t == 0xE4) != escapeCount)
+            if (escaped.Count(t => t == (byte)KeyCharacter.Esc) != escapeCount)
             {
                 return null;
             }
@@ -39,23 +39,23 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Echo
             {
                 // A 0xE4 just before the end byte is not read as a pair start. This matches
                 // EscapesCount, which stops before that position.
-                if (escaped[i] == 0xE4 && i != len - 2)
+                if (escaped[i] == (byte)KeyCharacter.Esc && i != len - 2)
                 {
                     // The following byte selects the restored value, and i++ skips over it.
                     switch ((KeyCharacter)escaped[i + 1])
                     {
                         case KeyCharacter.EscStx:
-                            original[i - j] = 0xE1;
+                            original[i - j] = (byte)KeyCharacter.Stx;
                             i++;
                             j++;
                             continue;
                         case KeyCharacter.EscEtx:
-                            original[i - j] = 0xE2;
+                            original[i - j] = (byte)KeyCharacter.Etx;
                             i++;
                             j++;
                             continue;
                         case KeyCharacter.EscEsc:
-                            original[i - j] = 0xE4;
+                            original[i - j] = (byte)KeyCharacter.Esc;
                             i++;
                             j++;
                             continue;
@@ -74,7 +74,7 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Echo
             // never taken as pair starts, and i + 1 stays inside the frame.
             for (int i = 1; i < escaped.Count - 2; i++)
             {
-                if ((0xE4).Equals(escaped[i]))
+                if (escaped[i] == (byte)KeyCharacter.Esc)
                 {
                     KeyCharacter ch = (KeyCharacter)escaped[i + 1];
                     if (ch is KeyCharacter.EscStx or KeyCharacter.EscEtx or KeyCharacter.EscEsc)

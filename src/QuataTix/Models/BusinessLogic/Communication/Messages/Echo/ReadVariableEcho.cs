@@ -96,7 +96,7 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Echo
             }
         }
         /// <inheritdoc/>
-        protected override bool IsCorrectInsCode => Raw[1] == 0x30;
+        protected override bool IsCorrectInsCode => Raw[1] == (byte)InstructionCode.ReadVariableEcho;
         /// <summary>
         /// Gets whether the received current message response complies with the standard. 
         /// Can be unreliable and probably will not be used in the future.

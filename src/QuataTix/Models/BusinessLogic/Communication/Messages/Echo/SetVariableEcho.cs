@@ -74,11 +74,11 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Echo
             }
         }
         /// <inheritdoc/>
-        protected override bool IsCorrectInsCode => Raw[1] == 0x50 || Raw[1] == 0x51;
+        protected override bool IsCorrectInsCode => Raw[1] == (byte)InstructionCode.SetVariableSuccessEcho || Raw[1] == (byte)InstructionCode.SetVariableFailedEcho;
         /// <summary>
         /// Gets the status of variable assignment (whether the variable value was successfully set).
         /// </summary>
-        public bool Status => Raw[1].Equals((byte)0x50);
+        public bool Status => Raw[1] == (byte)InstructionCode.SetVariableSuccessEcho;
         /// <summary>
         /// Gets the software index of the variable.
         /// </summary>

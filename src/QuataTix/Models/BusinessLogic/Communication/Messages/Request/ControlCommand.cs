@@ -32,7 +32,7 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Request
             Protocol = protocol;
             // The array is sized from Protocol, so Protocol must be assigned before this line.
             Raw = new byte[EstimatedLength];
-            Raw[0] = 0xE1;
+            Raw[0] = (byte)KeyCharacter.Stx;
             Raw[1] = (byte)command;
             // Parameters are copied only when exactly three are given. With null or any other
             // count, Par0..Par2 stay 0.
@@ -54,7 +54,7 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Request
             }
             // The end byte is written relative to the array end, so it lands at index 5 for SCPv07
             // and at index 7 for SCPv08.
-            Raw[^1] = 0xE2;
+            Raw[^1] = (byte)KeyCharacter.Etx;
             Command = command;
         }
         /// <summary>

@@ -32,8 +32,8 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Request
             IndexSW = indexSW;
             // Protocol must be assigned before this line because EstimatedLength depends on it.
             Raw = new byte[EstimatedLength];
-            Raw[0] = 0xE1;
-            Raw[1] = 0x20;
+            Raw[0] = (byte)KeyCharacter.Stx;
+            Raw[1] = (byte)InstructionCode.ReadVariable;
             // ADn is sent exactly as given. It is also stored in IndexSW for comparison with the
             // echo.
             Raw[2] = indexSW;
@@ -48,7 +48,7 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Request
 
             }
             // Written from the array end: index 3 for SCPv07, index 5 for SCPv08.
-            Raw[^1] = 0xE2;
+            Raw[^1] = (byte)KeyCharacter.Etx;
         }
         /// <summary>
         /// Constructs the entire information about the control command to read single variable from the hardware compatible with SCP v08.0 protocol. 

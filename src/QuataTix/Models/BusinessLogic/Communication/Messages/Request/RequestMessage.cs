@@ -20,8 +20,8 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Request
             // are written unescaped.
             var escaped = new byte[original.Length + original.Count(t => t is (byte)KeyCharacter.Esc or (byte)KeyCharacter.Etx or (byte)KeyCharacter.Stx) - 2];
             // Delimiters are written directly and never escaped.
-            escaped[0] = 0xE1;
-            escaped[^1] = 0xE2;
+            escaped[0] = (byte)KeyCharacter.Stx;
+            escaped[^1] = (byte)KeyCharacter.Etx;
             // i walks only the interior of the original frame. j counts the bytes inserted so far,
             // so the output position is i + j.
             for (int i = 1, j = 0; i < original.Length - 1; i++)
@@ -32,19 +32,19 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Request
                 switch (original[i])
                 {
                     case (byte)KeyCharacter.Stx:
-                        escaped[i + j] = 0xE4;
+                        escaped[i + j] = (byte)KeyCharacter.Esc;
                         j++;
-                        escaped[i + j] = 0x02;
+                        escaped[i + j] = (byte)KeyCharacter.EscStx;
                         break;
                     case (byte)KeyCharacter.Etx:
-                        escaped[i + j] = 0xE4;
+                        escaped[i + j] = (byte)KeyCharacter.Esc;
                         j++;
-                        escaped[i + j] = 0x03;
+                        escaped[i + j] = (byte)KeyCharacter.EscEtx;
                         break;
                     case (byte)KeyCharacter.Esc:
-                        escaped[i + j] = 0xE4;
+                        escaped[i + j] = (byte)KeyCharacter.Esc;
                         j++;
-                        escaped[i + j] = 0x00;
+                        escaped[i + j] = (byte)KeyCharacter.EscEsc;
                         break;
                 }
             }

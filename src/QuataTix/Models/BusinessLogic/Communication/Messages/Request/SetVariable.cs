@@ -35,8 +35,8 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Request
             IndexSW = indexSW;
             // Protocol must be assigned first because EstimatedLength depends on it.
             Raw = new byte[EstimatedLength];
-            Raw[0] = 0xE1;
-            Raw[1] = 0x40;
+            Raw[0] = (byte)KeyCharacter.Stx;
+            Raw[1] = (byte)InstructionCode.SetVariable;
             Raw[2] = indexSW;
             // The value bytes go out in reverse order. For example, {0x34, 0x12} is sent as 0x12
             // 0x34.
@@ -50,7 +50,7 @@ namespace QuataTix.Models.BusinessLogic.Communication.Messages.Request
                 Raw[6] = Crc8.ComputeChecksum(PartDataWithoutCRC);
             }
             // Written from the array end: index 5 for SCPv07, index 7 for SCPv08.
-            Raw[^1] = 0xE2;
+            Raw[^1] = (byte)KeyCharacter.Etx;
         }
         /// <summary>
         /// Constructs the entire information about the control command to set a value to a single variable of the hardware compatible with SCP v08.0 protocol. Checks and escapes data immediately on construction.
