@@ -147,7 +147,7 @@ namespace QuataTix.Tests
 
             var result = await _drive.SetDefaultParametersValues();
 
-            Assert.Equal(1, result.SettedCount);
+            Assert.Equal(1, result.SetCount);
             Assert.Equal(100, _standIn.Values[Index("F1GL")]);
             Assert.Equal(1234, _standIn.Values[Index("SNL")]);
         }

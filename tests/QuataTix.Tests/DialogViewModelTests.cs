@@ -33,8 +33,8 @@ namespace QuataTix.Tests
         [Fact]
         public void DriveSelection_StaysOpenUntilADriveIsChosen_ThenGivesItsPortSettings()
         {
-            var drive = new DriveredPort { DeviceId = "COM7", Protocol = Protocol.SCPv08 };
-            var dialog = new DriveSelectionViewModel(new List<DriveredPort> { drive }, null);
+            var drive = new DrivePort { DeviceId = "COM7", Protocol = Protocol.SCPv08 };
+            var dialog = new DriveSelectionViewModel(new List<DrivePort> { drive }, null);
 
             dialog.Connect();
             Assert.False(dialog.Task.IsCompleted);

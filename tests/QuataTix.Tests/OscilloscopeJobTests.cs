@@ -81,7 +81,7 @@ namespace QuataTix.Tests
 
             // SyncOscilloscopeViewModel (not in the build: it waits on its view) starts, draws the
             // packets (DrawData, FillChannelValues) and ends the transfer after 500 ms of silence
-            // (OnLastDataReceieved, PreSave) as follows.
+            // (OnLastDataReceived, PreSave) as follows.
             var oscillogram = new SyncOscillogram { SelectedMonitoredFrequency = rate };
             for (var channel = 0; channel < 2; channel++)
                 oscillogram.ChannelsData[channel] = new XyDataSeries<double, double> { SeriesName = signals[channel].Abbreviation };

@@ -21,7 +21,7 @@ namespace QuataTix.Infrastructure
 {
     /// <summary>
     /// Class-engine that helps to prepare the application to launch. <br/><br/>
-    /// Usage: <br/><code>new ApplicationPreparer().CheckProcess().ConfugureLogging()</code>
+    /// Usage: <br/><code>new ApplicationPreparer().CheckProcess().ConfigureLogging()</code>
     /// </summary>
     class ApplicationPreparer
     {
@@ -30,7 +30,7 @@ namespace QuataTix.Infrastructure
         /// </summary>
         internal static bool AnotherProcessFound { get; private set; }
         /// <summary>
-        /// Stays null when logging is disabled, because ConfugureLogging then returns early.
+        /// Stays null when logging is disabled, because ConfigureLogging then returns early.
         /// </summary>
         internal static string LogFilePath { get; private set; }
 
@@ -68,10 +68,10 @@ namespace QuataTix.Infrastructure
 
             try
             {
-                // Only processes with the same name whose GetFilePath equals this executable's
+                // Only processes with the same name whose GetDirectoryPath equals this executable's
                 // folder count, and the current process is one of them. A copy started from
                 // another folder is not treated as a duplicate.
-                var count = processes.Count(p => p.ProcessName == process.ProcessName && p.GetFilePath() == currentPath);
+                var count = processes.Count(p => p.ProcessName == process.ProcessName && p.GetDirectoryPath() == currentPath);
                 if (count > 1)
                 {
                     AnotherProcessFound = true;
@@ -88,7 +88,7 @@ namespace QuataTix.Infrastructure
         /// <summary>
         /// Prepares the NLog for logging.
         /// </summary>
-        internal ApplicationPreparer ConfugureLogging()
+        internal ApplicationPreparer ConfigureLogging()
         {
             // With logging disabled, no file target is configured and LogFilePath stays null.
             if (!ApplicationSettings.GetSettingByKey<bool>("LoggingEnabled"))
@@ -144,8 +144,8 @@ namespace QuataTix.Infrastructure
             fileTarget.Layout = csvLayout;
 
             // Every logger, at Trace and above, writes to this file.
-            LoggingRule rule1 = new("*", LogLevel.Trace, fileTarget);
-            config.LoggingRules.Add(rule1);
+            LoggingRule rule = new("*", LogLevel.Trace, fileTarget);
+            config.LoggingRules.Add(rule);
 
 
             // Assigning the configuration is what activates it.

@@ -69,12 +69,12 @@ namespace QuataTix.Infrastructure
                 .CheckProcess()
                 .ConfigureFramework()
                 .ConfigureCulture()
-                .ConfugureLogging();
+                .ConfigureLogging();
             Application.Current.Startup += OnStartup;
             Application.Current.Exit += OnExit;
             // Closing the main window ends the application even if other windows are still open.
             Application.ShutdownMode = ShutdownMode.OnMainWindowClose;
-            // Fetched after ConfugureLogging has applied the file configuration.
+            // Fetched after ConfigureLogging has applied the file configuration.
             _logger = NLog.LogManager.GetLogger("Bootstrapper");
             // The flag was set earlier by CheckProcess. It is only logged now because the logger
             // did not exist before.

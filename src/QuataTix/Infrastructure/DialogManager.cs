@@ -39,12 +39,12 @@ namespace QuataTix.Infrastructure
 
             dialog.DataContext = viewModel;
             // Uses the first open MetroWindow, which may not be the main view.
-            MetroWindow mainWIndow = Application.Current.Windows.OfType<MetroWindow>().First();
+            MetroWindow mainWindow = Application.Current.Windows.OfType<MetroWindow>().First();
 
-            await mainWIndow.ShowMetroDialogAsync(dialog);
+            await mainWindow.ShowMetroDialogAsync(dialog);
             // The dialog stays open until the view model completes its task.
             await viewModel.Task;
-            await mainWIndow.HideMetroDialogAsync(dialog);
+            await mainWindow.HideMetroDialogAsync(dialog);
         }
         
         /// <summary>

@@ -8,7 +8,7 @@ namespace QuataTix.Models.DTO
         /// <summary>
         /// Parameters written with their default value.
         /// </summary>
-        public int SettedCount { get; set; }
+        public int SetCount { get; set; }
         /// <summary>
         /// Parameters that held their default value already.
         /// </summary>
@@ -20,6 +20,6 @@ namespace QuataTix.Models.DTO
         /// <summary>
         /// Parameters the drive refused.
         /// </summary>
-        public int NotSettedCount { get; set; }
+        public int NotSetCount { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace QuataTix.Models.DTO
     /// <summary>
     /// A serial port with a drive on it, as the drive search found it.
     /// </summary>
-    public class DriveredPort
+    public class DrivePort
     {
         public string DeviceId { get; set; }
         public Protocol Protocol { get; set; }

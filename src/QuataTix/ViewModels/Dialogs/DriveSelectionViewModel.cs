@@ -10,16 +10,16 @@ namespace QuataTix.ViewModels.Dialogs
     public sealed class DriveSelectionViewModel : DialogViewModel<SerialPortSettings>
     {
         private readonly IDialogManager _dialogManager;
-        public DriveSelectionViewModel(List<DriveredPort> driveList, IDialogManager dialogManager)
+        public DriveSelectionViewModel(List<DrivePort> driveList, IDialogManager dialogManager)
         {
             _dialogManager = dialogManager;
             Drives = driveList;
             DisplayName = LocExtension.GetLocalizedValue<string>("DriveSelectDialog_Title");
         }
 
-        public List<DriveredPort> Drives { get; set; }
+        public List<DrivePort> Drives { get; set; }
 
-        public DriveredPort SelectedDrive { get; set; }
+        public DrivePort SelectedDrive { get; set; }
 
         /// <summary>
         /// Without a selected drive the dialog stays open. The settings built from its device id

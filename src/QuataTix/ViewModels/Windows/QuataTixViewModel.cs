@@ -45,7 +45,7 @@ namespace QuataTix.ViewModels.Windows
         private List<InstructionType> _instructionTypes;
         private readonly IDialogManager _dialogManager;
         private readonly Lazy<BlockDiagramViewModel> _blockDiagramViewModel; 
-        private readonly FilterCalculatorViewModel _filterCalculationViewModel;
+        private readonly FilterCalculatorViewModel _filterCalculatorViewModel;
         private readonly FunctionalGeneratorSettingsViewModel _functionalGeneratorSettingsViewModel;
         private readonly Lazy<ParameterViewModel> _parameterViewModel;
         private readonly StatusViewModel _statusViewModel;
@@ -93,7 +93,7 @@ namespace QuataTix.ViewModels.Windows
             _drive = drive;
 
             _blockDiagramViewModel = new Lazy<BlockDiagramViewModel>(() => IoC.Get<BlockDiagramViewModel>());
-            _filterCalculationViewModel = IoC.Get<FilterCalculatorViewModel>();
+            _filterCalculatorViewModel = IoC.Get<FilterCalculatorViewModel>();
             _functionalGeneratorSettingsViewModel = IoC.Get<FunctionalGeneratorSettingsViewModel>();
             _parameterViewModel = new Lazy<ParameterViewModel>(() => IoC.Get<ParameterViewModel>());
             _testsViewModel = new Lazy<TestsViewModel>(() => IoC.Get<TestsViewModel>());
@@ -562,7 +562,7 @@ namespace QuataTix.ViewModels.Windows
 
         public void OpenFilterCalculator()
         {
-            ActivateItemAsync(_filterCalculationViewModel);
+            ActivateItemAsync(_filterCalculatorViewModel);
         }
 
         public void OpenFunctionalGeneratorSettings()
@@ -782,10 +782,10 @@ namespace QuataTix.ViewModels.Windows
             _dialogManager.CloseProgressDialog(
                 LocExtension.GetLocalizedValue<string>("Box_DefaultParametersValuesSettedTitle"),
                 string.Format(LocExtension.GetLocalizedValue<string>("Box_DefaultParametersValuesSetted"),
-                    result.SettedCount,
+                    result.SetCount,
                     result.WithDefaultValuesCount,
                     result.SkippedCount,
-                    result.NotSettedCount));
+                    result.NotSetCount));
         }
 
         public void StartOscilloscope()
@@ -920,7 +920,7 @@ namespace QuataTix.ViewModels.Windows
                 return;
             }
 
-            var result = await Task.Run(() => _drive.SaveToEEPROM());
+            await Task.Run(() => _drive.SaveToEEPROM());
         }
 
         public async void SetSerialNumber()
@@ -936,7 +936,7 @@ namespace QuataTix.ViewModels.Windows
                 return;
             }
 
-            var result = await Task.Run(() => _drive.SaveParametersToDefaultArea(new byte[] { 0, 0, 0 }));
+            await Task.Run(() => _drive.SaveParametersToDefaultArea(new byte[] { 0, 0, 0 }));
         }
 
         public async void SaveParametersToRamAndEEPROMDefaultArea()
@@ -947,7 +947,7 @@ namespace QuataTix.ViewModels.Windows
                 return;
             }
 
-            var result = await Task.Run(() => _drive.SaveParametersToDefaultArea(new byte[] { 1, 0, 0 }));
+            await Task.Run(() => _drive.SaveParametersToDefaultArea(new byte[] { 1, 0, 0 }));
         }
 
         public void LoadParametersFromEEPROMDefaultArea()
@@ -958,7 +958,7 @@ namespace QuataTix.ViewModels.Windows
                 return;
             }
 
-            var result = _drive.LoadParametersFromDefaultArea();
+            _drive.LoadParametersFromDefaultArea();
         }
 
         public void StartFunctionalGenerator()
@@ -1098,10 +1098,10 @@ namespace QuataTix.ViewModels.Windows
 
         private void OnActivationProcessed(object sender, ActivationProcessedEventArgs e)
         {
-            var menuItem = e.Item as IOscilloscope;
-            if (menuItem != null)
+            var oscilloscope = e.Item as IOscilloscope;
+            if (oscilloscope != null)
             {
-                if (menuItem.IsReadonlyMode)
+                if (oscilloscope.IsReadonlyMode)
                 {
                     OscilloscopeSwitcherEnabled = false;
                     OscillogramViewerVisibility = Visibility.Visible;

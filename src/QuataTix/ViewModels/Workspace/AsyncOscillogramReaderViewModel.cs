@@ -26,7 +26,7 @@ namespace QuataTix.ViewModels.Workspace
                 .ToList();
             OscilloscopeSignals = db.OscilloscopeSignals.Local.ToObservableCollection();
             SelectedSignals = new ObservableCollection<OscilloscopeSignal>();
-            InitializeLogicalAnalizer(db);
+            InitializeLogicAnalyzer(db);
         }
 
         public void Initialize(AsyncOscillogramData oscillogramData)
@@ -58,10 +58,10 @@ namespace QuataTix.ViewModels.Workspace
                 {
                     FillLogicSignalsSeriesName();
                 }
-                UpdateAvailiableLogicSignals();
-                RedrawLogicAnalizer();
+                UpdateAvailableLogicSignals();
+                RedrawLogicAnalyzer();
             });
-            RaiseOscillogramReceieved();
+            RaiseOscillogramReceived();
             VisualizeTrigger();
         }
     }

@@ -60,7 +60,7 @@ namespace QuataTix.ViewModels.Workspace
             SelectedSignals = new ObservableCollection<OscilloscopeSignal>(Enumerable.Repeat(new OscilloscopeSignal(), 4));
             ActualizeOscilloscope();
 
-            InitializeLogicalAnalizer(db);
+            InitializeLogicAnalyzer(db);
 
             _drive.Synchronized += OnDriveUpdated;
             _drive.DataReceived += OnDataReceived;
@@ -69,7 +69,7 @@ namespace QuataTix.ViewModels.Workspace
             _drive.ConnectionStatusChanged += OnConnectionClosed;
 
             // Logic labels carry localized names, so they are rebuilt when the language changes.
-            LocalizeDictionary.Instance.PropertyChanged += (sender, args) => RedrawLogicAnalizer();
+            LocalizeDictionary.Instance.PropertyChanged += (sender, args) => RedrawLogicAnalyzer();
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace QuataTix.ViewModels.Workspace
         #endregion
         #region Events
 
-        public event Action OscillogramReceieved;
+        public event Action OscillogramReceived;
 
         #endregion Events
         #region Properties
@@ -346,7 +346,7 @@ namespace QuataTix.ViewModels.Workspace
             RecordingFrequency = _drive.GetParameter("RCFREQ").Clone();
             // If the drive's code matches no rate, this falls back to the second entry of the
             // list, which is sorted by descending frequency.
-            Oscillogram.SelectedSamplingRate = RecordingFrequencies.FirstOrDefault(rf => (decimal)rf.AsyncCode == RecordingFrequency.Value) ?? RecordingFrequencies[1];
+            Oscillogram.SelectedSamplingRate = RecordingFrequencies.FirstOrDefault(rf => rf.AsyncCode == RecordingFrequency.Value) ?? RecordingFrequencies[1];
             InitializeOscilloscopeSignals();
             TriggerSource = _drive.GetParameter("TRGSRC").Clone();
             TriggerType = _drive.GetParameter("TRGTYP").Clone();
@@ -398,7 +398,7 @@ namespace QuataTix.ViewModels.Workspace
             for (var channelIndex = 1; channelIndex <= 4; channelIndex++)
             {
                 // A channel whose selector matches no known signal falls back to the first signal.
-                SelectedSignals.Add(OscilloscopeSignals.FirstOrDefault(os => (decimal)os.IndexSW == _drive.GetParameter($"CH{channelIndex}SEL").Value) ?? OscilloscopeSignals.First());
+                SelectedSignals.Add(OscilloscopeSignals.FirstOrDefault(os => os.IndexSW == _drive.GetParameter($"CH{channelIndex}SEL").Value) ?? OscilloscopeSignals.First());
             }
 
             NotifyOfPropertyChange(()=> SelectedSignals);
@@ -481,7 +481,7 @@ namespace QuataTix.ViewModels.Workspace
             // AutoReset is false, so the timer fires once per quiet period. The data handlers
             // restart it explicitly.
             _timer = new Timer {Interval = 300, AutoReset = false};
-            _timer.Elapsed += OnLastDataReceieved;
+            _timer.Elapsed += OnLastDataReceived;
             _buffer.Clear();
             // The packet size and OSCMOD must be sent before StartMonitoring so the device records
             // in the expected mode.
@@ -559,9 +559,9 @@ namespace QuataTix.ViewModels.Workspace
             }
             // Collection and redraw work touches UI-bound collections, so it is marshalled to the
             // dispatcher while the data itself is built on the timer thread.
-            Application.Current.Dispatcher.Invoke(UpdateAvailiableLogicSignals);
+            Application.Current.Dispatcher.Invoke(UpdateAvailableLogicSignals);
             Oscillogram.FlushResponses();
-            Application.Current.Dispatcher.Invoke(RedrawLogicAnalizer);
+            Application.Current.Dispatcher.Invoke(RedrawLogicAnalyzer);
 
             // PreSave runs after drawing, so the snapshot holds the newly read series and the
             // current parameter values.
@@ -646,9 +646,9 @@ namespace QuataTix.ViewModels.Workspace
             XAxisRange = new DoubleRange(0, 2047 / Oscillogram.SelectedSamplingRate.Frequency);
         }
 
-        protected void RaiseOscillogramReceieved()
+        protected void RaiseOscillogramReceived()
         {
-            OscillogramReceieved?.OnUIThread();
+            OscillogramReceived?.OnUIThread();
         }
 
         #endregion Methods
@@ -691,7 +691,7 @@ namespace QuataTix.ViewModels.Workspace
                 }
             }
 
-            // Each packet restarts the quiet-period timer, so OnLastDataReceieved runs only after
+            // Each packet restarts the quiet-period timer, so OnLastDataReceived runs only after
             // 300 ms with no data.
             _timer.Stop();
             _timer.Start();
@@ -702,7 +702,7 @@ namespace QuataTix.ViewModels.Workspace
         /// each one. The lock keeps it from running alongside OnConnectionClosed. The timer is
         /// disposed here because StartOscilloscope creates a fresh one for every recording.
         /// </summary>
-        private void OnLastDataReceieved(object sender, ElapsedEventArgs e)
+        private void OnLastDataReceived(object sender, ElapsedEventArgs e)
         {
             lock (this)
             {
@@ -740,7 +740,7 @@ namespace QuataTix.ViewModels.Workspace
                 ClearDataSeries();
                 UpdateTriggerPosition();
                 DrawOscillogram(pointsData);
-                OscillogramReceieved?.OnUIThread();
+                OscillogramReceived?.OnUIThread();
                 VisualizeTrigger();
 
                 Logger.Info("Oscillogram was obtained and drawn");
@@ -781,7 +781,7 @@ namespace QuataTix.ViewModels.Workspace
         private void OnDriveDeactivated()
         {
             if(_timer != null)
-                _timer.Elapsed -= OnLastDataReceieved;
+                _timer.Elapsed -= OnLastDataReceived;
             Oscillogram.ResponseUpdated -= OnResponseUpdated;
             _drive.Synchronized -= OnDriveUpdated;
             _drive.DataReceived -= OnDataReceived;
@@ -849,7 +849,7 @@ namespace QuataTix.ViewModels.Workspace
             set => Set(ref _logicAnnotations, value);
         }
 
-        protected void InitializeLogicalAnalizer(IDatabaseContext db)
+        protected void InitializeLogicAnalyzer(IDatabaseContext db)
         {
             LogicAxes = new ObservableCollection<AxisModel>();
             LogicSeries = new ObservableCollection<IRenderableSeries>();
@@ -877,7 +877,7 @@ namespace QuataTix.ViewModels.Workspace
                 SelectedLogicSignals.Add(SelectedLogicSignal);
                 LogicSignalSelectionEnable = false;
                 SelectedLogicSignal = null;
-                RedrawLogicAnalizer();
+                RedrawLogicAnalyzer();
                 NotifyOfPropertyChange(()=> AvailableLogicSignals);
             }
         }
@@ -901,7 +901,7 @@ namespace QuataTix.ViewModels.Workspace
         /// Rebuilds the choices from the logic channels in use. Selected bits whose channel is no
         /// longer captured are dropped, and the index steps back after each removal.
         /// </summary>
-        protected void UpdateAvailiableLogicSignals()
+        protected void UpdateAvailableLogicSignals()
         {
             StopSelectSignal();
             AvailableLogicSignals = new ObservableCollection<LogicOscilloscopeSignal>();
@@ -950,7 +950,7 @@ namespace QuataTix.ViewModels.Workspace
         /// Each selected bit is found through its base signal's abbreviation in ChannelsData. If no
         /// channel matches, IndexOf gives -1.
         /// </summary>
-        protected void RedrawLogicAnalizer()
+        protected void RedrawLogicAnalyzer()
         {
             LogicAxes = new ObservableCollection<AxisModel>();
             LogicSeries = new ObservableCollection<IRenderableSeries>();
@@ -970,7 +970,7 @@ namespace QuataTix.ViewModels.Workspace
         {
             SelectedLogicSignals.Remove((LogicOscilloscopeSignal)sender);
             NotifyOfPropertyChange(()=> AvailableLogicSignals);
-            RedrawLogicAnalizer();
+            RedrawLogicAnalyzer();
         }
 
         #endregion Logic analyzer

@@ -35,14 +35,14 @@ namespace QuataTix.ViewModels.Workspace
         /// </summary>
         public void OpenBlockDiagram() => ImagePath = "/Resources/Images/Block.png";
 
-        public void OpenInverterDiargam() => ImagePath = "/Resources/Images/Inverter.png";
+        public void OpenInverterDiagram() => ImagePath = "/Resources/Images/Inverter.png";
 
-        public void OpenCurrentControllerDiargam1() => ImagePath = "/Resources/Images/CurrentController1.png";
+        public void OpenCurrentControllerDiagram1() => ImagePath = "/Resources/Images/CurrentController1.png";
 
-        public void OpenCurrentControllerDiargam2() => ImagePath = "/Resources/Images/CurrentController2.png";
+        public void OpenCurrentControllerDiagram2() => ImagePath = "/Resources/Images/CurrentController2.png";
 
-        public void OpenSpeedControllerDiargam() => ImagePath = "/Resources/Images/SpeedController.png";
+        public void OpenSpeedControllerDiagram() => ImagePath = "/Resources/Images/SpeedController.png";
 
-        public void OpenPositionControllerDiargam() => ImagePath = "/Resources/Images/PositionController.png";
+        public void OpenPositionControllerDiagram() => ImagePath = "/Resources/Images/PositionController.png";
     }
 }

@@ -31,7 +31,7 @@ namespace QuataTix.ViewModels.Workspace
             IsFirstFilter = true;
             // Reloads both filters whenever the connection status changes, so the working copies
             // match what the drive reports.
-            _drive.ConnectionStatusChanged += OnConnected;
+            _drive.ConnectionStatusChanged += OnConnectionStatusChanged;
         }
 
         public double YWidth
@@ -230,7 +230,7 @@ namespace QuataTix.ViewModels.Workspace
                     Logger.Trace("Setting the parameters of the first filter");
                     // The type enum is stored as a decimal drive value. ActualizeFilter converts
                     // it back to an index for SelectedType.
-                    F1TYPE.Value = (decimal)CurrentFilter.Type;
+                    F1TYPE.Value = CurrentFilter.Type;
                     F1FRE.Value = CurrentFilter.Frequency;
                     F1QUA.Value = CurrentFilter.QualityFactor;
                     F1GL.Value = CurrentFilter.GainFactor;
@@ -261,7 +261,7 @@ namespace QuataTix.ViewModels.Workspace
                     break;
                 case false:
                     Logger.Trace("Setting the parameters of the second filter");
-                    F2TYPE.Value = (decimal)CurrentFilter.Type;
+                    F2TYPE.Value = CurrentFilter.Type;
                     F2FRE.Value = CurrentFilter.Frequency;
                     F2QUA.Value = CurrentFilter.QualityFactor;
                     F2GL.Value = CurrentFilter.GainFactor;
@@ -297,7 +297,7 @@ namespace QuataTix.ViewModels.Workspace
         /// <summary>
         /// Ignores which way the status changed and reloads on every notification.
         /// </summary>
-        private void OnConnected()
+        private void OnConnectionStatusChanged()
         {
             ActualizeFilter();
         }

@@ -258,7 +258,7 @@ namespace QuataTix.ViewModels.Workspace
 
             // Type 1 gets no trailing zero points; every other type drops back to zero after the
             // last sample.
-            if ((int)InternalInstructionType.Value != 1)
+            if ((int)InternalInstructionType.Value != (int)FGMotionType.Const)
             {
                 Signal.Append(time[time.Length - 1] + step, new[]
                 {
@@ -312,12 +312,12 @@ namespace QuataTix.ViewModels.Workspace
                     var intUnits = SelectedInternalInstructionParameterUnit.Select(u => Convert.ToUInt16(u.Value)).ToArray();
                     var repeats = Convert.ToUInt16(RepeatTimes.Value);
 
-                    var it = (FGMotionType)(int)InternalInstructionType.Value;
+                    var motionType = (FGMotionType)(int)InternalInstructionType.Value;
                     // Encoder settings are read from the drive on every redraw rather than cached.
                     var encoderResolution = Convert.ToInt32(_drive.GetParameter("ENCR").Value);
                     var encoderPeriod = Convert.ToInt32(_drive.GetParameter("SVER").Value);
 
-                    SignalCalculation.GetSignal(out var time, out var value, intData, intUnits, (OperationMode)(int)OperationMode.Value, repeats, it, encoderResolution, encoderPeriod);
+                    SignalCalculation.GetSignal(out var time, out var value, intData, intUnits, (OperationMode)(int)OperationMode.Value, repeats, motionType, encoderResolution, encoderPeriod);
 
                     AppendPoints(time, value);
                 }
@@ -336,7 +336,7 @@ namespace QuataTix.ViewModels.Workspace
             YAxisRange = new DoubleRange(-10, 10);
         }
 
-        public void UpdateInternalInstructionaParameterUnits()
+        public void UpdateInternalInstructionParameterUnits()
         {
             for (int i = 0; i < 4; i++)
             {
@@ -484,7 +484,7 @@ namespace QuataTix.ViewModels.Workspace
 
             // Type 4 also needs CalculateCommandGenerator on the drive after the parameters are
             // written.
-            if ((int)InternalInstructionType.Value == 4)
+            if ((int)InternalInstructionType.Value == (int)FGMotionType.Chirp)
             {
                 _drive.CalculateCommandGenerator();
             }
@@ -506,7 +506,7 @@ namespace QuataTix.ViewModels.Workspace
         {
             // For type 4, the IIP4 maximum is bound to the current IIP3 value; otherwise it goes
             // back to the drive's IIP4 maximum.
-            InternalInstructionParameter[3].MaxValue = InternalInstructionType.Value == 4
+            InternalInstructionParameter[3].MaxValue = InternalInstructionType.Value == (int)FGMotionType.Chirp
                 ? InternalInstructionParameter[2].Value
                 : _drive.GetParameter($"IIP4V").MaxValue;
             // Raising Value again makes the bound control recheck the value against its new

@@ -33,7 +33,7 @@ namespace QuataTix.ViewModels.Workspace
 
             // Outside developer mode the first group in the local set is hidden. The array is
             // sized one smaller to match the Skip, so with 10 groups only 9 are copied.
-            var hideRate = ApplicationSettings
+            var hiddenGroupCount = ApplicationSettings
                 .GetSettingByKey<bool>(
                     "DeveloperMode", false)
                 ? 0
@@ -41,10 +41,10 @@ namespace QuataTix.ViewModels.Workspace
 
             // If developer mode is off and no groups are loaded, the size works out to -1 and the
             // array constructor throws.
-            var groups = new ParameterGroup[db.ParameterGroups.Local.Count - hideRate];
+            var groups = new ParameterGroup[db.ParameterGroups.Local.Count - hiddenGroupCount];
             db.ParameterGroups.Local
                 .ToBindingList()
-                .Skip(hideRate)
+                .Skip(hiddenGroupCount)
                 .ToList()
                 .CopyTo(groups);
             
@@ -84,11 +84,11 @@ namespace QuataTix.ViewModels.Workspace
                 // Each placed group is removed so that later searches scan fewer items and no
                 // group is added twice.
                 groups.Remove(parent);
-                AddChilds(node, groups);
+                AddChildren(node, groups);
             }
         }
 
-        private static void AddChilds(ParameterGroupsTree parentNode, ICollection<ParameterGroup> groups)
+        private static void AddChildren(ParameterGroupsTree parentNode, ICollection<ParameterGroup> groups)
         {
             // Children are matched by ParentGroupId and removed as they are placed. A group whose
             // parent is not in the list never appears in the tree.
@@ -100,7 +100,7 @@ namespace QuataTix.ViewModels.Workspace
                 };
                 parentNode.AddChild(node);
                 groups.Remove(group);
-                AddChilds(node, groups);
+                AddChildren(node, groups);
             }
         }
 
@@ -109,11 +109,11 @@ namespace QuataTix.ViewModels.Workspace
             // IndexBSComparer sets the row order. A plain string sort of IndexBS would order the
             // rows differently.
             var comparer = new IndexBSComparer();
-            var docs = _drive.Parameters
+            var parameters = _drive.Parameters
                 .Where(c => c.Group.Name.Equals(item))
                 .OrderBy(p => p.IndexBS, comparer)
                 .ToList();
-            DisplayedParameters = new BindingList<Parameter>(docs);
+            DisplayedParameters = new BindingList<Parameter>(parameters);
             DisplayedParametersVisibility = DisplayedParameters.Count != 0;
         }
 

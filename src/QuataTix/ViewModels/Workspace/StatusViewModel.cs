@@ -79,11 +79,11 @@ namespace QuataTix.ViewModels.Workspace
 
         public void StatusSetSelectedItem(StatusGroup item)
         {
-            var docs = _drive.Statuses
+            var statuses = _drive.Statuses
                 .Where(c => c.Group == item)
                 .OrderBy(s => s.BitNumber)
                 .ToList();
-            DisplayedStatuses = new BindingList<Status>(docs);
+            DisplayedStatuses = new BindingList<Status>(statuses);
             DisplayedStatusesVisibility = DisplayedStatuses.Count != 0;
             // CanInverse is read from the first displayed status, which always belongs to the
             // selected group.

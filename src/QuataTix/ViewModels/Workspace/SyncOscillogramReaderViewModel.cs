@@ -50,13 +50,12 @@ namespace QuataTix.ViewModels.Workspace
                 oscillogramData.ChannelsData
                     .First()
                     .Last().Time);
-            Action callback = OscillogramReceieved;
             // The callback runs on the UI thread before Data is assigned. A null
-            // OscillogramReceieved would fail when invoked.
-            Execute.OnUIThread(callback);
+            // OscillogramReceived would fail when invoked.
+            Execute.OnUIThread(OscillogramReceived);
             Oscillogram.Data = oscillogramData;
         }
 
-        internal Action OscillogramReceieved;
+        internal Action OscillogramReceived;
     }
 }

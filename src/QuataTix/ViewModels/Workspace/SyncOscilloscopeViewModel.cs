@@ -559,7 +559,7 @@ namespace QuataTix.ViewModels.Workspace
                 Interval = 500,
                 AutoReset = false
             };
-            _dataTransferringTimer.Elapsed += OnLastDataReceieved;
+            _dataTransferringTimer.Elapsed += OnLastDataReceived;
             _drive.StartMonitoring((byte) Oscillogram.SelectedMonitoredFrequency.SyncCode,
                 (byte) SelectedSignals[0].IndexSW, (byte) SelectedSignals[1].IndexSW);
 
@@ -663,7 +663,7 @@ namespace QuataTix.ViewModels.Workspace
             
             MonitoredFrequency = _drive.GetParameter("MDFRQ").Clone();
             Oscillogram.SelectedMonitoredFrequency =
-                MonitoredFrequencies.FirstOrDefault(mf => (decimal) mf.SyncCode == MonitoredFrequency.Value) ??
+                MonitoredFrequencies.FirstOrDefault(mf => mf.SyncCode == MonitoredFrequency.Value) ??
                 MonitoredFrequencies[0];
 
             InitializeOscilloscopeSignals();
@@ -676,7 +676,7 @@ namespace QuataTix.ViewModels.Workspace
             SelectedSignals = new ObservableCollection<OscilloscopeSignal>();
             for (var channel = 1; channel <= 2; channel++)
             {
-                SelectedSignals.Add(OscilloscopeSignals.FirstOrDefault(os => (decimal)os.IndexSW == _drive.GetParameter($"MDTYP{channel}").Value) ??
+                SelectedSignals.Add(OscilloscopeSignals.FirstOrDefault(os => os.IndexSW == _drive.GetParameter($"MDTYP{channel}").Value) ??
                                     OscilloscopeSignals.First());
             }
             NotifyOfPropertyChange(() => SelectedSignals);
@@ -795,7 +795,7 @@ namespace QuataTix.ViewModels.Workspace
         /// Runs on a timer thread and marks the end of capture: it clears the started state,
         /// finalizes the responses and snapshots the data for saving.
         /// </summary>
-        private void OnLastDataReceieved(object sender, ElapsedEventArgs e)
+        private void OnLastDataReceived(object sender, ElapsedEventArgs e)
         {
             lock (this)
             {
@@ -842,7 +842,7 @@ namespace QuataTix.ViewModels.Workspace
         {
             if (_dataTransferringTimer != null)
             {
-                _dataTransferringTimer.Elapsed -= OnLastDataReceieved;
+                _dataTransferringTimer.Elapsed -= OnLastDataReceived;
             }
 
             _drive.Synchronized -= OnDriveUpdated;

@@ -191,8 +191,8 @@ namespace QuataTix.ViewModels.Workspace
 			//нет результата
 			switch (test.Result)
 			{
-				case FrequencyResponseResult _:
-					_frequencyResponseResultViewModel.Initialize((FrequencyResponseResult)test.Result);
+				case FrequencyResponseResult frequencyResponseResult:
+					_frequencyResponseResultViewModel.Initialize(frequencyResponseResult);
 					ActivateItemAsync(_frequencyResponseResultViewModel);
 					break;
 				default:
@@ -297,8 +297,7 @@ namespace QuataTix.ViewModels.Workspace
 
 			var instructionCode = _drive.GetParameter("INST").Value;
 			// First throws if no locally loaded instruction type matches the drive's INST value.
-			// Value is cast to decimal so it can be compared with the parameter.
-			var instructionType = _db.InstructionTypes.Local.First(i => (decimal)i.Value == instructionCode);
+			var instructionType = _db.InstructionTypes.Local.First(i => i.Value == instructionCode);
 
 			OperationFromPC = instructionType.IsControlMode;
 			// Instruction code 1 is the only value that counts as a command from FG.

@@ -18,15 +18,15 @@ namespace QuataTix.Views.Behaviors
         public static void UpdateAllBindings(this DependencyObject o)
         {
             var Fields = new List<FieldInfo>();
-            Type Thype = o.GetType();
+            Type type = o.GetType();
             // GetFields returns no inherited static fields, so each base type is asked for its own
             // public DependencyProperty fields.
-            while (Thype != typeof(object))
+            while (type != typeof(object))
             {
-                if (Thype != null)
+                if (type != null)
                 {
-                    Fields.AddRange(Thype.GetFields());
-                    Thype = Thype.BaseType;
+                    Fields.AddRange(type.GetFields());
+                    type = type.BaseType;
                 }
             }
 

@@ -46,15 +46,15 @@ namespace QuataTix.Views.Workspace
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if (e.OldValue is AsyncOscilloscopeViewModel oldViewModel)
-                oldViewModel.OscillogramReceieved -= OnOscillogramReceieved;
+                oldViewModel.OscillogramReceived -= OnOscillogramReceived;
             if (e.NewValue is AsyncOscilloscopeViewModel newViewModel)
-                newViewModel.OscillogramReceieved += OnOscillogramReceieved;
+                newViewModel.OscillogramReceived += OnOscillogramReceived;
         }
 
         /// <summary>
         /// The trigger line belongs to the previous oscillogram; the new one marks its own.
         /// </summary>
-        private void OnOscillogramReceieved()
+        private void OnOscillogramReceived()
         {
             RemoveTriggerLine();
             Oscillo.InvalidateElement();

@@ -60,7 +60,7 @@ namespace QuataTix.Views.Workspace
 
             var value = (double)e.NewValue;
             // NaN fails the > 0 test, so it also becomes 0.
-            view.MainColoumn.MaxWidth = value > 0 ? value : 0;
+            view.MainColumn.MaxWidth = value > 0 ? value : 0;
         }
     }
 }

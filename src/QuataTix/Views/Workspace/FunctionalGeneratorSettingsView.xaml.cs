@@ -34,7 +34,7 @@ namespace QuataTix.Views.Workspace
         private void OnUnitsUpdated(object sender, DataTransferEventArgs e)
         {
             e.Handled = true;
-            (DataContext as FunctionalGeneratorSettingsViewModel)?.UpdateInternalInstructionaParameterUnits();
+            (DataContext as FunctionalGeneratorSettingsViewModel)?.UpdateInternalInstructionParameterUnits();
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace QuataTix.Views.Workspace
         /// <summary>
         /// КейсЫ горячих клавиш, при условии что сфокусированы на таблице
         /// </summary>
-        private void OnKeyDown(object sender, KeyEventArgs e)
+        private void DataGridOnPreviewKeyDown(object sender, KeyEventArgs e)
         {
             //Цифровые клавиши
             if (e.Key >= Key.D0 && e.Key <= Key.D9) return;
@@ -151,7 +151,7 @@ namespace QuataTix.Views.Workspace
                 ParametersDataGrid.ScrollIntoView(rowContainer, ParametersDataGrid.Columns[column]);
                 cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
             }
-            return (DataGridCell)cell;
+            return cell;
         }
 
         private void DataGridOnCurrentCellChanged(object sender, EventArgs e)
@@ -176,12 +176,12 @@ namespace QuataTix.Views.Workspace
         /// <summary>
         /// Событие, которое предназначено для разфокусировки таблицы.
         /// </summary>
-        private void DatagridOnLostFocus(object sender, RoutedEventArgs e)
+        private void DataGridOnLostFocus(object sender, RoutedEventArgs e)
         {
             // Focus is checked in the main window's focus scope. Selection is kept while focus
             // stays inside a grid cell.
-            var focusedItems = FocusManager.GetFocusedElement(Application.Current.MainWindow) as Control;
-            if (focusedItems?.Parent != null && focusedItems.Parent.GetType() != typeof(DataGridCell))
+            var focusedControl = FocusManager.GetFocusedElement(Application.Current.MainWindow) as Control;
+            if (focusedControl?.Parent != null && focusedControl.Parent.GetType() != typeof(DataGridCell))
                 ParametersDataGrid.UnselectAll();
         }
 
@@ -190,10 +190,10 @@ namespace QuataTix.Views.Workspace
         /// </summary>
         private void DataGridOnLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            var keyboardElements = Keyboard.FocusedElement as Control;
+            var keyboardFocusedControl = Keyboard.FocusedElement as Control;
             // Selection is cleared unless the newly focused control sits directly in a
             // DataGridCell.
-            if (keyboardElements?.Parent?.GetType() != typeof(DataGridCell) || keyboardElements?.Parent == null)
+            if (keyboardFocusedControl?.Parent?.GetType() != typeof(DataGridCell) || keyboardFocusedControl?.Parent == null)
                 ParametersDataGrid.UnselectAll();
         }
     }

@@ -23,21 +23,21 @@ namespace QuataTix.Views.Workspace
             StatusDataGrid.Items.Refresh();
         }
 
-        private void DatagridOnLostFocus(object sender, RoutedEventArgs e)
+        private void DataGridOnLostFocus(object sender, RoutedEventArgs e)
         {
-            var focusedItems = FocusManager.GetFocusedElement(Application.Current.MainWindow) as Control;
-            if (focusedItems?.Parent != null && focusedItems.Parent.GetType() != typeof(DataGridCell))
+            var focusedControl = FocusManager.GetFocusedElement(Application.Current.MainWindow) as Control;
+            if (focusedControl?.Parent != null && focusedControl.Parent.GetType() != typeof(DataGridCell))
                 StatusDataGrid.UnselectAll();
         }
 
         private void DataGridOnLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            var keyboardElements = Keyboard.FocusedElement as Control;
+            var keyboardFocusedControl = Keyboard.FocusedElement as Control;
             // Selection is kept while focus is inside a cell or on a CheckBox, so the inversion
             // check box can take focus without clearing the row.
-            if (keyboardElements?.Parent?.GetType() != typeof(DataGridCell))
+            if (keyboardFocusedControl?.Parent?.GetType() != typeof(DataGridCell))
             {
-                if (keyboardElements?.GetType() != typeof(CheckBox))
+                if (keyboardFocusedControl?.GetType() != typeof(CheckBox))
                     StatusDataGrid.UnselectAll();
             }
         }
@@ -89,7 +89,7 @@ namespace QuataTix.Views.Workspace
                 cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
             }
 
-            return (DataGridCell)cell;
+            return cell;
         }
 
         /// <summary>

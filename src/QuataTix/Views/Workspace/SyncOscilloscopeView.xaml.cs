@@ -79,15 +79,15 @@ namespace QuataTix.Views.Workspace
         {
             if (e.OldValue is SyncOscillogramReaderViewModel old)
             {
-                old.OscillogramReceieved -= OnOscillogramReceieved;
+                old.OscillogramReceived -= OnOscillogramReceived;
             }
             if (DataContext is SyncOscillogramReaderViewModel vm)
             {
-                vm.OscillogramReceieved += OnOscillogramReceieved;
+                vm.OscillogramReceived += OnOscillogramReceived;
             }
         }
 
-        private void OnOscillogramReceieved()
+        private void OnOscillogramReceived()
         {
             // Slices mark X positions in the previous oscillogram, so they are removed before the
             // new data is shown.
@@ -154,13 +154,13 @@ namespace QuataTix.Views.Workspace
                 Stroke = Brushes.Black
             };
 
-            lineAnnotation.MouseMiddleButtonDown += SliceOnMouseRightButtonDown;
+            lineAnnotation.MouseMiddleButtonDown += SliceOnMouseMiddleButtonDown;
 
             SliceModifier.VerticalLines.Add(lineAnnotation);
         }
 
 
-        private void SliceOnMouseRightButtonDown(object sender, MouseButtonEventArgs mouseButtonEventArgs)
+        private void SliceOnMouseMiddleButtonDown(object sender, MouseButtonEventArgs mouseButtonEventArgs)
         {
             Oscillo.Annotations.Remove((VerticalLineAnnotation)sender);
         }

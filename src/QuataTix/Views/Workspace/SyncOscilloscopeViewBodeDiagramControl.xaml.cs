@@ -39,8 +39,8 @@ namespace QuataTix.Views.Workspace
             var maxDynamicWidth = (double)e.NewValue;
 
             //если ширина не положительна, то максимальная ширина колонки обнуляется
-            if (!(maxDynamicWidth > 0)) source.MainColoumn.MaxWidth = 0;
-            else source.MainColoumn.MaxWidth = maxDynamicWidth;
+            if (!(maxDynamicWidth > 0)) source.MainColumn.MaxWidth = 0;
+            else source.MainColumn.MaxWidth = maxDynamicWidth;
         }
 
         /// <summary>

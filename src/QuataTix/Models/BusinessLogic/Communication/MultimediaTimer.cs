@@ -47,7 +47,7 @@ namespace QuataTix.Models.BusinessLogic.Communication
         private delegate void TimerCallback(uint uTimerID, uint uMsg, UIntPtr dwUser, UIntPtr dw1, UIntPtr dw2);
 
         private uint _id;
-        private bool _isStoped = false;
+        private bool _isStopped = false;
 
         /// <summary>
         /// Kept in a field so the delegate stays reachable while Winmm holds its pointer; a
@@ -79,7 +79,7 @@ namespace QuataTix.Models.BusinessLogic.Communication
                 return;
             }
             // Only sets the flag; the next callback returns without re-arming, ending the chain.
-            _isStoped = true;
+            _isStopped = true;
         }
 
         private void Start()
@@ -98,7 +98,7 @@ namespace QuataTix.Models.BusinessLogic.Communication
         private void CallbackFunc(uint uTimerID, uint uMsg,
             UIntPtr dwUser, UIntPtr dw1, UIntPtr dw2)
         {
-            if (_isStoped)
+            if (_isStopped)
             {
                 return;
             }

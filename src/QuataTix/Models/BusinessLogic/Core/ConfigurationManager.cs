@@ -207,9 +207,9 @@ namespace QuataTix.Models.BusinessLogic.Core
                 // DT is stored as an int, so its value is converted before being set. The other
                 // properties take the parameter value as it is.
                 if(abbreviation == "DT")
-                    typeof(DriveType)?.GetProperty(abbreviation)?.SetValue(res, Convert.ToInt32(value));
+                    typeof(DriveType).GetProperty(abbreviation)?.SetValue(res, Convert.ToInt32(value));
                 else
-                    typeof(DriveType)?.GetProperty(abbreviation)?.SetValue(res, value);
+                    typeof(DriveType).GetProperty(abbreviation)?.SetValue(res, value);
 
             }
             // 65536 lies outside the ushort range of ids read from the device, which keeps this
@@ -230,9 +230,9 @@ namespace QuataTix.Models.BusinessLogic.Core
             {
                 var value = drive.GetParameter(abbreviation).Value;
                 if (abbreviation == "MT")
-                    typeof(Motor)?.GetProperty(abbreviation)?.SetValue(res, Convert.ToInt32(value));
+                    typeof(Motor).GetProperty(abbreviation)?.SetValue(res, Convert.ToInt32(value));
                 else
-                    typeof(Motor)?.GetProperty(abbreviation)?.SetValue(res, value);
+                    typeof(Motor).GetProperty(abbreviation)?.SetValue(res, value);
 
             }
 

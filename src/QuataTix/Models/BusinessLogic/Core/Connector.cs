@@ -32,10 +32,10 @@ namespace QuataTix.Models.BusinessLogic.Core
 
         public static async Task<SerialPortSettings?> PickPortSettings(IDatabaseContext db, IDialogManager dialogManager)
         {
-            var DrivereddPorts = await Task.Run(() => SearchDrives(SerialPortSettings.GetComPorts(), db));
+            var drivePorts = await Task.Run(() => SearchDrives(SerialPortSettings.GetComPorts(), db));
             // With no drives found the result is null, with one its settings are used directly,
             // and with several the user chooses in a dialog.
-            switch (DrivereddPorts.Count)
+            switch (drivePorts.Count)
             {
                 case 0:
                     {
@@ -44,9 +44,9 @@ namespace QuataTix.Models.BusinessLogic.Core
                         break;
                     }
                 case 1:
-                    return InitializeSettings(DrivereddPorts[0].DeviceId, DrivereddPorts.First().Protocol);
+                    return InitializeSettings(drivePorts[0].DeviceId, drivePorts.First().Protocol);
                 default:
-                    return await dialogManager.ShowDialog(new DriveSelectionViewModel(DrivereddPorts, dialogManager));
+                    return await dialogManager.ShowDialog(new DriveSelectionViewModel(drivePorts, dialogManager));
             }
             return null;
         }
@@ -70,10 +70,10 @@ namespace QuataTix.Models.BusinessLogic.Core
         /// Ports are probed one after another, and each port is closed after probing whether or not
         /// a drive was found.
         /// </summary>
-        private static List<DriveredPort> SearchDrives(IReadOnlyCollection<string> comPorts, IDatabaseContext db)
+        private static List<DrivePort> SearchDrives(IReadOnlyCollection<string> comPorts, IDatabaseContext db)
         {
             Logger.Trace($"Searching for connected devices. Ports available: {comPorts.Count}");
-            var deviceredPorts = new List<DriveredPort>();
+            var drivePorts = new List<DrivePort>();
             foreach (var comPort in comPorts)
             {
                 var settings = InitializeSettings(comPort, Protocol.Unknown);
@@ -94,13 +94,13 @@ namespace QuataTix.Models.BusinessLogic.Core
                     // The port is still closed here, because TestPort closes it on every path, so
                     // GetDriveId opens it again.
                     var driveId = GetDriveId(serialPort, db, protocol);
-                    var drivered = new DriveredPort { DriveType = driveId.Type, Motor = driveId.Motor, DeviceId = comPort, Protocol = protocol };
-                    Logger.Debug($"Device detected: {drivered.InvariantName}, Protocol: {drivered.Protocol:G}");
-                    deviceredPorts.Add(drivered);
+                    var drivePort = new DrivePort { DriveType = driveId.Type, Motor = driveId.Motor, DeviceId = comPort, Protocol = protocol };
+                    Logger.Debug($"Device detected: {drivePort.InvariantName}, Protocol: {drivePort.Protocol:G}");
+                    drivePorts.Add(drivePort);
                 }
                 serialPort.Close();
             }
-            return deviceredPorts;
+            return drivePorts;
         }
 
         public static Protocol TestPort(SerialPort serialPort)
@@ -128,8 +128,8 @@ namespace QuataTix.Models.BusinessLogic.Core
                 // longer than 12 bytes is taken as foreign traffic rather than an echo.
                 var protocol = Protocol.SCPv07;
                 var command = new ReadVariable(protocol, 0xf0, 0xff);
-                var messag = MessageSerializer.Serialize(command);
-                serialPort.Write(messag, 0, messag.Length);
+                var message = MessageSerializer.Serialize(command);
+                serialPort.Write(message, 0, message.Length);
                 Thread.Sleep(Timeout);
 
                 if (serialPort.BytesToRead > 12)
@@ -143,8 +143,8 @@ namespace QuataTix.Models.BusinessLogic.Core
                 {
                     protocol = Protocol.SCPv08;
                     command = new ReadVariable(protocol, 0xf0, 0xff);
-                    messag = MessageSerializer.Serialize(command);
-                    serialPort.Write(messag, 0, messag.Length);
+                    message = MessageSerializer.Serialize(command);
+                    serialPort.Write(message, 0, message.Length);
                     Thread.Sleep(Timeout);
 
                     if (serialPort.BytesToRead == 0)
@@ -167,7 +167,7 @@ namespace QuataTix.Models.BusinessLogic.Core
                 serialPort.Close();
                 // The echo must deserialize, be valid, and match the request before the protocol
                 // is accepted. A partial or garbled reply gives Unknown.
-                if (echo is ReadVariableEcho readVariableEcho && readVariableEcho.IsValid && ResponseVerifier.Verify(command, readVariableEcho))
+                if (echo is ReadVariableEcho driveTypeEcho && driveTypeEcho.IsValid && ResponseVerifier.Verify(command, driveTypeEcho))
                 {
                     Logger.Trace($"Valid response received. Protocol {protocol:G}");
                     return protocol;
@@ -207,8 +207,8 @@ namespace QuataTix.Models.BusinessLogic.Core
                 var buffer = new byte[serialPort.BytesToRead];
                 serialPort.Read(buffer, 0, buffer.Length);
                 var echo = MessageSerializer.Deserialize(protocol, buffer);
-                if (echo is ReadVariableEcho readVariableEcho && readVariableEcho.IsValid && ResponseVerifier.Verify(command, readVariableEcho))
-                    dtValue = BitConverter.ToUInt16(readVariableEcho.Value, 0);
+                if (echo is ReadVariableEcho driveTypeEcho && driveTypeEcho.IsValid && ResponseVerifier.Verify(command, driveTypeEcho))
+                    dtValue = BitConverter.ToUInt16(driveTypeEcho.Value, 0);
 
                 command = new ReadVariable(protocol, 0xf2, 0x50);
                 message = MessageSerializer.Serialize(command);
@@ -217,8 +217,8 @@ namespace QuataTix.Models.BusinessLogic.Core
                 buffer = new byte[serialPort.BytesToRead];
                 serialPort.Read(buffer, 0, buffer.Length);
                 echo = MessageSerializer.Deserialize(protocol, buffer);
-                if (echo is ReadVariableEcho readVariableEcho1 && readVariableEcho1.IsValid && ResponseVerifier.Verify(command, readVariableEcho1))
-                    mtValue = BitConverter.ToUInt16(readVariableEcho1.Value, 0);
+                if (echo is ReadVariableEcho motorTypeEcho && motorTypeEcho.IsValid && ResponseVerifier.Verify(command, motorTypeEcho))
+                    mtValue = BitConverter.ToUInt16(motorTypeEcho.Value, 0);
             }
             catch
             {

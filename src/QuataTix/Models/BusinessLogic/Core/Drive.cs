@@ -378,11 +378,11 @@ namespace QuataTix.Models.BusinessLogic.Core
             {
                 case 2:
                     Logger.Trace("Setting Default operation mode for current instruction");
-                    this.SetParameterValue("OPMOD", 3);
+                    this.SetParameterValue("OPMOD", (int)OperationMode.Position);
                     break;
                 case 3:
                     Logger.Trace("Setting Default operation mode for current instruction");
-                    this.SetParameterValue("OPMOD", 2);
+                    this.SetParameterValue("OPMOD", (int)OperationMode.Speed);
                     break;
             }
         }
@@ -560,7 +560,7 @@ namespace QuataTix.Models.BusinessLogic.Core
             SuspendMonitoring();
             if (ApplicationSettings.GetSettingByKey("AutoInitializeFactoryNewEEPROM", false))
             {
-                DownloadVerionParameters();
+                DownloadVersionParameters();
                 // Treated as factory-new only when HVER, FVER and SVER all read 0.
                 if (IsEmptyEEPROM()) await InitEmptyEEPROM();
             }
@@ -592,7 +592,7 @@ namespace QuataTix.Models.BusinessLogic.Core
             Logger.Info("EEPROM initialization successful");
         }
 
-        private void DownloadVerionParameters()
+        private void DownloadVersionParameters()
         {
             // FirstOrDefault can return null when an abbreviation is absent, and that null is then
             // passed to SyncParameter.
@@ -628,11 +628,11 @@ namespace QuataTix.Models.BusinessLogic.Core
             _dataPacketCounter = 0;
         }
 
-        private void OnDataReceived(IncomingData obj)
+        private void OnDataReceived(IncomingData data)
         {
             // When DataPacketSize is zero, the empty buffer makes this store fail on the first
             // packet. A resize during a transfer can also push the counter past the buffer.
-            DataPacket[_dataPacketCounter] = obj;
+            DataPacket[_dataPacketCounter] = data;
             _dataPacketCounter++;
             if (_dataPacketCounter != DataPacketSize) return;
             // The full buffer goes to subscribers and a new one is allocated, so handlers can keep

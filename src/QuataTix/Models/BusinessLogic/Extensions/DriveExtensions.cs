@@ -69,9 +69,9 @@ namespace QuataTix.Models.BusinessLogic.Extensions
                     else if (parameter.Value == parameter.DefaultValue)
                         result.WithDefaultValuesCount++;
                     else if (drive.SetParameterValue(parameter.Abbreviation, parameter.DefaultValue.Value))
-                        result.SettedCount++;
+                        result.SetCount++;
                     else
-                        result.NotSettedCount++;
+                        result.NotSetCount++;
                 }
                 return result;
             });

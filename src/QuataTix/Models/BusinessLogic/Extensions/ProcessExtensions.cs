@@ -9,6 +9,6 @@ namespace QuataTix.Models.BusinessLogic.Extensions
         /// The folder of the process's executable. Throws Win32Exception where the process can't
         /// be read.
         /// </summary>
-        public static string GetFilePath(this Process process) => Path.GetDirectoryName(process.MainModule!.FileName) ?? "";
+        public static string GetDirectoryPath(this Process process) => Path.GetDirectoryName(process.MainModule!.FileName) ?? "";
     }
 }

@@ -28,15 +28,13 @@ namespace QuataTix.Models.BusinessLogic.Math
 
             var points = new DenseVector(y).ToColumnMatrix();
 
-            var matrixQr = matrix.QR(QRMethod.Thin).R;
+            var matrixR = matrix.QR(QRMethod.Thin).R;
 
-                 // Trims R to the square (degree+1) block so it can be inverted.
-                 matrixQr = matrixQr.SubMatrix(0, degree + 1, 0, degree + 1);
-            var matrixQxQ = matrix.Multiply(matrixQr.Inverse());
+            // Trims R to the square (degree+1) block so it can be inverted.
+            matrixR = matrixR.SubMatrix(0, degree + 1, 0, degree + 1);
+            var matrixQ = matrix.Multiply(matrixR.Inverse());
 
-            var p = matrixQr.Inverse().Multiply(matrixQxQ.TransposeThisAndMultiply(points)).Column(0).ToArray();
-
-            return p;
+            return matrixR.Inverse().Multiply(matrixQ.TransposeThisAndMultiply(points)).Column(0).ToArray();
         }
 
         /// <summary>

@@ -24,9 +24,7 @@ namespace QuataTix.Models.BusinessLogic.Math
                 phase[i] = outputPhase[i] - inputPhase[i];
             }
 
-            phase = Fix(phase);
-
-            return phase;
+            return Fix(phase);
         }
 
         /// <summary>
@@ -44,25 +42,22 @@ namespace QuataTix.Models.BusinessLogic.Math
 
         public static double[] GetBodeAmplitude(IEnumerable<double> input, IEnumerable<double> output)
         {
-            var ienResult1 = input;
-            var ienResult2 = output;
-
-            if (ienResult1.Count() != ienResult2.Count())
+            if (input.Count() != output.Count())
                 throw new ArgumentException(@"Input length must be equal output length", nameof(input));
 
             Complex[] result1, result2;
 
             // Power-of-two lengths use the radix-2 transform; others fall back to the O(n²) DFT.
             // Both return half the spectrum.
-            if (Euclid.IsPowerOfTwo(ienResult1.Count()))
+            if (Euclid.IsPowerOfTwo(input.Count()))
             {
-                result1 = Butterfly.DecimationInFrequency(ienResult1).Normalize();
-                result2 = Butterfly.DecimationInFrequency(ienResult2).Normalize();
+                result1 = Butterfly.DecimationInFrequency(input).Normalize();
+                result2 = Butterfly.DecimationInFrequency(output).Normalize();
             }
             else
             {
-                result1 = Fourier.DiscreteTransform(ienResult1).Normalize();
-                result2 = Fourier.DiscreteTransform(ienResult2).Normalize();
+                result1 = Fourier.DiscreteTransform(input).Normalize();
+                result2 = Fourier.DiscreteTransform(output).Normalize();
             }
 
             return CalculateAmplitude(result1, result2);
@@ -70,17 +65,15 @@ namespace QuataTix.Models.BusinessLogic.Math
 
         public static double[] GetBodeAmplitude(IEnumerable<double> input)
         {
-            var ienResult = input;
-
             Complex[] result;
 
-            if (Euclid.IsPowerOfTwo(ienResult.Count()))
+            if (Euclid.IsPowerOfTwo(input.Count()))
             {
-                result = Butterfly.DecimationInFrequency(ienResult).Normalize();
+                result = Butterfly.DecimationInFrequency(input).Normalize();
             }
             else
             {
-                result = Fourier.DiscreteTransform(ienResult).Normalize();
+                result = Fourier.DiscreteTransform(input).Normalize();
             }
 
             return CalculateAmplitude(result);
@@ -103,40 +96,37 @@ namespace QuataTix.Models.BusinessLogic.Math
 
         public static double[] GetBodePhase(IEnumerable<double> input, IEnumerable<double> output, bool isChirp, bool fitResult)
         {
-            var ienResult1 = input;
-            var ienResult2 = output;
-
-            if (ienResult1.Count() != ienResult2.Count())
+            if (input.Count() != output.Count())
                 throw new ArgumentException(@"Input length must be equal output length", nameof(input));
 
             Complex[] result1, result2;
 
-            if (Euclid.IsPowerOfTwo(ienResult1.Count()))
+            if (Euclid.IsPowerOfTwo(input.Count()))
             {
-                result1 = Butterfly.DecimationInFrequency(ienResult1).Normalize();
-                result2 = Butterfly.DecimationInFrequency(ienResult2).Normalize();
+                result1 = Butterfly.DecimationInFrequency(input).Normalize();
+                result2 = Butterfly.DecimationInFrequency(output).Normalize();
             }
             else
             {
-                result1 = Fourier.DiscreteTransform(ienResult1).Normalize();
-                result2 = Fourier.DiscreteTransform(ienResult2).Normalize();
+                result1 = Fourier.DiscreteTransform(input).Normalize();
+                result2 = Fourier.DiscreteTransform(output).Normalize();
             }
 
             var phase1 = result1.GetPhase();
 
             // Without chirp, both phases are limited to the first 1024 bins, the half spectrum of
             // a 2048-sample record.
-            var chirpCrozzIndex = 1024;
+            var maxFrequencyIndex = 1024;
 
             if (isChirp)
             {
                 // For a chirp, keep only bins up to where the input phase first jumps down,
                 // doubled and capped at 1024.
-                chirpCrozzIndex = GetChirpMaxFrequencyIndex(phase1);
+                maxFrequencyIndex = GetChirpMaxFrequencyIndex(phase1);
             }
 
-            phase1 = phase1.Take(chirpCrozzIndex).ToArray();
-            var phase2 = result2.GetPhase().Take(chirpCrozzIndex).ToArray();
+            phase1 = phase1.Take(maxFrequencyIndex).ToArray();
+            var phase2 = result2.GetPhase().Take(maxFrequencyIndex).ToArray();
 
             var phase = SubtractPhases(phase1, phase2);
 

@@ -22,21 +22,19 @@ namespace QuataTix.Models.BusinessLogic.Math
             var halfLength = frame.Length >> 1;
             var length = frame.Length;
 
-            var evenComplexes = new Complex[halfLength];
             var oddComplexes = new Complex[halfLength];
+            var evenComplexes = new Complex[halfLength];
 
             for (var i = 0; i < halfLength; i++)
             {
                 var ii = i << 1;
 
-                // Here "even" receives odd-indexed samples and "odd" even-indexed ones; the
-                // combine below uses them in that swapped role.
-                evenComplexes[i] = frame[ii + 1];
-                oddComplexes[i] = frame[ii];
+                oddComplexes[i] = frame[ii + 1];
+                evenComplexes[i] = frame[ii];
             }
 
-            var evenSamples = DecimationInTime(evenComplexes, direct);
             var oddSamples = DecimationInTime(oddComplexes, direct);
+            var evenSamples = DecimationInTime(evenComplexes, direct);
 
             var theta = direct ? -DoublePi / length : DoublePi / length;
             var w = new Complex(System.Math.Cos(theta), System.Math.Sin(theta));
@@ -46,8 +44,8 @@ namespace QuataTix.Models.BusinessLogic.Math
 
             for (var i = 0; i < halfLength; i++)
             {
-                result[i] = oddSamples[i] + wn * evenSamples[i];
-                result[i + halfLength] = oddSamples[i] - wn * evenSamples[i];
+                result[i] = evenSamples[i] + wn * oddSamples[i];
+                result[i + halfLength] = evenSamples[i] - wn * oddSamples[i];
 
                 wn *= w;
             }

@@ -425,10 +425,9 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                     int maxFrequencyFold = 1024;
                     if (IsChirp)
                     {
-                        var foldCount = Bode.GetChirpMaxFrequencyIndex(stimulusPhase);
-                        maxFrequencyFold = foldCount;
-                        stimulusPhase = stimulusPhase.Take(foldCount).ToArray();
-                        responsePhase = responsePhase.Take(foldCount).ToArray();
+                        maxFrequencyFold = Bode.GetChirpMaxFrequencyIndex(stimulusPhase);
+                        stimulusPhase = stimulusPhase.Take(maxFrequencyFold).ToArray();
+                        responsePhase = responsePhase.Take(maxFrequencyFold).ToArray();
                     }
 
                     // The amplitude is cut to the same bin count as the phase and the frequency,

@@ -108,10 +108,9 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
 
             await FireTrigger();
 
-            const int timeout = Timeout; // ms
             Stopwatch watch = Stopwatch.StartNew();
             // Polls every 50 ms until the timer callback publishes data or 14 s pass.
-            while (!IsOscillogramReady() && watch.ElapsedMilliseconds <= timeout)
+            while (!IsOscillogramReady() && watch.ElapsedMilliseconds <= Timeout)
             {
                 await Task.Delay(50);
             }
@@ -409,7 +408,7 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                 Interval = 300,
                 AutoReset = false
             };
-            _timer.Elapsed += OnLastDataReceieved;
+            _timer.Elapsed += OnLastDataReceived;
 
             // Clears leftover samples from an earlier run so they are not mixed in.
             _buffer.Clear();
@@ -463,7 +462,7 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
         /// <summary>
         /// Runs on a thread-pool thread once data stops arriving.
         /// </summary>
-        private void OnLastDataReceieved(object sender, ElapsedEventArgs e)
+        private void OnLastDataReceived(object sender, ElapsedEventArgs e)
         {
             lock (this)
             {

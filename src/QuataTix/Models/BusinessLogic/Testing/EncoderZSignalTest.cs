@@ -54,7 +54,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
         /// <summary>
         /// Zero means a loss of drive conditions cancels this test at once.
         /// </summary>
-        public TimeSpan StopDelayAfterLooseConditions => TimeSpan.Zero;
+        public TimeSpan StopDelayAfterLostConditions => TimeSpan.Zero;
 
         public ITestResult Result
         {
@@ -79,16 +79,16 @@ namespace QuataTix.Models.BusinessLogic.Testing
             var result = true;
 
             Logger.Trace("Setting operation mode");
-            result = result & drive.SetParameterValue("OPMOD", 0x2);
+            result = result & drive.SetParameterValue("OPMOD", (int)OperationMode.Speed);
 
-            result = result & PrepareFunctinalGenerator(drive);
+            result = result & PrepareFunctionalGenerator(drive);
 
             result = result & PrepareOscilloscope(drive);
 
             return Task.FromResult(result);
         }
 
-        private bool PrepareFunctinalGenerator(IDrive drive)
+        private bool PrepareFunctionalGenerator(IDrive drive)
         {
             var result = true;
 
@@ -96,7 +96,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
 
             // A constant speed that the trigger's Fire starts and its CleanUp stops.
             Logger.Trace("Setting functional generator parameters");
-            result = result & drive.SetParameterValue("IIT", 1m);
+            result = result & drive.SetParameterValue("IIT", (int)FGMotionType.Const);
             result = result & drive.SetParameterValue("IIP1V", speed);
             result = result & drive.SetParameterValue("IIP2V", 0m);
             result = result & drive.SetParameterValue("PCRT", 1m);

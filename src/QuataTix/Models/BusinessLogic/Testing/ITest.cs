@@ -31,7 +31,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
         /// <summary>
         /// Пауза перед остановкой осциллографа после потери условий
         /// </summary>
-        TimeSpan StopDelayAfterLooseConditions { get; }
+        TimeSpan StopDelayAfterLostConditions { get; }
 
         /// <summary>
         /// Test lifecycle in strict order: Arrange prepares the drive, Act runs with the

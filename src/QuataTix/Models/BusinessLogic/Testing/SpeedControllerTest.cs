@@ -71,7 +71,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
         /// <summary>
         /// Zero means a loss of drive conditions cancels this test at once.
         /// </summary>
-        public TimeSpan StopDelayAfterLooseConditions => TimeSpan.Zero;
+        public TimeSpan StopDelayAfterLostConditions => TimeSpan.Zero;
 
         public ITestResult Result
         {
@@ -102,7 +102,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
             result = result & drive.SetParameterValue("OPMOD", (int)Mode);
 
             // Подготовка задающего генератора.
-            result = result & PrepareFunctinalGenerator(drive);
+            result = result & PrepareFunctionalGenerator(drive);
 
             // Подготовка осцил
             result = result & PrepareOscilloscope(drive);
@@ -110,18 +110,18 @@ namespace QuataTix.Models.BusinessLogic.Testing
             return Task.FromResult(result);
         }
 
-        private bool PrepareFunctinalGenerator(IDrive drive)
+        private bool PrepareFunctionalGenerator(IDrive drive)
         {
             var result = true;
 
             // Example: MRV 3000 gives 225; MRV 3010 gives 225.75, rounded to 226.
-            var voltage = GetAmplitude(drive);
+            var amplitude = GetAmplitude(drive);
             // Округление до 0
-            voltage = decimal.Round(voltage, 0, MidpointRounding.AwayFromZero);
+            amplitude = decimal.Round(amplitude, 0, MidpointRounding.AwayFromZero);
 
             Logger.Trace("Setting functional generator parameters");
-            result = result & drive.SetParameterValue("IIT", 4m);
-            result = result & drive.SetParameterValue("IIP1V", voltage);
+            result = result & drive.SetParameterValue("IIT", (int)FGMotionType.Chirp);
+            result = result & drive.SetParameterValue("IIP1V", amplitude);
             result = result & drive.SetParameterValue("IIP2V", 0m);
             result = result & drive.SetParameterValue("IIP3V", ChirpFrequency);
             result = result & drive.SetParameterValue("IIP4V", 0m);

@@ -36,7 +36,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
         /// <summary>
         /// When drive conditions are lost, cancellation comes 10 seconds later rather than at once.
         /// </summary>
-        public TimeSpan StopDelayAfterLooseConditions => TimeSpan.FromSeconds(10);
+        public TimeSpan StopDelayAfterLostConditions => TimeSpan.FromSeconds(10);
 
         public ITestResult Result
         {
@@ -69,10 +69,10 @@ namespace QuataTix.Models.BusinessLogic.Testing
 
             // Устанавливаем режим работы ЭДВ в Ручной.
             Logger.Trace("Setting operation mode");
-            result = result & drive.SetParameterValue("OPMOD", 0x2);
+            result = result & drive.SetParameterValue("OPMOD", (int)OperationMode.Speed);
 
             // Подготовка задающего генератора.
-            result = result & PrepareFunctinalGenerator(drive);
+            result = result & PrepareFunctionalGenerator(drive);
 
             // Подготовка осцил
             result = result & PrepareOscilloscope(drive);
@@ -80,20 +80,20 @@ namespace QuataTix.Models.BusinessLogic.Testing
             return result;
         }
 
-        private bool PrepareFunctinalGenerator(IDrive drive)
+        private bool PrepareFunctionalGenerator(IDrive drive)
         {
             var result = true;
 
             var nominalRevs = drive.GetParameter("MRV").Value;
             // Example: MRV 3000 gives 2400; MRV 3001 gives 2400.8, rounded to 2401.
-            var voltage = 0.8m * nominalRevs;
+            var speed = 0.8m * nominalRevs;
             // Округление до 0
-            voltage = decimal.Round(voltage, 0, MidpointRounding.AwayFromZero);
+            speed = decimal.Round(speed, 0, MidpointRounding.AwayFromZero);
 
             Logger.Trace("Setting functional generator parameters");
             // Non-short-circuit & writes every setting even after one fails.
-            result = result & drive.SetParameterValue("IIT", 2m);
-            result = result & drive.SetParameterValue("IIP1V", voltage);
+            result = result & drive.SetParameterValue("IIT", (int)FGMotionType.Pulse);
+            result = result & drive.SetParameterValue("IIP1V", speed);
             result = result & drive.SetParameterValue("IIP2V", 0m);
             result = result & drive.SetParameterValue("IIP3V", 1000m);
             result = result & drive.SetParameterValue("IIP4V", 500m);

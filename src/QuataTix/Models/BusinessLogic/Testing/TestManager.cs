@@ -79,7 +79,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
             // status update.
             IsExecuteTest = false;
             // SpeedControllerTest cancels at once, StressTest after 10 seconds.
-            StopAfter(_currentTest.StopDelayAfterLooseConditions);
+            StopAfter(_currentTest.StopDelayAfterLostConditions);
         }
 
         private static void MarkTestAsCurrentExecutingTest(ITest test)

@@ -13,7 +13,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
         private decimal previousVFLEN;
 
 
-        private void SaveProviousFiltersState(IDrive drive)
+        private void SavePreviousFiltersState(IDrive drive)
         {
             // Cохраняем значения параметров фильтров
             previousVRSFT = drive.GetParameter("VRSFT").Value;
@@ -27,7 +27,7 @@ namespace QuataTix.Models.BusinessLogic.Testing
         protected void DisableSpeedFilters(IDrive drive)
         {
             // Сохраняем значения параметров фильтров
-            SaveProviousFiltersState(drive);
+            SavePreviousFiltersState(drive);
 
             // И отключаем
             drive.SetParameterValue("VRSFT", 0m);

@@ -31,7 +31,7 @@ namespace QuataTix.Views.Workspace.Settings
         protected override void UpdateBindings()
         {
             base.UpdateBindings();
-            (GroupsDataGrid.Items as CollectionView).Refresh();
+            GroupsDataGrid.Items.Refresh();
         }
     }
 }

@@ -22,7 +22,7 @@ namespace QuataTix.Views.Workspace.Settings
         protected override void UpdateBindings()
         {
             base.UpdateBindings();
-            (MainDataGrid.Items as CollectionView).Refresh();
+            MainDataGrid.Items.Refresh();
         }
     }
 }

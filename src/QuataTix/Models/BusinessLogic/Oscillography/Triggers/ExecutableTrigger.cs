@@ -9,7 +9,7 @@ namespace QuataTix.Models.BusinessLogic.Oscillography.Triggers
         /// creation has no locking, so two threads calling at once could build two instances.
         /// </summary>
         private static FunctionalGeneratorTrigger _functionalGenerator;
-        public static ExecutableTrigger CreateFunctinalGeneratorTrigger()
+        public static ExecutableTrigger CreateFunctionalGeneratorTrigger()
         {
             // Callers share this instance, so triggers must not keep per-capture state.
             return _functionalGenerator ?? (_functionalGenerator = new FunctionalGeneratorTrigger());

@@ -74,7 +74,7 @@ namespace QuataTix.Models.BusinessLogic.Oscillography.Triggers
                     case 3:
                         return ExecutableTrigger.CreateBufferTriggerWithFunctionalGenerator();
                     case 4:
-                        return ExecutableTrigger.CreateFunctinalGeneratorTrigger();
+                        return ExecutableTrigger.CreateFunctionalGeneratorTrigger();
                     default:
                         return ExecutableTrigger.CreateEmptyTrigger();
                 }
