@@ -23,15 +23,15 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
             // FileMode.Create overwrites an existing file with the same name.
             using (var stream = new FileStream(fileName, FileMode.Create))
             {
-                using Bitmap bitmap1 = GetBitmap(top), bitmap2 = GetBitmap(bottom);
+                using Bitmap topBitmap = GetBitmap(top), bottomBitmap = GetBitmap(bottom);
                 using Bitmap bitmap = new Bitmap(top.PixelWidth, top.PixelHeight + bottom.PixelHeight, PixelFormat.Format32bppArgb);
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
-                    g.DrawImage(bitmap1, new Rectangle(new Point(0, 0), bitmap1.Size),
-                                new Rectangle(new Point(0, 0), bitmap1.Size), GraphicsUnit.Pixel);
+                    g.DrawImage(topBitmap, new Rectangle(new Point(0, 0), topBitmap.Size),
+                                new Rectangle(new Point(0, 0), topBitmap.Size), GraphicsUnit.Pixel);
                     // The bottom image starts right below the top image's last row.
-                    g.DrawImage(bitmap2, new Rectangle(new Point(0, bitmap1.Height), bitmap2.Size),
-                                new Rectangle(new Point(0, 0), bitmap2.Size), GraphicsUnit.Pixel);
+                    g.DrawImage(bottomBitmap, new Rectangle(new Point(0, topBitmap.Height), bottomBitmap.Size),
+                                new Rectangle(new Point(0, 0), bottomBitmap.Size), GraphicsUnit.Pixel);
                 }
 
                 bitmap.Save(stream, ImageFormat.Png);

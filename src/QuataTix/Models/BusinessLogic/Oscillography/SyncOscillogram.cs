@@ -145,13 +145,13 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
 
             if (SelectedInputSignal == SelectedOutputSignal)
             {
-                double[] losses = Bode.CalculateAmplitude(inputSignalFFT);
+                double[] bodeAmplitude = Bode.CalculateAmplitude(inputSignalFFT);
                 // A single signal plots every FFT bin, but the ratio branch below plots only the
                 // first count / 2 bins.
-                var logTicks = Enumerable.Range(0, inputSignalFFT.Length).Select(index => index * frequencyResolution);
+                var bodeFrequency = Enumerable.Range(0, inputSignalFFT.Length).Select(index => index * frequencyResolution);
 
                 BodeMagnitude = new XyDataSeries<double, double>();
-                BodeMagnitude.Append(logTicks, losses);
+                BodeMagnitude.Append(bodeFrequency, bodeAmplitude);
 
                 BodeMagnitude.SeriesName = "A_" + InputName;
             }
@@ -169,13 +169,13 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                     return;
                 }
 
-                double[] losses = Bode.CalculateAmplitude(inputSignalFFT, outputSignalFFT);
-                // Only bins below Nyquist are kept; losses must hold at least count / 2 values to
+                double[] bodeAmplitude = Bode.CalculateAmplitude(inputSignalFFT, outputSignalFFT);
+                // Only bins below Nyquist are kept; bodeAmplitude must hold at least count / 2 values to
                 // pair with these ticks.
-                var logTicks = Enumerable.Range(0, count / 2).Select(index => index * frequencyResolution);
+                var bodeFrequency = Enumerable.Range(0, count / 2).Select(index => index * frequencyResolution);
 
                 BodeMagnitude = new XyDataSeries<double, double>();
-                BodeMagnitude.Append(logTicks, losses);
+                BodeMagnitude.Append(bodeFrequency, bodeAmplitude);
 
                 BodeMagnitude.SeriesName = "A_" + InputName + "_" + OutputName;
             }
@@ -258,22 +258,22 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
 
             if (SelectedInputSignal == SelectedOutputSignal)
             {
-                double[] losses = Bode.CalculateAmplitude(inputSignalFFT);
-                var logTicks = Enumerable.Range(0, inputSignalFFT.Length).Select(index => index * frequencyResolution);
+                double[] bodeAmplitude = Bode.CalculateAmplitude(inputSignalFFT);
+                var bodeFrequency = Enumerable.Range(0, inputSignalFFT.Length).Select(index => index * frequencyResolution);
 
                 // Variable names are capitalised before they are written to the MATLAB file.
                 MatlabWriter.Write(fileName, new Dictionary<string, Matrix<double>>
                 {
                     {"time".WithUpperFirstChar(), timeSignal.ToMatrix()},
-                    {"bodeFrequency".WithUpperFirstChar(), logTicks.ToMatrix()},
+                    {"bodeFrequency".WithUpperFirstChar(), bodeFrequency.ToMatrix()},
                     {"inputSignal".WithUpperFirstChar(), inputSignalSlice.ToMatrix()},
-                    {"bodeAmplitude".WithUpperFirstChar(), losses.ToMatrix()}
+                    {"bodeAmplitude".WithUpperFirstChar(), bodeAmplitude.ToMatrix()}
                 });
             }
             else
             {
-                double[] losses = Bode.CalculateAmplitude(inputSignalFFT, outputSignalFFT);
-                var logTicks = Enumerable.Range(0, count / 2).Select(index => index * frequencyResolution);
+                double[] bodeAmplitude = Bode.CalculateAmplitude(inputSignalFFT, outputSignalFFT);
+                var bodeFrequency = Enumerable.Range(0, count / 2).Select(index => index * frequencyResolution);
                 // Single-signal spectra are cut to count / 2 so they line up with bodeFrequency.
                 var inputAmplitude = Bode.CalculateAmplitude(inputSignalFFT).Take(count / 2);
                 var outputAmplitude = Bode.CalculateAmplitude(outputSignalFFT).Take(count / 2);
@@ -281,12 +281,12 @@ namespace QuataTix.Models.BusinessLogic.Oscillography
                 MatlabWriter.Write(fileName, new Dictionary<string, Matrix<double>>
                 {
                     {"time".WithUpperFirstChar(), timeSignal.ToMatrix()},
-                    {"bodeFrequency".WithUpperFirstChar(), logTicks.ToMatrix()},
+                    {"bodeFrequency".WithUpperFirstChar(), bodeFrequency.ToMatrix()},
                     {"inputSignal".WithUpperFirstChar(), inputSignalSlice.ToMatrix()},
                     {"outputSignal".WithUpperFirstChar(), outputSignalSlice.ToMatrix()},
                     {"inputAmplitude".WithUpperFirstChar(), inputAmplitude.ToMatrix()},
                     {"outputAmplitude".WithUpperFirstChar(), outputAmplitude.ToMatrix()},
-                    {"bodeAmplitude".WithUpperFirstChar(), losses.ToMatrix()}
+                    {"bodeAmplitude".WithUpperFirstChar(), bodeAmplitude.ToMatrix()}
                 });
             }
         }
